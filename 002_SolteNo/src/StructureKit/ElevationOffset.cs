@@ -1,0 +1,108 @@
+using System;
+
+using Autodesk.AutoCAD.Colors;
+using Autodesk.AutoCAD.DatabaseServices;
+
+using SolteNo.Utilities;
+
+using A = Autodesk.AutoCAD;
+
+namespace SolteNo.StructureKit
+{
+    /// <summary>
+    /// Stores one elevation offset per drawing as a string in the Xrecord "ELEVATIONOFFSET" under
+    /// the named-objects dictionary entry "dtdsLabelStandards".
+    /// </summary>
+    public class ElevationOffset
+    {
+
+        /// <summary>
+        /// DXF group code 1000 marks an extended-data string, so the number is stored as text and
+        /// parsed back on read.
+        /// </summary>
+        private const int STR = 1000;
+
+        public static double Get()
+        {
+            double res = 0;
+            using (var trans = AcUtilities.TransMan.StartOpenCloseTransaction())
+            {
+                var NOD = (DBDictionary)trans.GetObject(AcUtilities.WorkingDB.NamedObjectsDictionaryId, OpenMode.ForRead);
+                if (NOD.Contains("dtdsLabelStandards"))
+                {
+                    var dict = (DBDictionary)trans.GetObject(NOD["dtdsLabelStandards"], OpenMode.ForRead);
+                    if (dict.Contains("ELEVATIONOFFSET"))
+                    {
+                        var xrec = (Xrecord)trans.GetObject(dict["ELEVATIONOFFSET"], OpenMode.ForRead);
+                        var data = xrec.Data;
+                        var values = data.AsArray();
+                        // A missing or unparsable value leaves res at zero; only the first typed
+                        // value of the record is read.
+                        double.TryParse((string)values[0].Value, out res);
+                    }
+                }
+                // Commit ends the transaction without changes; the result is the same as without
+                // it.
+                trans.Commit();
+            }
+            return res;
+        }
+
+        public static void Set(double offset)
+        {
+            // Writing to the drawing database needs the document lock when called from outside a
+            // command context.
+            using (AcUtilities.ActiveDoc.LockDocument())
+            {
+                using (var trans = AcUtilities.TransMan.StartOpenCloseTransaction())
+                {
+                    var NOD = (DBDictionary)trans.GetObject(AcUtilities.WorkingDB.NamedObjectsDictionaryId, OpenMode.ForRead);
+                    if (NOD.Contains("dtdsLabelStandards"))
+                    {
+                        var dupsDict = (DBDictionary)trans.GetObject(NOD["dtdsLabelStandards"], OpenMode.ForRead);
+                        if (dupsDict.Contains("ELEVATIONOFFSET"))
+                        {
+                            var xrec = (Xrecord)trans.GetObject(dupsDict["ELEVATIONOFFSET"], OpenMode.ForWrite);
+
+                            // offset.ToString() uses the current culture, and Get parses with the
+                            // current culture too, so both sides must run under the same culture.
+                            var resBuffer = new ResultBuffer(new TypedValue(STR, offset.ToString()));
+                            xrec.Data = resBuffer;
+                        }
+                        else
+                        {
+                            // The dictionary was opened for read, so it has to be upgraded before
+                            // SetAt adds the new record.
+                            dupsDict.UpgradeOpen();
+                            var xrec = new Xrecord();
+                            xrec.Data = new ResultBuffer(new TypedValue(STR, offset.ToString()));
+                            dupsDict.SetAt("ELEVATIONOFFSET", xrec);
+                            trans.AddNewlyCreatedDBObject(xrec, true);
+                        }
+                    }
+                    else
+                    {
+                        NOD.UpgradeOpen();
+                        var dupsDict = new DBDictionary();
+                        NOD.SetAt("dtdsLabelStandards", dupsDict);
+                        trans.AddNewlyCreatedDBObject(dupsDict, true);
+
+                        var xrec = new Xrecord();
+                        var resBuffer = new ResultBuffer();
+                        resBuffer.Add(new TypedValue(STR, offset.ToString()));
+                        xrec.Data = resBuffer;
+                        try
+                        {
+                            dupsDict.SetAt("ELEVATIONOFFSET", xrec);
+                        }
+                        catch { }
+                        // The record is added to the transaction even if SetAt failed inside the
+                        // empty catch.
+                        trans.AddNewlyCreatedDBObject(xrec, true);
+                    }
+                    trans.Commit();
+                }
+            }
+        }
+    }
+}
