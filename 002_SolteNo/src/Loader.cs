@@ -1,5 +1,6 @@
 using System;
 using System.Reflection;
+using Microsoft.Win32;
 using Autodesk.AutoCAD.Runtime;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Colors;

@@ -2,7 +2,7 @@ using System;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.GraphicsInterface;
-using SolteNo.DrawTechClasses;
+using SolteNo.SyroDexClasses;
 using SolteNo.Enumerations;
 using SolteNo.Utilities;
 

@@ -11,9 +11,8 @@ namespace SolteNo.DrawOverrules
     using Autodesk.AutoCAD.Geometry;
     using Autodesk.AutoCAD.Runtime;
     using Utilities;
-    using DrawTechClasses;
+    using SyroDexClasses;
 	using Labels;
-    using Interfaces;
 
     /// <summary>
     /// Overrule that draws extra graphics and labels for entities that map to a DtObject. One

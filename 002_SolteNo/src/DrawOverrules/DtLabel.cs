@@ -5,7 +5,7 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.GraphicsInterface;
 using SolteNo.CoreClasses;
-using SolteNo.DrawTechClasses;
+using SolteNo.SyroDexClasses;
 using SolteNo.Enumerations;
 using SolteNo.Labels;
 using SolteNo.Layers;

@@ -3,9 +3,8 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.GraphicsInterface;
 using Autodesk.AutoCAD.Colors;
-using SolteNo.DrawTechClasses;
+using SolteNo.SyroDexClasses;
 using SolteNo.Utilities;
-using SolteNo.Content;
 using SolteNo.Labels;
 
 namespace SolteNo.DrawOverrules

@@ -5,7 +5,7 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.GraphicsInterface;
 using Autodesk.AutoCAD.Geometry;
 using SolteNo.Enumerations;
-using SolteNo.DrawTechClasses;
+using SolteNo.SyroDexClasses;
  
 namespace SolteNo.DrawOverrules
 {

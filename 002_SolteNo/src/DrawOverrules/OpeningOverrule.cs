@@ -2,7 +2,7 @@ using Autodesk.AutoCAD.Colors;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.GraphicsInterface;
-using SolteNo.DrawTechClasses;
+using SolteNo.SyroDexClasses;
 using System;
 using System.Linq;
 using Autodesk.AutoCAD.Runtime;

@@ -6,7 +6,7 @@ using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Runtime;
 using Autodesk.AutoCAD.Colors;
 using Autodesk.AutoCAD.ApplicationServices.Core;
-using SolteNo.DrawTechClasses;
+using SolteNo.SyroDexClasses;
 using SolteNo.Labels;
 
 

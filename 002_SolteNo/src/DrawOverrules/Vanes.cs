@@ -6,7 +6,6 @@ using G = Autodesk.AutoCAD.GraphicsInterface;
 using R = Autodesk.AutoCAD.Runtime;
 using Autodesk.AutoCAD.ApplicationServices;
 using SolteNo.Utilities;
-using SolteNo.Extensions;
 using Autodesk.AutoCAD.Runtime;
 using System;
 using G2 = Autodesk.AutoCAD.GraphicsInterface.Drawable;
@@ -19,7 +18,7 @@ namespace SolteNo.DrawOverrules
 {
 public class Vanes
 {
-    public static void Draw(DrawTechClasses.DtObject dtObj, Autodesk.AutoCAD.DatabaseServices.Entity ent, G.ViewportDraw vd, bool BurnLabel, OpenCloseTransaction trans, BlockTableRecord btr)
+    public static void Draw(SyroDexClasses.DtObject dtObj, Autodesk.AutoCAD.DatabaseServices.Entity ent, G.ViewportDraw vd, bool BurnLabel, OpenCloseTransaction trans, BlockTableRecord btr)
     {
         if (dtObj == null) return;
 
@@ -536,7 +535,7 @@ public class Vanes
         }
     }
 
-    private static void DrawFlowVanes(G.ViewportDraw vd, DrawTechClasses.DtObject dtObj, bool includeStraights, bool BurnLabel,OpenCloseTransaction trans,BlockTableRecord btr)
+    private static void DrawFlowVanes(G.ViewportDraw vd, SyroDexClasses.DtObject dtObj, bool includeStraights, bool BurnLabel,OpenCloseTransaction trans,BlockTableRecord btr)
     {
         try
         {
@@ -698,7 +697,7 @@ public class Vanes
         catch { }
     }
 
-    private static void DrawSquareVanes(G.ViewportDraw vd,Entity ent, DrawTechClasses.DtObject dtObj, double vaneSpacing, double vaneRadius, double vaneHeelOffset, bool BurnLabel,OpenCloseTransaction trans,BlockTableRecord btr)
+    private static void DrawSquareVanes(G.ViewportDraw vd,Entity ent, SyroDexClasses.DtObject dtObj, double vaneSpacing, double vaneRadius, double vaneHeelOffset, bool BurnLabel,OpenCloseTransaction trans,BlockTableRecord btr)
     {
         // Type names containing "ANGLE" (AngledT or AngledH) take the mitred path. Other names are
         // matched by the substrings further down, so renaming enum members changes which geometry

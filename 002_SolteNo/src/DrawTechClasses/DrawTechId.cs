@@ -1,9 +1,9 @@
 using System;
 using System.Linq;
 
-namespace SolteNo.DrawTechClasses
+namespace SolteNo.SyroDexClasses
 {
-    public class DrawTechId
+    public class SyroDexId
     {
         private static readonly Random random = new Random();
         private static readonly object randomLock = new object();
@@ -17,12 +17,12 @@ namespace SolteNo.DrawTechClasses
         }
 
         // Constructor to initialize the ID
-        public DrawTechId()
+        public SyroDexId()
         {
             id = GenerateId();
         }
 
-        public DrawTechId(string existingId)
+        public SyroDexId(string existingId)
         {
             // Saved identifiers are kept exactly as given, without any check of prefix or length.
             id = existingId;

@@ -6,7 +6,7 @@ using System.Text;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Runtime;
 using SolteNo;
-using SolteNo.DrawTechClasses;
+using SolteNo.SyroDexClasses;
 using SolteNo.CoreClasses;
 using SolteNo.CoreInterfaces;
 using SolteNo.Utilities;

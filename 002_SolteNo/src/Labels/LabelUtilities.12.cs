@@ -1,5 +1,5 @@
 using System;
-using SolteNo.DrawTechClasses;
+using SolteNo.SyroDexClasses;
 using SolteNo.Enumerations;
 using SolteNo.Utilities;
 

@@ -1,10 +1,7 @@
 using System;
 using Autodesk.AutoCAD.DatabaseServices;
-using SolteNo.Blocks;
-using SolteNo.Blocks.BlockConnectionClasses;
-using SolteNo.Blocks.BlockConnectionExtensions;
 using SolteNo.CoreClasses;
-using SolteNo.DrawTechClasses;
+using SolteNo.SyroDexClasses;
 using SolteNo.Enumerations;
 using SolteNo.Utilities;
 

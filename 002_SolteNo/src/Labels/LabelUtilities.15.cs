@@ -6,7 +6,6 @@ using Autodesk.AutoCAD.Runtime;
 using SolteNo.CoreClasses;
 using SolteNo.CoreInterfaces;
 using SolteNo.SyroDexClasses;
-using SolteNo.SyroDexObjects;
 using SolteNo.Enumerations;
 using SolteNo.StructureKit;
 using SolteNo.StructureKit.Parts;

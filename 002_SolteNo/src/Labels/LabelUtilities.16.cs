@@ -11,7 +11,7 @@ using Autodesk.AutoCAD.Internal;
 using SolteNo.CoreClasses;
 using SolteNo.Enumerations;
 using SolteNo.Utilities;
-using SolteNo.DrawTechClasses;
+using SolteNo.SyroDexClasses;
 
 namespace SolteNo.Labels
 {
@@ -399,7 +399,7 @@ namespace SolteNo.Labels
 
                 // An open-close transaction is used only to read the entity. Committing it changes
                 // nothing in the drawing.
-                using (Transaction tempTrans = SolteNo.DrawTechClasses.ActDoc.TransMan.StartOpenCloseTransaction())
+                using (Transaction tempTrans = SolteNo.SyroDexClasses.ActDoc.TransMan.StartOpenCloseTransaction())
                 {
                     thisEntity = tempTrans.GetObject(thisDtObjectBase.ObjId, OpenMode.ForRead) as Entity;
                     tempTrans.Commit();
@@ -758,7 +758,7 @@ namespace SolteNo.Labels
                 Entity thisEntity = null;
 
                 // This is a read-only lookup of the drawing entity for the elevation texts.
-                using (Transaction tempTrans = SolteNo.DrawTechClasses.ActDoc.TransMan.StartOpenCloseTransaction())
+                using (Transaction tempTrans = SolteNo.SyroDexClasses.ActDoc.TransMan.StartOpenCloseTransaction())
                 {
                     thisEntity = tempTrans.GetObject(thisDtObjectBase.ObjId, OpenMode.ForRead) as Entity;
                     tempTrans.Commit();

@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using AecbDbMgd;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.Runtime;

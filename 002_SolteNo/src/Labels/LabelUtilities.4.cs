@@ -1,10 +1,7 @@
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.Colors;
 using Autodesk.AutoCAD.DatabaseServices;
-using SolteNo.Core;
-using SolteNo.Definitions.Duct;
 using SolteNo.SyroDexClasses;
-using SolteNo.Utility;
 using System;
 using System.Linq;
 

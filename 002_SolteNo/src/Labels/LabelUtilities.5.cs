@@ -4,8 +4,7 @@ namespace SolteNo.Labels
     using Autodesk.AutoCAD.DatabaseServices;
     using Autodesk.AutoCAD.Geometry;
     using Utilities;
-    using static Enumerations;
-    using Enums;
+    using SolteNo.Enumerations;
     using SyroDexClasses;
     using static SyroDexClasses.DtConnection;
 

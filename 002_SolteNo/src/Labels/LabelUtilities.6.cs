@@ -3,8 +3,6 @@ using Autodesk.AutoCAD.Geometry;
 using SolteNo.Enumerations;
 using System;
 using SolteNo.CoreInterfaces;
-using SolteNo.Labels.Labels.Settings;
-using SolteNo.StructureKit.Connectors;
 using SolteNo.StructureKit.Parts;
 
 namespace SolteNo.Labels{

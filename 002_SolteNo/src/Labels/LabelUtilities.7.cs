@@ -3,7 +3,7 @@ using Autodesk.AutoCAD.Geometry;
 
 namespace SolteNo.Labels
 {
-    public static class LabelUtilities
+    public static partial class LabelUtilities
     {
         /// <summary>
         /// Returns the plane a label is placed on for one face of a fitting. The origin is moved
@@ -12,7 +12,7 @@ namespace SolteNo.Labels
         /// "RIGHT", "FRONT" or "BACK", in upper case. Any other text, and any view a branch does
         /// not handle, returns null. Callers must therefore check the result before using it.
         /// </summary>
-        public static Plane GetLabelPlane(DrawTechClasses.DtObject thisDtObjectBase, string ViewString, Vector3d CurrentViewDirection)
+        public static Plane GetLabelPlane(SyroDexClasses.DtObject thisDtObjectBase, string ViewString, Vector3d CurrentViewDirection)
         {
             // Stays null unless one of the view cases below matches.
             Plane pl = null;

@@ -1,6 +1,5 @@
 using SolteNo.SyroDexClasses;
 using SolteNo.Enumerations;
-using SolteNo.ExtentionMethods;
 using SolteNo.Utilities;
 using System;
 using Autodesk.AutoCAD.DatabaseServices;

@@ -5,7 +5,7 @@ using Autodesk.AutoCAD.Colors;
 using Autodesk.AutoCAD.EditorInput;
 
 using SolteNo.CoreClasses;
-using SolteNo.DrawTechClasses;
+using SolteNo.SyroDexClasses;
 using SolteNo.Enumerations;
 using SolteNo.Utilities;
 

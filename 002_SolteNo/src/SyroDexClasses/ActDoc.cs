@@ -1,6 +1,5 @@
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
-using SolteNo.GraphicSystem;
 using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 
 

@@ -10,8 +10,6 @@ using Autodesk.AutoCAD.Geometry;
 using SolteNo.CoreClasses;
 using SolteNo.Enumerations;
 using System.Windows.Forms;
-using SolteNo.Properties;
-using AccaTypes;
 
 namespace SolteNo.Utilities
 {

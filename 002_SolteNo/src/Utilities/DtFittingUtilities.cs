@@ -4,7 +4,6 @@ using System.Linq;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using SolteNo.Enumerations;
-using SolteNo.RuntimeEnvironment;
 
 namespace SolteNo.Utilities
 {

@@ -7,7 +7,6 @@ using Autodesk.AutoCAD.Runtime;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 
-using AecbDbMgd;
 using Autodesk.AutoCAD.ApplicationServices;
 
 

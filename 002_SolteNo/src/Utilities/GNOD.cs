@@ -6,9 +6,7 @@ using Autodesk.AutoCAD.Runtime;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 
-using AecbDbMgd;
 using SolteNo;
-using Autodesk.AutoCAD.Interop.Common;
 
 
 namespace SolteNo.Utilities

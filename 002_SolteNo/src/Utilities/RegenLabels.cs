@@ -6,14 +6,11 @@ using Autodesk.AutoCAD.Colors;
 
 using SolteNo.SyroDexClasses;
 using SolteNo;
-using SolteNo.Interop;
 using SolteNo.Labels;
 using SolteNo.Utilities;
 using SolteNo.CoreClasses;
 
-using SolteNo.Interop.LabelProperties;
 
-using AecbDbMgd;
 using SolteNo.Enumerations;
 
 

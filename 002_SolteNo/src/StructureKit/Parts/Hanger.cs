@@ -4,7 +4,7 @@ using System.Linq;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using SolteNo.Utilities;
-using SolteNo.DrawTechClasses;
+using SolteNo.SyroDexClasses;
 
 namespace SolteNo.StructureKit.Parts
 {

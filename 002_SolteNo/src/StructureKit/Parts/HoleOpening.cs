@@ -1,6 +1,6 @@
 using System;
 using Autodesk.AutoCAD.DatabaseServices;
-using SolteNo.DrawTechClasses;
+using SolteNo.SyroDexClasses;
 using Autodesk.AutoCAD.Geometry;
 using SolteNo.Utilities;
 

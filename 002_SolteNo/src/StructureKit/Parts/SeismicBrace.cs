@@ -2,7 +2,6 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using SolteNo.Enumerations;
 using SolteNo.Utilities;
-using SolteNo.Utilities.Selections;
 using System;
 using System.Collections.Generic;
 using System.Linq;

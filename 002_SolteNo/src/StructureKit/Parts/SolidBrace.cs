@@ -1,7 +1,6 @@
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using SolteNo.Utilities;
-using SolteNo.Utilities.Composites;
 using System;
 using System.Linq;
 

@@ -1,8 +1,6 @@
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using SolteNo.Utilities;
-using SolteNo.Utilities.Composites;
-using SolteNo.Utilities.Drawing;
 using System;
 
 namespace SolteNo.StructureKit.Parts

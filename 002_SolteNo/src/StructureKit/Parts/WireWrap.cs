@@ -3,8 +3,6 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using SolteNo.CoreClasses;
 using SolteNo.Enumerations;
-using SolteNo.GraphicSystem;
-using SolteNo.StructureKit.Enumerations;
 using SolteNo.Utilities;
 using Region = Autodesk.AutoCAD.DatabaseServices.Region;
 using Line = Autodesk.AutoCAD.DatabaseServices.Line;
