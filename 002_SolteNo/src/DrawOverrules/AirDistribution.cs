@@ -36,7 +36,7 @@ namespace SolteNo.DrawOverrules
                 Point3d rightTopPt;
                 // Flat items put the corner at the face; other items also step back by 20% of
                 // Straight1 along the direction.
-                if (dtObj.ObjectName.Contains("Flat"))
+                if (dtObj.ObjectName.Contains("FLAT"))
                     rightTopPt = centerPt + widthDirection * (dtObj.Dims.Length1 / 2) + depthDirection * (dtObj.Dims.Length2 / 2);
                 else
                     rightTopPt = centerPt + widthDirection * (dtObj.Dims.Length1 / 2) +   //Shift to the right to the edge of item
@@ -113,7 +113,7 @@ namespace SolteNo.DrawOverrules
                 Vector3d depthDirection = dtObj.Direction;
                 Vector3d widthDirection1 = widthDirection;
                 Point3d rightTopPt;
-                if (dtObj.ObjectName.Contains("Flat"))
+                if (dtObj.ObjectName.Contains("FLAT"))
                     rightTopPt = centerPt + depthDirection * (dtObj.Dims.Length1 / 2) + widthDirection1 * (dtObj.Dims.Length2 / 2);
                 else
                     rightTopPt = centerPt + depthDirection * (dtObj.Dims.Length1 / 2) +   //Shift to the right to the edge of item

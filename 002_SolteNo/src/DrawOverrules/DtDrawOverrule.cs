@@ -149,16 +149,16 @@ namespace SolteNo.DrawOverrules
                     {
                         // For round and spiral taps, transition lines are drawn only when the
                         // object name matches one of these exact case-sensitive names.
-                        if (String.Compare(dtObj.ObjectName, "DRAWTECH RECTANGULAR TO ROUND TAP VD") == 0 ||
-                            String.Compare(dtObj.ObjectName, "DRAWTECH RECTANGULAR TO ROUND TAP") == 0)
+                        if (String.Compare(dtObj.ObjectName, "SYRODEX RECTANGULAR TO ROUND TAP VD") == 0 ||
+                            String.Compare(dtObj.ObjectName, "SYRODEX RECTANGULAR TO ROUND TAP") == 0)
                         {
                             SquareToRound.DrawSqToRdTapLines(dtObj, (Entity)drawable, vd);
                         }
                     } break;
                 case ObjectType.Spiral_Tap:
                     {
-                        if (String.Compare(dtObj.ObjectName, "DRAWTECH RECTANGULAR TO ROUND TAP VD") == 0 ||
-                            String.Compare(dtObj.ObjectName, "DRAWTECH RECTANGULAR TO ROUND TAP") == 0)
+                        if (String.Compare(dtObj.ObjectName, "SYRODEX RECTANGULAR TO ROUND TAP VD") == 0 ||
+                            String.Compare(dtObj.ObjectName, "SYRODEX RECTANGULAR TO ROUND TAP") == 0)
                         {
                             SquareToRound.DrawSqToRdTapLines(dtObj, (Entity)drawable, vd);
                         }

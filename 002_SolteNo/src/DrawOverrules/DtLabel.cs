@@ -420,7 +420,7 @@ namespace SolteNo.DrawOverrules
             Vector2d baseVec = dtDir.Convert2d(thisLabel.LabelPlane);
 
             //we need an implicit direction if auto selected
-            if (thisLabel.AutoRotation == LabelRotation.Auto)
+            if (thisLabel.AutoRotation == AutoRotateType.FollowTextLead)
             {
                 // In auto mode the object direction is turned by the stored manual rotation.
                 baseVec = baseVec.RotateBy(thisLabel.ManualRotation);
@@ -870,9 +870,9 @@ namespace SolteNo.DrawOverrules
 
 
                         double connLiningThickness = 0;
-                        if (dtObj.Props.ContainsKey("LiningThickness"))
+                        if (dtObj.Props.ContainsKey("LinerThickness"))
                         {
-                            double.TryParse(dtObj.Props["LiningThickness"], out connLiningThickness);
+                            double.TryParse(dtObj.Props["LinerThickness"], out connLiningThickness);
                         }
 
                         if (!string.IsNullOrEmpty(UserData.GetString("OptionalSpiralConnSuffix", "")))

@@ -51,11 +51,11 @@ namespace SolteNo.DrawOverrules
 
                                 double dist = 2.0;
                                 double tThickness = 0.0;
-                                    if (dtObj.Props.ContainsKey("LiningThickness"))
+                                    if (dtObj.Props.ContainsKey("LinerThickness"))
                                     {
-                                        double.TryParse(dtObj.Props["LiningThickness"], out tThickness);
+                                        double.TryParse(dtObj.Props["LinerThickness"], out tThickness);
                                     }
-                                    // A missing or unparsable LiningThickness leaves tThickness at
+                                    // A missing or unparsable LinerThickness leaves tThickness at
                                     // 0, so the duct is treated as unlined.
                                     if (tThickness == 0.0)
                                     {

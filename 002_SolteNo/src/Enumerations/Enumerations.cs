@@ -70,7 +70,7 @@ namespace SolteNo.Enumerations
     [Obsolete("This will now be a part of the SyroDex Core Library")]
     public enum LeaderEndType { Arrow, Dot }
     [Obsolete("This will now be a part of the SyroDex Core Library")]
-    public enum AutoRotateType { Manual, ConnectorWidth, ConnectorLength, FollowZero, FollowConnection, FollowQuad, FollowView }
+    public enum AutoRotateType { Manual, ConnectorWidth, ConnectorLength, FollowZero, FollowConnection, FollowQuad, FollowView, FollowTextLead }
     [Obsolete("This will now be a part of the SyroDex Core Library")]
     public enum ConnectionLabelToShow { WidthDepthConnection, WidthDepthSplitConnection, RoundConnection, DoNotShow }
     [Obsolete("This will now be a part of the SyroDex Core Library")]

@@ -377,6 +377,7 @@ namespace SolteNo.Enumerations
         CFD = 935,
         AnchoredAirTerminal = 936,
         CeilingAccessPanel = 937,
+        FireDoor = 938,
 
         // OPENING PARENT ANNO
         Rect_Wall_Opening = 950,
@@ -385,6 +386,10 @@ namespace SolteNo.Enumerations
         Round_Wall_Opening = 952,
         Round_Slab_Opening = 953,
         Rect_Duct_Opening = 954,
+        Rect_RectOpening = 955,
+        Rect_RectSleeve = 956,
+        Rect_RectVoid = 957,
+        Rect_RectPen = 958,
 
         /// <summary>
         /// Unknown is 999 and lies inside the 900-999 miscellaneous range, so a range test must

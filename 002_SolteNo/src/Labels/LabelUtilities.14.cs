@@ -267,7 +267,7 @@ namespace SolteNo.Labels
                     {
                         // Access door tags are matched on the exact upper-cased object name; any
                         // other name gets the plain "AD".
-                        case "DRAWTECH RECTANGULAR ACCESS DOOR FLAT":
+                        case "SYRODEX RECTANGULAR ACCESS DOOR FLAT":
                             dim1ADwidth = thisDtdObjectBase.Dims.Length1;
                             dim1ADheight = thisDtdObjectBase.Dims.Length2;
                             if (CurrConversionType == ConversionType.Imp_MetH | CurrConversionType == ConversionType.Imp_MetS)
@@ -301,7 +301,7 @@ namespace SolteNo.Labels
                                     return dim1ADheight.ToString() + "x" + dim1ADwidth.ToString() + "AD";
                             }
                             return "AD";
-                        case "DRAWTECH OVAL ACCESS DOOR ROUND":
+                        case "SYRODEX OVAL ACCESS DOOR ROUND":
                             Double widthAD = thisDtdObjectBase.Dims.Length1;
                             Double heightAD = thisDtdObjectBase.Dims.Length2;
                             double radius = thisDtdObjectBase.Dims.Radius1;
@@ -406,22 +406,22 @@ namespace SolteNo.Labels
             switch (SelectedSide)
             {
                 case @"TOP":
-                    String ParentTextTop = thisDtObjectBase.Labels_Top;
+                    Dictionary<string, SyncLabel> ParentTextTop = thisDtObjectBase.Labels_Top;
                     break;
                 case @"BOTTOM":
-                    String ParentTextBottom = thisDtObjectBase.Labels_Bottom;
+                    Dictionary<string, SyncLabel> ParentTextBottom = thisDtObjectBase.Labels_Bottom;
                     break;
                 case @"LEFT":
-                    String ParentTextLeft = thisDtObjectBase.Labels_Left;
+                    Dictionary<string, SyncLabel> ParentTextLeft = thisDtObjectBase.Labels_Left;
                     break;
                 case @"RIGHT":
-                    String ParentTextRight = thisDtObjectBase.Labels_Right;
+                    Dictionary<string, SyncLabel> ParentTextRight = thisDtObjectBase.Labels_Right;
                     break;
                 case @"FRONT":
-                    String ParentTextFront = thisDtObjectBase.Labels_Front;
+                    Dictionary<string, SyncLabel> ParentTextFront = thisDtObjectBase.Labels_Front;
                     break;
                 case @"BACK":
-                    String ParentTextBack = thisDtObjectBase.Labels_Back;
+                    Dictionary<string, SyncLabel> ParentTextBack = thisDtObjectBase.Labels_Back;
                     break;
             }
             switch (thisLabel.LabelName.ToUpper())

@@ -123,8 +123,8 @@ namespace SolteNo.Labels
                 // produces the literal text "SIZE ERROR - PART NAME" instead of throwing.
                 switch (PartName)
                 {
-                    case ("DRAWTECH ROUND NECK RECT FACE DIFFUSER"):
-                    case ("DRAWTECH ROUND NECK ROUND FACE DIFFUSER"):
+                    case ("SYRODEX ROUND NECK RECT FACE DIFFUSER"):
+                    case ("SYRODEX ROUND NECK ROUND FACE DIFFUSER"):
                         // Connections[1] is the neck connection for these parts. Each listed part
                         // must have at least two connections, or this indexer fails.
                         double LatDiam = thisDtObjectBase.Connections[1].Diameter;
@@ -152,7 +152,7 @@ namespace SolteNo.Labels
                         sizeStr = LatDiam.ToString() + FontHelper.Diameter(CurrEnablerFont);
 
                         break;
-                    case ("DRAWTECH RECTRND NECK RECT FACE DIFFUSER"):
+                    case ("SYRODEX RECTRND NECK RECT FACE DIFFUSER"):
                         double RectRndLatDiam = thisDtObjectBase.Connections[1].Diameter;
                         // Length3 and Length4 hold the face hole height and width, shown as
                         // diameter/heightxwidth.
@@ -189,8 +189,8 @@ namespace SolteNo.Labels
 
                         sizeStr = RectRndLatDiam.ToString() + FontHelper.Diameter(CurrEnablerFont) + "/" + RectRndHoleHeight.ToString() + "x" + RectRndHoleWidth.ToString();
                         break;
-                    case ("DRAWTECH RECT NECK RECT FACE DIFFUSER"):
-                    case ("DRAWTECH RECTANGULAR GRILLE"):
+                    case ("SYRODEX RECT NECK RECT FACE DIFFUSER"):
+                    case ("SYRODEX RECTANGULAR GRILLE"):
                         // A rectangular neck shows as connection Width x Depth.
                         double RectNeckLength = thisDtObjectBase.Connections[1].Width;
                         double RectNeckWidth = thisDtObjectBase.Connections[1].Depth;
@@ -215,7 +215,7 @@ namespace SolteNo.Labels
 
                         sizeStr = RectNeckLength.ToString() + "x" + RectNeckWidth.ToString();
                         break;
-                    case ("DRAWTECH ROUND GRILLE"):
+                    case ("SYRODEX ROUND GRILLE"):
                         double GrilLatDiam = thisDtObjectBase.Connections[1].Diameter;
                         switch (userConversionType)
                         {
@@ -235,7 +235,7 @@ namespace SolteNo.Labels
 
                         sizeStr = GrilLatDiam.ToString() + FontHelper.Diameter(CurrEnablerFont);
                         break;
-                    case ("DRAWTECH RECTANGULAR WIREMESH"):
+                    case ("SYRODEX RECTANGULAR WIREMESH"):
                         // Wire mesh takes its size from the body dimensions Length1 x Length2, not
                         // from a connection.
                         double WireLength = thisDtObjectBase.Dims.Length1;
@@ -260,10 +260,10 @@ namespace SolteNo.Labels
 
                         sizeStr = WireLength.ToString() + "x" + WireWidth.ToString();
                         break;
-                    case ("DRAWTECH RECTANGULAR SIDEWALL DIFFUSER ROUND"):
-                    case ("DRAWTECH RECTANGULAR SIDEWALL DIFFUSER FLAT"):
-                    case ("DRAWTECH CURVED ROUND RECT FACE DIFFUSER"):
-                    case ("DRAWTECH RECTANGULAR SIDEWALL DIFFUSER"):
+                    case ("SYRODEX RECTANGULAR SIDEWALL DIFFUSER ROUND"):
+                    case ("SYRODEX RECTANGULAR SIDEWALL DIFFUSER FLAT"):
+                    case ("SYRODEX CURVED ROUND RECT FACE DIFFUSER"):
+                    case ("SYRODEX RECTANGULAR SIDEWALL DIFFUSER"):
                         // Sidewall and curved diffusers show the face size Length3 x Length4.
                         double RectHeight = thisDtObjectBase.Dims.Length3;
                         double RectWidth = thisDtObjectBase.Dims.Length4;

@@ -249,7 +249,7 @@ namespace SolteNo.Labels
         }
 
 
-        internal static string GetSizeText(DtObject thisDtObjectBase, bool FlipDims, int ConnIndex)
+        internal static string GetSizeText(DtObject thisDtObjectBase, bool FlipDims, int ConnIndex = 1)
         {
             
             string DatText = "";
@@ -491,7 +491,7 @@ namespace SolteNo.Labels
         /// targets can also be written as feet and inches when FootInch is set.
         /// </summary>
         public static string ConvertToLabel(double BaseValue, SolteNo.Enumerations.ConversionType ConversionMethod,
-            SolteNo.Enumerations.FractionType FractionDisplayType, double RoundValue, bool FootInch)
+            SolteNo.Enumerations.FractionType FractionDisplayType, double RoundValue, bool FootInch = false)
         {
             
 
@@ -572,7 +572,7 @@ namespace SolteNo.Labels
         /// FractionOnly returns only the part after the whole number, which ConvertToLabel relies
         /// on for feet-and-inches text.
         /// </summary>
-        public static string GetTextFraction(double DoubleValue, SolteNo.Enumerations.FractionType FracType, int RoundDenominator, bool FractionOnly)
+        public static string GetTextFraction(double DoubleValue, SolteNo.Enumerations.FractionType FracType, int RoundDenominator, bool FractionOnly = false)
         {
             // NaN is caught first because the rounding and comparisons below cannot handle it.
             if (double.IsNaN(DoubleValue))

@@ -1,0 +1,131 @@
+// Stand-in for the CAD host (AutoCAD) API: only what the plug-in calls, plainly working.
+// The entity base: layer, colour, linetype and the other common properties, extents, and
+// transforming through the transform overrules.
+using System;
+using Autodesk.AutoCAD.Colors;
+using Autodesk.AutoCAD.Geometry;
+using Autodesk.AutoCAD.GraphicsInterface;
+using Autodesk.AutoCAD.Runtime;
+
+namespace Autodesk.AutoCAD.DatabaseServices
+{
+    public class Entity : DBObject
+    {
+        private string layer = "0";
+        private string linetype = "ByLayer";
+
+        // A new entity's names resolve in the working database until it is appended.
+        private Database NameBase { get { return Database ?? HostApplicationServices.WorkingDatabase; } }
+
+        private static ObjectId Find(Database db, ObjectId tableId, string name)
+        {
+            if (db == null) { return ObjectId.Null; }
+            var table = (SymbolTable)tableId.GetObject(OpenMode.ForRead);
+            return table.Has(name) ? table[name] : ObjectId.Null;
+        }
+
+        private static string NameOf(ObjectId id)
+        {
+            return ((SymbolTableRecord)id.GetObject(OpenMode.ForRead)).Name;
+        }
+
+        public string Layer
+        {
+            get { return layer; }
+            set
+            {
+                if (NameBase != null && Find(NameBase, NameBase.LayerTableId, value).IsNull) { throw new Runtime.Exception(ErrorStatus.KeyNotFound); }
+                layer = value;
+                Transaction.Touch(this);
+            }
+        }
+
+        public ObjectId LayerId
+        {
+            get { return NameBase == null ? ObjectId.Null : Find(NameBase, NameBase.LayerTableId, layer); }
+            set { layer = NameOf(value); Transaction.Touch(this); }
+        }
+
+        public string Linetype
+        {
+            get { return linetype; }
+            set { linetype = value; Transaction.Touch(this); }
+        }
+
+        public ObjectId LinetypeId
+        {
+            get { return NameBase == null ? ObjectId.Null : Find(NameBase, NameBase.LinetypeTableId, linetype); }
+            set { linetype = NameOf(value); Transaction.Touch(this); }
+        }
+
+        public Color Color { get; set; } = Color.FromColorIndex(ColorMethod.ByLayer, 256);
+
+        public int ColorIndex
+        {
+            get { return Color.ColorIndex; }
+            set { Color = Color.FromColorIndex(ColorMethod.ByAci, (short)value); }
+        }
+
+        public LineWeight LineWeight { get; set; } = LineWeight.ByLayer;
+        public Transparency Transparency { get; set; }
+        public double LinetypeScale { get; set; } = 1.0;
+        public bool Visible { get; set; } = true;
+        public bool CastShadows { get; set; }
+        public ObjectId BlockId { get { return OwnerId; } }
+
+        public void SetDatabaseDefaults() { SetDatabaseDefaults(HostApplicationServices.WorkingDatabase); }
+
+        public void SetDatabaseDefaults(Database db)
+        {
+            layer = db == null || db.Clayer.IsNull ? "0" : NameOf(db.Clayer);
+            linetype = "ByLayer";
+            Color = Color.FromColorIndex(ColorMethod.ByLayer, 256);
+        }
+
+        // The box around the entity's geometry; an entity without geometry has none.
+        public Extents3d GeometricExtents
+        {
+            get
+            {
+                Extents3d? ext = SubGetExtents();
+                if (ext == null) { throw new Runtime.Exception(ErrorStatus.InvalidExtents); }
+                return ext.Value;
+            }
+        }
+
+        public Extents3d? Bounds { get { return SubGetExtents(); } }
+
+        protected internal virtual Extents3d? SubGetExtents() { return null; }
+
+        public void TransformBy(Matrix3d transform)
+        {
+            Overrule.Transform(this, transform);
+            Transaction.Touch(this);
+        }
+
+        // The entity's own geometry transformed; the transform overrules call down to it.
+        protected internal virtual void SubTransformBy(Matrix3d transform) { }
+
+        public Entity GetTransformedCopy(Matrix3d transform)
+        {
+            var copy = (Entity)Clone();
+            copy.SubTransformBy(transform);
+            return copy;
+        }
+
+        public void Draw() { }
+        public void RecordGraphicsModified(bool setModified) { if (setModified) { Transaction.Touch(this); } }
+
+        // The traits this entity draws with.
+        internal void ApplyTraits(SubEntityTraits traits)
+        {
+            traits.Layer = LayerId;
+            traits.LineType = LinetypeId;
+            traits.Color = Color.ColorIndex;
+            traits.LineWeight = LineWeight;
+        }
+
+        // A short text for what was drawn (a text's string, a reference's block); null for none.
+        protected internal virtual string Describe() { return null; }
+    }
+}
