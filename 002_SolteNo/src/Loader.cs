@@ -50,6 +50,7 @@ namespace SolteNo
             AcUtilities.AcadVersion = GetAcadVersion();
 
             plotReactor = new PlotReactorManager();
+            plotReactor.BeginDocument += new BeginDocumentEventHandler(BeginDocument);
             plotReactor.BeginPage += new BeginPageEventHandler(BeginPage);
         }
 

@@ -498,7 +498,8 @@ namespace Autodesk.AutoCAD.Geometry
         public double DistanceTo(Point3d point) => Math.Abs(GetSignedDistanceTo(point));
 
         // The same plane with its normal flipped (the V axis reversed).
-        public Plane ReverseNormal() => new Plane(PointOnPlane, UAxis, VAxis.Negate());
+        // The same plane facing the other way.
+        public Plane ReverseNormal => new Plane(PointOnPlane, UAxis, VAxis.Negate());
 
         // The (u, v) of the point's projection, solved against the axes (which need not be
         // orthogonal or of unit length).

@@ -890,24 +890,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public enum PlotRotation { Degrees000, Degrees090, Degrees180, Degrees270 }
 
-    public static class HostApplicationServices
+    public class HostApplicationServices
     {
-        private static Database working;
+        public static Database WorkingDatabase { get; set; }
+        public static HostApplicationServices Current { get; } = new HostApplicationServices();
 
-        public static Database WorkingDatabase
-        {
-            get { return working; }
-            set { working = value; }
-        }
-
-        public static HostServices Current { get; } = new HostServices();
-    }
-
-    public enum FindFileHint { Default, FontFile, CompiledShapeFile, TrueTypeFontFile, EmbeddedImageFile, XRefDrawing, PatternFile, ArxApplication, FontMapFile, UnderlayFile }
-
-    // The host's services: its registry key and its search for support files.
-    public class HostServices
-    {
+        // The host's services: its registry key and its search for support files.
         public string UserRegistryProductRootKey { get; set; } = @"Software\Autodesk\AutoCAD\R24.2\ACAD-6101:409";
         public string MachineRegistryProductRootKey { get { return UserRegistryProductRootKey; } }
 
@@ -929,6 +917,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
             throw new Runtime.Exception(ErrorStatus.FilerError);
         }
     }
+
+    public enum FindFileHint { Default, FontFile, CompiledShapeFile, TrueTypeFontFile, EmbeddedImageFile, XRefDrawing, PatternFile, ArxApplication, FontMapFile, UnderlayFile }
 
     public static class SymbolUtilityServices
     {
