@@ -343,10 +343,10 @@ namespace SolteNo
                     using (RegistryKey app = reg.CreateSubKey("Applications"))
                     {
                         string[] exKeyList = app.GetSubKeyNames();
-                        // The name comparison is case-sensitive, so a key that differs only in
-                        // case is not seen as already registered.
+                        // Registry key names ignore case (and some registries give them back
+                        // in lower case), so the names are compared without regard to case.
                         foreach (string exKey in exKeyList)
-                            if (exKey.Equals(asmName))
+                            if (exKey.Equals(asmName, StringComparison.OrdinalIgnoreCase))
                             {
                                 ActiveEditor.WriteMessage("\nSyroDex Enabler Already Registered For Autoload\n");
                                 return;
@@ -386,7 +386,7 @@ namespace SolteNo
                         bool isListed = false;
                         string[] exKeyList = app.GetSubKeyNames();
                         foreach (string exKey in exKeyList)
-                            if (String.Compare(exKey, asmName) == 0)
+                            if (String.Compare(exKey, asmName, true) == 0)
                             {
                                 isListed = true;
                             }

@@ -497,8 +497,8 @@ namespace Autodesk.AutoCAD.Geometry
         public double GetSignedDistanceTo(Point3d point) => (point - PointOnPlane).DotProduct(Normal);
         public double DistanceTo(Point3d point) => Math.Abs(GetSignedDistanceTo(point));
 
-        // The same plane with its normal flipped (the V axis reversed).
-        // The same plane facing the other way.
+        // The same plane facing the other way (the V axis reversed); a property, as the plug-in
+        // reads it.
         public Plane ReverseNormal => new Plane(PointOnPlane, UAxis, VAxis.Negate());
 
         // The (u, v) of the point's projection, solved against the axes (which need not be
