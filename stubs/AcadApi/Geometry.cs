@@ -97,7 +97,6 @@ namespace Autodesk.AutoCAD.Geometry
 
         public static Point2d operator +(Point2d p, Vector2d v) => new Point2d(p.X + v.X, p.Y + v.Y);
         public static Point2d operator -(Point2d p, Vector2d v) => new Point2d(p.X - v.X, p.Y - v.Y);
-        public static Vector2d operator -(Point2d a, Point2d b) => new Vector2d(a.X - b.X, a.Y - b.Y);
         public static bool operator ==(Point2d a, Point2d b) => a.IsEqualTo(b);
         public static bool operator !=(Point2d a, Point2d b) => !a.IsEqualTo(b);
 
@@ -273,9 +272,6 @@ namespace Autodesk.AutoCAD.Geometry
             return new Vector2d(X * cos - Y * sin, X * sin + Y * cos);
         }
 
-        public static Vector2d operator +(Vector2d a, Vector2d b) => new Vector2d(a.X + b.X, a.Y + b.Y);
-        public static Vector2d operator -(Vector2d a, Vector2d b) => new Vector2d(a.X - b.X, a.Y - b.Y);
-        public static Vector2d operator -(Vector2d v) => v.Negate();
         public static Vector2d operator *(Vector2d v, double f) => new Vector2d(v.X * f, v.Y * f);
         public static Vector2d operator *(double f, Vector2d v) => v * f;
         public static Vector2d operator /(Vector2d v, double f) => v.DivideBy(f);
@@ -334,10 +330,6 @@ namespace Autodesk.AutoCAD.Geometry
         public static Matrix3d PlaneToWorld(Vector3d normal) => PlaneToWorld(new Plane(Point3d.Origin, normal));
 
         public static Matrix3d PlaneToWorld(Plane plane) => Frame(plane.PointOnPlane, plane.UAxis, plane.VAxis, plane.Normal);
-
-        public static Matrix3d WorldToPlane(Vector3d normal) => PlaneToWorld(normal).Inverse();
-
-        public static Matrix3d WorldToPlane(Plane plane) => PlaneToWorld(plane).Inverse();
 
         // The matrix whose columns are the axes and the origin.
         private static Matrix3d Frame(Point3d o, Vector3d x, Vector3d y, Vector3d z) =>
@@ -421,9 +413,6 @@ namespace Autodesk.AutoCAD.Geometry
             return new Matrix3d(result);
         }
 
-        public static Point3d operator *(Matrix3d m, Point3d p) => m.Apply(p);
-        public static Vector3d operator *(Matrix3d m, Vector3d v) => m.Apply(v);
-
         // Points take the translation (and the projective row); vectors don't.
         internal Point3d Apply(Point3d p)
         {
@@ -461,11 +450,6 @@ namespace Autodesk.AutoCAD.Geometry
     // A plane: origin + u * UAxis + v * VAxis.
     public class Plane : IDisposable
     {
-        // The XY plane of the world.
-        public Plane() : this(Point3d.Origin, Vector3d.XAxis, Vector3d.YAxis)
-        {
-        }
-
         // The in-plane axes come from the arbitrary axis algorithm.
         public Plane(Point3d origin, Vector3d normal)
         {
@@ -584,10 +568,7 @@ namespace Autodesk.AutoCAD.Geometry
         {
         }
 
-        public Point3d StartPoint => PointOnLine;
-        public Point3d EndPoint => PointOnLine + Vector;
         public double Length => Vector.Length;
-        public Point3d MidPoint => EvaluatePoint(0.5);
 
         internal override bool IsOn(double parameter, double tolerance) => parameter >= -tolerance && parameter <= 1 + tolerance;
     }
@@ -810,7 +791,5 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 AddPoint(corner.TransformBy(transform));
             }
         }
-
-        public override string ToString() => "(" + MinPoint + "," + MaxPoint + ")";
     }
 }

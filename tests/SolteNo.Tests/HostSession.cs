@@ -1,0 +1,59 @@
+using System;
+using System.IO;
+using AcadHost;
+using Autodesk.AutoCAD.EditorInput;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace SolteNo.Tests
+{
+    /// <summary>
+    /// The host example started in-process with the real plug-in, as a user starts it: the
+    /// drawing opened, the plug-in loaded, then command lines run; prompts take the lines after
+    /// their command.
+    /// </summary>
+    internal sealed class HostSession : IDisposable
+    {
+        private readonly StringWriter output = new StringWriter();
+        private readonly TextWriter savedOut = Console.Out;
+
+        public HostSession(string drawing)
+        {
+            Console.SetOut(output);
+            Editor.Input = new StringReader("");
+            Host = new Host(output);
+            Host.Start(typeof(Loader).Assembly.Location, drawing == null ? null : Data(drawing));
+        }
+
+        public Host Host { get; }
+        public string Output { get { return output.ToString(); } }
+
+        public static string Data(string name)
+        {
+            return Path.Combine(Path.GetDirectoryName(typeof(HostSession).Assembly.Location), "data", name);
+        }
+
+        public string Run(params string[] lines)
+        {
+            int start = output.GetStringBuilder().Length;
+            var input = new StringReader(string.Join("\n", lines));
+            Editor.Input = input;
+            Host.Loop(input);
+            return output.ToString().Substring(start);
+        }
+
+        // Answers for the prompts of a call made directly, as a caller of the plug-in does.
+        public void Answer(params string[] lines)
+        {
+            Editor.Input = new StringReader(string.Join("\n", lines));
+        }
+
+        public void Dispose()
+        {
+            Host.Stop();
+            Console.SetOut(savedOut);
+            Editor.Input = Console.In;
+        }
+    }
+}
