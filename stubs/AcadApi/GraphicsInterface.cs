@@ -41,7 +41,14 @@ namespace Autodesk.AutoCAD.GraphicsInterface
     public class Viewport
     {
         public Vector3d ViewDirection { get; set; } = new Vector3d(0, 0, 1);
-        public Vector3d CameraUpVector { get; set; } = new Vector3d(0, 1, 0);
+        private Vector3d? up;
+
+        // Unless set, world Z is up, as the host has it (world Y for a view along Z).
+        public Vector3d CameraUpVector
+        {
+            get { return up ?? (ViewDirection.IsParallelTo(Vector3d.ZAxis) ? Vector3d.YAxis : Vector3d.ZAxis); }
+            set { up = value; }
+        }
         public Point3d CameraTarget { get; set; }
 
         // From eye coordinates (x right, y up, z towards the viewer) to world coordinates.
@@ -107,7 +114,7 @@ namespace Autodesk.AutoCAD.GraphicsInterface
 
         public bool Text(Point3d position, Vector3d normal, Vector3d direction, double height, double width, double oblique, string message)
         {
-            owner.Record("TEXT \"" + message + "\" at " + P(position) + " h=" + F(height));
+            owner.Record("TEXT \"" + message + "\" at " + P(position) + " h=" + F(height) + " dir=" + P(new Point3d(direction.X, direction.Y, direction.Z)));
             return false;
         }
 

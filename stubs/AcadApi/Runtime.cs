@@ -158,7 +158,7 @@ namespace Autodesk.AutoCAD.Runtime
             Chain chain = Start<TransformOverrule>(entity);
             try
             {
-                if (chain.Overrules.Count == 0) { entity.SubTransformBy(transform); return; }
+                if (chain.Overrules.Count == 0) { entity.OwnTransformBy(transform); return; }
                 chain.Index = 0;
                 ((TransformOverrule)chain.Overrules[0]).TransformBy(entity, transform);
             }
@@ -168,7 +168,7 @@ namespace Autodesk.AutoCAD.Runtime
         internal static void NextTransform(TransformOverrule caller, Entity entity, Matrix3d transform)
         {
             var next = (TransformOverrule)Next(caller, entity);
-            if (next != null) { next.TransformBy(entity, transform); } else { entity.SubTransformBy(transform); }
+            if (next != null) { next.TransformBy(entity, transform); } else { entity.OwnTransformBy(transform); }
         }
     }
 

@@ -215,6 +215,7 @@ namespace AcadHost
         private static string Inner(System.Exception e)
         {
             while (e is TargetInvocationException && e.InnerException != null) { e = e.InnerException; }
+            if (e is Autodesk.AutoCAD.Runtime.Exception ae) { return "e" + ae.ErrorStatus + ": " + ae.Message; }
             return e.GetType().Name + ": " + e.Message;
         }
 

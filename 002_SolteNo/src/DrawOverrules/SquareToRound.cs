@@ -158,8 +158,8 @@ namespace SolteNo.DrawOverrules
 
                     vd.Geometry.WorldLine(locSq + dtObj.Normal * sqHeight / 2 + vectRotated.Negate() * sqWidth / 2, pt6);
 
-                    vd.Geometry.WorldLine(locSq + dtObj.Normal.Negate() * sqHeight / 2 + vectRotated * sqWidth / 2, locRd + dtObj.Normal * rdHeight / 2 + vectRotated * rectDiff / 2);
-                    vd.Geometry.WorldLine(locSq + dtObj.Normal.Negate() * sqHeight / 2 + vectRotated.Negate() * sqWidth / 2, locRd + dtObj.Normal * rdHeight / 2 + vectRotated.Negate() * rectDiff / 2);
+                    vd.Geometry.WorldLine(locSq + dtObj.Normal.Negate() * sqHeight / 2 + vectRotated * sqWidth / 2, locRd + dtObj.Normal.Negate() * rdHeight / 2 + vectRotated * rectDiff / 2);
+                    vd.Geometry.WorldLine(locSq + dtObj.Normal.Negate() * sqHeight / 2 + vectRotated.Negate() * sqWidth / 2, locRd + dtObj.Normal.Negate() * rdHeight / 2 + vectRotated.Negate() * rectDiff / 2);
 
                     Point3d pt1Btm = locRd + vectRotated * rectDiff / 2;
                     Point3d pt2Btm = locRd + vectRotated.Negate() * rectDiff / 2;

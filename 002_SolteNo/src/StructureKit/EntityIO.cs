@@ -172,7 +172,7 @@ namespace SolteNo.StructureKit
                Hanger h = (Hanger)part;
                // Each count is written as Int16 because the reader unboxes it with an (Int16)
                // cast. Another integer type would fail that cast.
-               rb.Add(new TypedValue(I16, h.Arms.Count));
+               rb.Add(new TypedValue(I16, (Int16)h.Arms.Count));
                foreach (Part3d p in h.Arms)
                {
                   rb.Add(new TypedValue(STR, (p.PartName)));  // Part Name (1000)
@@ -186,7 +186,7 @@ namespace SolteNo.StructureKit
                   }
 
                }
-               rb.Add(new TypedValue(I16, h.Lowers.Count));
+               rb.Add(new TypedValue(I16, (Int16)h.Lowers.Count));
                foreach (Part3d p in h.Lowers)
                {
                   rb.Add(new TypedValue(STR, (p.PartName)));  // Part Name (1000)
@@ -199,7 +199,7 @@ namespace SolteNo.StructureKit
                      rb.Add(new TypedValue(WXD, pt));  // The secondary axis(1012)
                   }
                }
-               rb.Add(new TypedValue(I16, h.Uppers.Count));
+               rb.Add(new TypedValue(I16, (Int16)h.Uppers.Count));
                foreach (Part3d p in h.Uppers)
                {
                   rb.Add(new TypedValue(STR, (p.PartName)));  // Part Name (1000)
@@ -212,7 +212,7 @@ namespace SolteNo.StructureKit
                      rb.Add(new TypedValue(WXD, pt));  // The secondary axis(1012)
                   }
                }
-               rb.Add(new TypedValue(I16, h.BraceAssemblies.Count));
+               rb.Add(new TypedValue(I16, (Int16)h.BraceAssemblies.Count));
                foreach (BraceArm barm in h.BraceAssemblies)
                {
                   rb.Add(new TypedValue(STR, (barm.PartName)));

@@ -1541,7 +1541,7 @@ namespace SolteNo.SyroDexClasses
 
                                 if (tvs[13].TypeCode != 0)
                                 {
-                                    tvs[13] = new TypedValue(300, thisLabelBase.MessageText);
+                                    tvs[13] = new TypedValue(300, thisLabelBase.AlternateTextValue);
                                 }
 
                                 // The record only changes when a new buffer is assigned. The

@@ -555,7 +555,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         ExtendedDataInteger16 = 1070,
         ExtendedDataInteger32 = 1071,
         XTextString = 300,
-        XDataAsciiString = 300,
+        XDataAsciiString = 1000,
         Int64 = 160,
     }
 
@@ -715,7 +715,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ResultBuffer Data
         {
             get { return data.Length == 0 ? null : new ResultBuffer(data); }
-            set { data = value == null ? new TypedValue[0] : value.AsArray(); Transaction.Touch(this); }
+            set
+            {
+                // The host keeps flags (290-299) as 0 or 1, and gives them back so.
+                data = value == null ? new TypedValue[0] : value.AsArray().Select(tv => tv.TypeCode >= 290 && tv.TypeCode <= 299 && tv.Value is bool b ? new TypedValue(tv.TypeCode, (short)(b ? 1 : 0)) : tv).ToArray();
+                Transaction.Touch(this);
+            }
         }
     }
 

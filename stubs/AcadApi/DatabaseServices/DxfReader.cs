@@ -292,7 +292,32 @@ namespace Autodesk.AutoCAD.DatabaseServices
                     db.Header[name] = value;
                     if (name.Equals("INSUNITS", StringComparison.OrdinalIgnoreCase)) { db.Insunits = (UnitsValue)Convert.ToInt32(value); }
                     if (name.Equals("MEASUREMENT", StringComparison.OrdinalIgnoreCase)) { db.Measurement = (MeasurementValue)Convert.ToInt32(value); }
+                    if (name.Equals("CANNOSCALE", StringComparison.OrdinalIgnoreCase)) { db.Cannoscale = Scale(value.ToString()); }
                 }
+            }
+
+            // An annotation scale from its name: paper units to drawing units, as "1:50" or
+            // "1/4\" = 1'-0\"" (feet, inches and fractions of an inch).
+            private static AnnotationScale Scale(string name)
+            {
+                string[] sides = name.Split(name.Contains("=") ? '=' : ':');
+                double paper = sides.Length == 2 ? Length(sides[0]) : 0, drawing = sides.Length == 2 ? Length(sides[1]) : 0;
+                return new AnnotationScale(name, paper > 0 && drawing > 0 ? paper / drawing : 1.0);
+            }
+
+            private static double Length(string text)
+            {
+                double total = 0;
+                foreach (string part in text.Replace("-", " ").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+                {
+                    double factor = part.EndsWith("'") ? 12 : 1;
+                    string[] fraction = part.TrimEnd('\'', '"').Split('/');
+                    double n, d = 1;
+                    if (!double.TryParse(fraction[0], NumberStyles.Float, CultureInfo.InvariantCulture, out n) ||
+                        (fraction.Length == 2 && !double.TryParse(fraction[1], NumberStyles.Float, CultureInfo.InvariantCulture, out d))) { return 0; }
+                    total += factor * n / d;
+                }
+                return total;
             }
 
             // The current layer and text style named in the header.

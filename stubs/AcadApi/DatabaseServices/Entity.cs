@@ -106,6 +106,14 @@ namespace Autodesk.AutoCAD.DatabaseServices
         // The entity's own geometry transformed; the transform overrules call down to it.
         protected internal virtual void SubTransformBy(Matrix3d transform) { }
 
+        // The end of the transform chain: the geometry, and the XData's world points and
+        // directions, which the host moves with its own entities (not with other programs' objects).
+        internal void OwnTransformBy(Matrix3d transform)
+        {
+            SubTransformBy(transform);
+            if (DxfClassName == null) { XDataTransformBy(transform); }
+        }
+
         public Entity GetTransformedCopy(Matrix3d transform)
         {
             var copy = (Entity)Clone();
