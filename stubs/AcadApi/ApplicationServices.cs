@@ -78,8 +78,10 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
         private Document AddDocument(Database db, string name)
         {
+            // The new document is current while its creation is announced, then activated.
             var doc = new Document(db, name);
             documents.Add(doc);
+            active = doc;
             HostApplicationServices.WorkingDatabase = db;
             DocumentCreated?.Invoke(this, new DocumentCollectionEventArgs(doc));
             MdiActiveDocument = doc;

@@ -31,7 +31,7 @@ namespace SolteNo.Tests
 
         public static string Data(string name)
         {
-            return Path.Combine(Path.GetDirectoryName(typeof(HostSession).Assembly.Location), "data", name);
+            return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", name);
         }
 
         public string Run(params string[] lines)
