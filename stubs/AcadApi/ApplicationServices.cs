@@ -104,7 +104,6 @@ namespace Autodesk.AutoCAD.ApplicationServices
         {
             { "OSMODE", (short)0 },
             { "SNAPMODE", (short)0 },
-            { "ACADPREFIX", Environment.CurrentDirectory + ";" },
             { "LOGINNAME", Environment.UserName },
         };
 
@@ -116,6 +115,11 @@ namespace Autodesk.AutoCAD.ApplicationServices
         // VIEWDIR follows the active editor's view.
         public static object GetSystemVariable(string name)
         {
+            // ACADPREFIX is the support file search path, each folder followed by ';'.
+            if (string.Equals(name, "ACADPREFIX", StringComparison.OrdinalIgnoreCase))
+            {
+                return Environment.CurrentDirectory + ";" + string.Concat(HostApplicationServices.Current.SupportPaths.ConvertAll(f => f + ";"));
+            }
             if (string.Equals(name, "VIEWDIR", StringComparison.OrdinalIgnoreCase))
             {
                 Vector3d dir = DocumentManager.MdiActiveDocument?.Editor.ViewDirection ?? Vector3d.ZAxis;

@@ -103,10 +103,11 @@ namespace Autodesk.AutoCAD.EditorInput
         protected virtual bool WorldDraw(WorldDraw draw) { return true; }
         protected virtual void ViewportDraw(ViewportDraw draw) { }
 
-        // The jig's graphics for the point taken, drawn once.
+        // The jig's graphics for the point taken, drawn once, in the current view.
         internal override void Show()
         {
             var wd = new ViewportDraw();
+            wd.Viewport.ViewDirection = Application.DocumentManager.MdiActiveDocument?.Editor.ViewDirection ?? Vector3d.ZAxis;
             if (!WorldDraw(wd)) { ViewportDraw(wd); }
         }
     }
@@ -176,21 +177,24 @@ namespace Autodesk.AutoCAD.EditorInput
 
         public PromptPointResult GetPoint(string message) { return GetPoint(new PromptPointOptions(message)); }
 
+        // A line that is no point is answered as the host does: "Invalid point." and the prompt again.
         internal PromptPointResult ReadPoint(string message, bool allowNone)
         {
-            string line = ReadLine(message);
-            if (line == null) { return new PromptPointResult(PromptStatus.Cancel, Point3d.Origin); }
-            if (line.Trim().Length == 0) { return new PromptPointResult(allowNone ? PromptStatus.None : PromptStatus.Cancel, Point3d.Origin); }
-            string[] parts = line.Split(',');
-            var v = new double[3];
-            for (int i = 0; i < parts.Length && i < 3; i++)
+            while (true)
             {
-                if (!double.TryParse(parts[i].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out v[i]))
+                string line = ReadLine(message);
+                if (line == null) { return new PromptPointResult(PromptStatus.Cancel, Point3d.Origin); }
+                if (line.Trim().Length == 0) { return new PromptPointResult(allowNone ? PromptStatus.None : PromptStatus.Cancel, Point3d.Origin); }
+                string[] parts = line.Split(',');
+                var v = new double[3];
+                bool valid = parts.Length >= 2 && parts.Length <= 3;
+                for (int i = 0; valid && i < parts.Length; i++)
                 {
-                    return new PromptPointResult(PromptStatus.Error, Point3d.Origin);
+                    valid = double.TryParse(parts[i].Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out v[i]);
                 }
+                if (valid) { return new PromptPointResult(PromptStatus.OK, new Point3d(v[0], v[1], v[2])); }
+                Console.WriteLine("Invalid point.");
             }
-            return new PromptPointResult(PromptStatus.OK, new Point3d(v[0], v[1], v[2]));
         }
 
         // One answer line is the user's pick: the sampler takes it, the jig shows the result.

@@ -40,6 +40,10 @@ namespace Autodesk.AutoCAD.Runtime
         public bool IsDerivedFrom(RXClass other) { return other.Type.IsAssignableFrom(Type); }
         public override bool Equals(object obj) { return obj is RXClass c && c.Type == Type && c.Name == Name; }
         public override int GetHashCode() { return Type.GetHashCode(); }
+
+        // The host has one class object per class, so == compares classes.
+        public static bool operator ==(RXClass a, RXClass b) { return ReferenceEquals(a, b) || (!ReferenceEquals(a, null) && a.Equals(b)); }
+        public static bool operator !=(RXClass a, RXClass b) { return !(a == b); }
     }
 
     public class Overrule : RXObject

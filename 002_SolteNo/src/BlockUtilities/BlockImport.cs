@@ -62,7 +62,7 @@ namespace SolteNo.BlockUtilities
                 // the block was not found unless the current drawing already has it.
                 if (idCol.Count != 0)
                 {
-                    ObjectId destinationDb = SymbolUtilityServices.GetBlockModelSpaceId(doc.Database);
+                    ObjectId destinationDb = doc.Database.BlockTableId;
 
                     IdMapping mapping = new IdMapping();
 

@@ -84,7 +84,7 @@ namespace SolteNo.DrawOverrules
                 centerlinePt1 = centerlinePt1 + (widthDir * (dtObj.Dims.Straight3 / 2.0 + dtObj.Dims.OffsetRight1)
                                                        + dtObj.Normal * (dtObj.Dims.Straight4 / 2.0 - dtObj.Dims.OffsetBottom1));
 
-                centerlinePt2 = centerlinePt1 + (widthDir.Negate() * (dtObj.Dims.Straight4 + dtObj.Dims.OffsetRight1));
+                centerlinePt2 = centerlinePt1 + (widthDir.Negate() * (dtObj.Dims.Straight3 + dtObj.Dims.OffsetRight1));
             }
             else
             {

@@ -1012,9 +1012,7 @@ namespace SolteNo.SyroDexClasses
                         myDict.TreatElementsAsHard = true;
                         myTransaction2.AddNewlyCreatedDBObject(myDict, true);
                     }
-                    // This GetAt is not wrapped in a try. When DIMENSION does not exist yet, the
-                    // exception reaches the outer catch and the whole write is aborted.
-                    if (!myDict.GetAt("DIMENSION").IsNull) myDict.Remove(myDict.GetAt("DIMENSION"));
+                    if (myDict.Contains("DIMENSION")) myDict.Remove(myDict.GetAt("DIMENSION"));
                     DBDictionary myDict2 = new DBDictionary();
                     myDict.SetAt("DIMENSION", myDict2);
                     myDict2.TreatElementsAsHard = true;

@@ -50,9 +50,9 @@ namespace SolteNo.Utilities
                     thisDWGFullPath = dwg.OriginalFileName;
                 }
 
-                char[] pathSeperators = new char[1] { '\\' };
-                // The path is split on backslashes only, and the last part is the drawing file
-                // name that gets stripped off.
+                char[] pathSeperators = new char[1] { Path.DirectorySeparatorChar };
+                // The path is split on the folder separator (a backslash on Windows), and the
+                // last part is the drawing file name that gets stripped off.
                 string[] fileParts = thisDWGFullPath.Split(pathSeperators);
                 Array.Reverse(fileParts);
                 results = thisDWGFullPath.Substring(0,
@@ -75,9 +75,9 @@ namespace SolteNo.Utilities
                         && trackParentFolderSearch > 0)
                     {
                         results = results.Remove(results.LastIndexOf(pathSeperators[0]));
-                        if (File.Exists(results + "\\" + fileName))
+                        if (File.Exists(results + pathSeperators[0] + fileName))
                         {
-                            results = results + "\\" + fileName;
+                            results = results + pathSeperators[0] + fileName;
                             break; // we found it so break
                         }
                         trackParentFolderSearch--;
@@ -96,11 +96,11 @@ namespace SolteNo.Utilities
                         string[] fileList = supportPath.Split(separators);
                         foreach (string eachFolder in fileList)
                         {
-                            // Support folders are joined with a backslash, so an empty entry from
-                            // a trailing ';' checks "\file".
-                            if (System.IO.File.Exists(eachFolder + @"\" + fileName))
+                            // Support folders are joined with the folder separator, so an empty
+                            // entry from a trailing ';' checks "\file".
+                            if (System.IO.File.Exists(eachFolder + pathSeperators[0] + fileName))
                             {
-                                results = eachFolder + @"\" + fileName;
+                                results = eachFolder + pathSeperators[0] + fileName;
                                 break; // we found it so break
                             }
                         }

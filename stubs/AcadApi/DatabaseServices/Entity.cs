@@ -121,7 +121,18 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return copy;
         }
 
-        public void Draw() { }
+        // Draws the entity now, through its overrules, for the active view; what it drew goes to
+        // standard output, as the host's REGEN prints it.
+        public void Draw()
+        {
+            var vd = new ViewportDraw();
+            vd.Viewport.ViewDirection = ApplicationServices.Application.DocumentManager.MdiActiveDocument?.Editor.ViewDirection ?? Vector3d.ZAxis;
+            vd.Context.Database = Database;
+            ApplyTraits(vd.SubEntityTraits);
+            Console.WriteLine(Handle + " " + ObjectId.ObjectClass?.Name + " layer=" + Layer);
+            if (!WorldDraw(vd)) { ViewportDraw(vd); }
+            foreach (string what in vd.Log) { Console.WriteLine("    " + what); }
+        }
         public void RecordGraphicsModified(bool setModified) { if (setModified) { Transaction.Touch(this); } }
 
         // The traits this entity draws with.
