@@ -90,6 +90,12 @@ namespace SolteNo.Tests
                 Assert.Equal("TAG", tag.Tag);
                 Assert.Equal("V-1", tag.TextString);
                 Assert.True(tag.Position.IsEqualTo(new Point3d(7, 5, 0)), tag.Position.ToString());
+
+                // Imported again: the definition is replaced, and the first reference still
+                // draws its box beside the second one.
+                s.Answer("V-2", "30,5,0", "40,5,0");
+                BlockImport.ImportBlockFromExternalDrawing(HostSession.Data("blocks.dxf"), "VAV", true);
+                Assert.Equal(2, s.Run("REGEN").Split('\n').Count(l => l.Trim().StartsWith("POLYLINE (")));
             }
         }
 

@@ -147,6 +147,17 @@ namespace Autodesk.AutoCAD.DatabaseServices
                     {
                         ObjectId existing = table[rec.Name];
                         if (cloning == DuplicateRecordCloning.Ignore) { mapping.Add(new IdPair(id, existing, true)); continue; }
+                        // A block replaced keeps its record, so the references to it show the
+                        // new contents.
+                        if (existing.GetObject(OpenMode.ForWrite) is BlockTableRecord old && src is BlockTableRecord block)
+                        {
+                            foreach (ObjectId eid in old) { eid.GetObject(OpenMode.ForWrite).Erase(); }
+                            old.Clear();
+                            old.Origin = block.Origin;
+                            foreach (ObjectId eid in block) { old.Link((Entity)owner.Database.CloneInto(eid.GetObject(OpenMode.ForRead), existing, mapping)); }
+                            mapping.Add(new IdPair(id, existing, true));
+                            continue;
+                        }
                         existing.GetObject(OpenMode.ForWrite).Erase();
                     }
                     copy = owner.Database.CloneInto(src, owner, mapping);
