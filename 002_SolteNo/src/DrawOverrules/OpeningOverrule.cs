@@ -74,9 +74,9 @@ namespace SolteNo.DrawOverrules
                 Point3d cpt3 = new Point3d();
                 Point3d cpt4 = new Point3d();
 
-                // Solid corners are given in order 0,0 / w,0 / w,h / 0,h; Solid fills its third
-                // and fourth points crosswise, so this order gives a filled rectangle rather than
-                // two triangles.
+                // Solid corners are 0,0 / w,0 / w,h / 0,h; Solid fills its third and fourth
+                // points crosswise, so they are passed fourth then third, which gives a filled
+                // rectangle rather than two triangles.
                 spt1 = new Point3d(0, 0, 0);
                 spt2 = new Point3d(dtObj.Dims.Length2, 0, 0);
                 spt3 = new Point3d(dtObj.Dims.Length2, length, 0);
@@ -89,10 +89,10 @@ namespace SolteNo.DrawOverrules
                 cpt3 = new Point3d(dtObj.Dims.Length3, length, 0);
                 cpt4 = new Point3d(0, length, 0);
 
-                Solid solid = new Solid(spt1, spt2, spt3, spt4);
-                Solid solid2 = new Solid(spt1, spt2, spt3, spt4);
-                Solid solid3 = new Solid(cpt1, cpt2, cpt3, cpt4);
-                Solid solid4 = new Solid(cpt1, cpt2, cpt3, cpt4);
+                Solid solid = new Solid(spt1, spt2, spt4, spt3);
+                Solid solid2 = new Solid(spt1, spt2, spt4, spt3);
+                Solid solid3 = new Solid(cpt1, cpt2, cpt4, cpt3);
+                Solid solid4 = new Solid(cpt1, cpt2, cpt4, cpt3);
 
                 
                 Vector3d vc1 = tpl2.GetVectorTo(tpl3);
@@ -272,7 +272,7 @@ namespace SolteNo.DrawOverrules
                 spt3 = new Point3d(dtObj.Dims.Length2, length, 0);
                 spt4 = new Point3d(0, length, 0);
 
-                Solid solid = new Solid(spt1, spt2, spt3, spt4);
+                Solid solid = new Solid(spt1, spt2, spt4, spt3);
 
 
                 Vector3d vc1 = tpl2.GetVectorTo(tpl3);
