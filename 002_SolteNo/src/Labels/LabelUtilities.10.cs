@@ -194,7 +194,7 @@ namespace SolteNo.Labels
                     thisLabel.TextValue = GetLabelText_OFFSETTOP(thisDtObjectBase, thisLabel.ViewDirection, 1);
                     break;
                 case "OFFSETTOP2":
-                    thisLabel.TextValue = GetLabelText_OFFSETTOP(thisDtObjectBase, thisLabel.ViewDirection, 1);
+                    thisLabel.TextValue = GetLabelText_OFFSETTOP2(thisDtObjectBase, thisLabel.ViewDirection, 1);
                     break;
                 case "OFFSETTOPL":
                     thisLabel.TextValue = GetLabelText_OFFSETTOP(thisDtObjectBase, thisLabel.ViewDirection, ((thisLabel.ViewDirection == "BOTTOM" || thisLabel.ViewDirection == "BACK") ? 2 : 1));

@@ -20,7 +20,12 @@ namespace SolteNo.Labels
         private static bool DefaultsDebug = false;
 
         public static FractionType FractionDisplayType = FractionType.SimpFrac;
-        public static FontHelper.FontType CurrEnablerFont = FontHelper.FontType.SimpFrac;
+        // The drawing's DUCTFONT choice, kept per document by UserData.RefreshCurrentDocUserData.
+        public static FontHelper.FontType CurrEnablerFont
+        {
+            get { return UserData.GetFontType("CurrEnablerFont", FontHelper.FontType.SimpFrac); }
+            set { UserData.SetFontType("CurrEnablerFont", value); }
+        }
 
 #endregion
 
