@@ -22,19 +22,7 @@ namespace SolteNo.Tests
     /// </summary>
     public class FittingLabelTests
     {
-        // The lines REGEN printed for one entity.
-        private static string Section(string regen, string handle)
-        {
-            var lines = regen.Split('\n').SkipWhile(l => !l.StartsWith(handle + " ")).ToList();
-            return string.Join("\n", lines.Take(1).Concat(lines.Skip(1).TakeWhile(l => l.StartsWith(" "))));
-        }
-
         private static Database Db { get { return Application.DocumentManager.MdiActiveDocument.Database; } }
-
-        private static ObjectId Id(string handle)
-        {
-            return Db.GetObjectId(false, new Handle(Convert.ToInt64(handle, 16)), 0);
-        }
 
         private static string LabelText(DtObject fitting, string name, string view)
         {
@@ -48,7 +36,7 @@ namespace SolteNo.Tests
         {
             using (var s = new HostSession("labels.dxf"))
             {
-                string top = Section(s.Run("REGEN"), "100");
+                string top = HostSession.Drawn(s.Run("REGEN"), "100");
                 // The size follows its connection; elevation, number and system follow the view.
                 Assert.Contains("TEXT \"24 x 12\" at (0,4,120) h=4 dir=(1,0,0) [layer=SAMPTEXT", top);
                 Assert.Contains("TEXT \"14Ø\" at (0,17.2,120) h=4 dir=(1,0,0) [layer=SAMPTEXT", top);
@@ -58,18 +46,18 @@ namespace SolteNo.Tests
                 Assert.Contains("TEXT \"SAMP\"", top);
                 // Side views show depth first; the labels lie on the fitting's faces, read left
                 // to right from where the view looks.
-                string left = Section(s.Run("VPOINT -1,0,0", "REGEN"), "100");
+                string left = HostSession.Drawn(s.Run("VPOINT -1,0,0", "REGEN"), "100");
                 Assert.Contains("TEXT \"12 x 24\" at (-12,6,114) h=4 dir=(0,-1,0) [layer=SAMPTEXT", left);
                 Assert.Contains("TEXT \"T+10'-0\"\\PB+9'-0\"\" at (-12,30,134) h=4 dir=(0,-1,0)", left);
                 Assert.DoesNotContain("L1-A", left);
-                Assert.Contains("TEXT \"L1-A\" at (12,12,114) h=4 dir=(0,1,0)", Section(s.Run("VPOINT 1,0,0", "REGEN"), "100"));
-                Assert.Contains("TEXT \"12 x 24\" at (0,0,114) h=4 dir=(1,0,0)", Section(s.Run("VPOINT 0,-1,0", "REGEN"), "100"));
-                Assert.Contains("TEXT \"14Ø\" at (0,24,114) h=4 dir=(-1,0,0)", Section(s.Run("VPOINT 0,1,0", "REGEN"), "100"));
+                Assert.Contains("TEXT \"L1-A\" at (12,12,114) h=4 dir=(0,1,0)", HostSession.Drawn(s.Run("VPOINT 1,0,0", "REGEN"), "100"));
+                Assert.Contains("TEXT \"12 x 24\" at (0,0,114) h=4 dir=(1,0,0)", HostSession.Drawn(s.Run("VPOINT 0,-1,0", "REGEN"), "100"));
+                Assert.Contains("TEXT \"14Ø\" at (0,24,114) h=4 dir=(-1,0,0)", HostSession.Drawn(s.Run("VPOINT 0,1,0", "REGEN"), "100"));
             }
             using (var s = new HostSession("labels_metric.dxf"))
             {
                 // Millimetres at 1:50: whole sizes, plain elevations, the font's own diameter sign.
-                string top = Section(s.Run("REGEN"), "100");
+                string top = HostSession.Drawn(s.Run("REGEN"), "100");
                 Assert.Contains("TEXT \"600 x 300\" at (0,104.1667,3000) h=104.1667 dir=(1,0,0)", top);
                 Assert.Contains("TEXT \"350ø\"", top);
                 Assert.Contains("TEXT \"T+3000\\PB+2700\" at (750,150,3000) h=104.1667", top);
@@ -103,7 +91,7 @@ namespace SolteNo.Tests
             {
                 // The drawing's settings are read at its first draw.
                 s.Run("REGEN");
-                DtObject fitting = DtFittingUtilities.GetDtObject(Id("100"));
+                DtObject fitting = DtFittingUtilities.GetDtObject(HostSession.Id(0x100));
                 Assert.Equal("24x12", LabelText(fitting, "CONN1", "TOP"));
                 Assert.Equal("12x24", LabelText(fitting, "CONN1", "LEFT"));
                 Assert.Equal("14%%c", LabelText(fitting, "CONN2", "TOP"));
@@ -120,7 +108,7 @@ namespace SolteNo.Tests
             using (var s = new HostSession("labels_metric.dxf"))
             {
                 s.Run("REGEN");
-                DtObject fitting = DtFittingUtilities.GetDtObject(Id("100"));
+                DtObject fitting = DtFittingUtilities.GetDtObject(HostSession.Id(0x100));
                 Assert.Equal("600x300", LabelText(fitting, "CONN1", "TOP"));
                 Assert.Equal("350ø", LabelText(fitting, "CONN2", "TOP"));
                 // Millimetres round to whole ones.
@@ -136,8 +124,8 @@ namespace SolteNo.Tests
             using (var s = new HostSession("labels.dxf"))
             {
                 s.Run("REGEN");
-                DtObject fitting = DtFittingUtilities.GetDtObject(Id("100"));
-                var ent = (Entity)Id("100").GetObject(OpenMode.ForRead);
+                DtObject fitting = DtFittingUtilities.GetDtObject(HostSession.Id(0x100));
+                var ent = (Entity)HostSession.Id(0x100).GetObject(OpenMode.ForRead);
                 LabelUtilities.GetElevationTexts(fitting, ent, ref t, ref b, ref c, 0);
                 Assert.Equal(new[] { "+10'-0\"", "+9'-0\"", "+9'-6\"" }, new[] { t, b, c });
                 // Feet and inches to the half inch, the half in the drawing's font (SIMPFRAC "i").
@@ -155,8 +143,8 @@ namespace SolteNo.Tests
             using (var s = new HostSession("labels_metric.dxf"))
             {
                 s.Run("REGEN");
-                DtObject fitting = DtFittingUtilities.GetDtObject(Id("100"));
-                LabelUtilities.GetElevationTexts(fitting, (Entity)Id("100").GetObject(OpenMode.ForRead), ref t, ref b, ref c, 0);
+                DtObject fitting = DtFittingUtilities.GetDtObject(HostSession.Id(0x100));
+                LabelUtilities.GetElevationTexts(fitting, (Entity)HostSession.Id(0x100).GetObject(OpenMode.ForRead), ref t, ref b, ref c, 0);
                 Assert.Equal(new[] { "+3000", "+2700", "+2850" }, new[] { t, b, c });
             }
         }
@@ -211,12 +199,12 @@ namespace SolteNo.Tests
                 // Text layer off (110) or frozen (120): only the piece number, on its own layer.
                 foreach (string handle in new[] { "110", "120" })
                 {
-                    string labels = Section(regen, handle);
+                    string labels = HostSession.Drawn(regen, handle);
                     Assert.DoesNotContain("24 x 12", labels);
                     Assert.Contains("TEXT \"12\"", labels);
                 }
                 // The BOTTOM view's OVERRIDES record is off: its stored size label is not drawn.
-                Assert.DoesNotContain("ENTITY", Section(s.Run("VPOINT 0,0,-1", "REGEN"), "100"));
+                Assert.DoesNotContain("ENTITY", HostSession.Drawn(s.Run("VPOINT 0,0,-1", "REGEN"), "100"));
 
                 // The layer's state is read at each draw.
                 using (Transaction tr = Db.TransactionManager.StartTransaction())
@@ -227,9 +215,9 @@ namespace SolteNo.Tests
                     tr.Commit();
                 }
                 regen = s.Run("VPOINT 0,0,1", "REGEN");
-                Assert.Contains("TEXT \"24 x 12\" at (100,4,120)", Section(regen, "110"));
-                Assert.DoesNotContain("24 x 12", Section(regen, "100"));
-                Assert.Contains("TEXT \"12\" at (-26,18,120)", Section(regen, "100"));
+                Assert.Contains("TEXT \"24 x 12\" at (100,4,120)", HostSession.Drawn(regen, "110"));
+                Assert.DoesNotContain("24 x 12", HostSession.Drawn(regen, "100"));
+                Assert.Contains("TEXT \"12\" at (-26,18,120)", HostSession.Drawn(regen, "100"));
             }
         }
     }

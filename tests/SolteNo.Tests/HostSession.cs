@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Text.RegularExpressions;
 using AcadHost;
+using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Xunit;
 
@@ -32,6 +34,18 @@ namespace SolteNo.Tests
         public static string Data(string name)
         {
             return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", name);
+        }
+
+        // What REGEN printed for one entity: the lines under its heading.
+        public static string Drawn(string regen, string handle)
+        {
+            return Regex.Match(regen, "^" + handle + " [^\n]*\n((?: [^\n]*\n)*)", RegexOptions.Multiline).Groups[1].Value;
+        }
+
+        // An object of the active drawing, by its handle.
+        public static ObjectId Id(long handle)
+        {
+            return HostApplicationServices.WorkingDatabase.GetObjectId(false, new Handle(handle), 0);
         }
 
         public string Run(params string[] lines)

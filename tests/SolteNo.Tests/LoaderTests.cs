@@ -20,8 +20,7 @@ namespace SolteNo.Tests
         {
             using (Transaction tr = db.TransactionManager.StartTransaction())
             {
-                ObjectId id = db.GetObjectId(false, new Handle(Convert.ToInt64(handle, 16)), 0);
-                TypedValue[] values = tr.GetObject(id, OpenMode.ForRead).GetXDataForApplication("DTDSDATA").AsArray();
+                TypedValue[] values = tr.GetObject(HostSession.Id(Convert.ToInt64(handle, 16)), OpenMode.ForRead).GetXDataForApplication("DTDSDATA").AsArray();
                 return values.Last().Value.ToString();
             }
         }
@@ -92,10 +91,10 @@ namespace SolteNo.Tests
                 Assert.Contains(id, s.Run("LIST 100"));
 
                 // Activated again: the fitting keeps its id, and no second one is added.
-                int count = doc.Database.GetObjectId(false, new Handle(0x100), 0).GetObject(OpenMode.ForRead).XData.AsArray().Length;
+                int count = HostSession.Id(0x100).GetObject(OpenMode.ForRead).XData.AsArray().Length;
                 Application.DocumentManager.MdiActiveDocument = doc;
                 Assert.Equal(id, LastXDataText(doc.Database, "100"));
-                Assert.Equal(count, doc.Database.GetObjectId(false, new Handle(0x100), 0).GetObject(OpenMode.ForRead).XData.AsArray().Length);
+                Assert.Equal(count, HostSession.Id(0x100).GetObject(OpenMode.ForRead).XData.AsArray().Length);
             }
         }
 

@@ -43,11 +43,6 @@ namespace SolteNo.Tests
             return (T)id.GetObject(OpenMode.ForRead);
         }
 
-        private static ObjectId Fitting()
-        {
-            return Db.GetObjectId(false, new Handle(0x100), 0);
-        }
-
         private static DtConnection RectEnd(int index, double width, double depth)
         {
             return new DtConnection(index, DtConnection.DuctConnectionContext.Rectangular, DtConnection.DuctConnectionType.Auto, width, depth,
@@ -218,7 +213,7 @@ namespace SolteNo.Tests
         {
             using (new HostSession("sample.dxf"))
             {
-                DtObject dt = DtFittingUtilities.GetDtObject(Fitting());
+                DtObject dt = DtFittingUtilities.GetDtObject(HostSession.Id(0x100));
                 dt.Props["PieceNumber"] = "7";
                 dt.Dims.Straight1 = 3;
                 SyncLabel conn1 = dt.Labels_Top["CONN1"];
@@ -245,13 +240,13 @@ namespace SolteNo.Tests
                 dt.Location = new Point3d(0, 0, 120);
                 using (Transaction tr = Db.TransactionManager.StartTransaction())
                 {
-                    Assert.True(dt.UpdateXDataNoTrans((Entity)tr.GetObject(Fitting(), OpenMode.ForRead), true));
+                    Assert.True(dt.UpdateXDataNoTrans((Entity)tr.GetObject(HostSession.Id(0x100), OpenMode.ForRead), true));
                     tr.Commit();
                 }
                 // The visible top labels (with the view's on/off entry), CONN1 now off.
                 Assert.Equal(new[] { "CONN2", "ELEVATION", "NUMBER", "OVERRIDES" }, dt.GetVisibleLabels().Select(l => l.LabelName).OrderBy(n => n));
 
-                DtObject back = DtFittingUtilities.GetDtObject(Fitting());
+                DtObject back = DtFittingUtilities.GetDtObject(HostSession.Id(0x100));
                 Assert.Equal(new Point3d(0, 0, 120), back.Location);
                 Assert.Equal(2, back.Connections.Count);
                 Assert.StartsWith("DTID", back.DtId.ToString());
@@ -269,7 +264,7 @@ namespace SolteNo.Tests
                 // Cleared labels are not written: the update fails and the stored ones stay.
                 dt.ClearLabels();
                 Assert.False(dt.UpdateLabelsNoTrans());
-                Assert.False(DtFittingUtilities.GetDtObject(Fitting()).Labels_Top["CONN1"].TextOn);
+                Assert.False(DtFittingUtilities.GetDtObject(HostSession.Id(0x100)).Labels_Top["CONN1"].TextOn);
             }
         }
 
@@ -347,7 +342,7 @@ namespace SolteNo.Tests
             using (var s = new HostSession("sample.dxf"))
             {
                 int refreshed = 0;
-                Db.ObjectModified += (sender, e) => { if (e.DBObject.ObjectId == Fitting()) { refreshed++; } };
+                Db.ObjectModified += (sender, e) => { if (e.DBObject.ObjectId == HostSession.Id(0x100)) { refreshed++; } };
                 ObjectId erased = Append(new Line());
                 using (Transaction tr = Db.TransactionManager.StartTransaction())
                 {
@@ -356,7 +351,7 @@ namespace SolteNo.Tests
                 }
                 // An erased entity first in the queue does not stop the others.
                 LabelRefreshHelper.ObjectsToRefreshGraphics.Add(erased);
-                LabelRefreshHelper.ObjectsToRefreshGraphics.Add(Fitting());
+                LabelRefreshHelper.ObjectsToRefreshGraphics.Add(HostSession.Id(0x100));
                 Loader.AddApplicationIdleEventListener();
                 try
                 {

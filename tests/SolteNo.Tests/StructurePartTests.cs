@@ -253,7 +253,7 @@ namespace SolteNo.Tests
                 Assert.Equal(100, ElevationOffset.Get());
                 Assert.Equal(built, drawn(s.Run("REGEN")));
 
-                var hanger = (Hanger)ReadBack(HostApplicationServices.WorkingDatabase.GetObjectId(false, new Handle(0x26B), 0));
+                var hanger = (Hanger)ReadBack(HostSession.Id(0x26B));
                 Assert.Equal(new[] { "Rod", "Rod", "Angle", "C-Clamp", "Brace Arm" },
                     hanger.Arms.Concat(hanger.Lowers).Concat(hanger.Uppers).Concat(hanger.BraceAssemblies).Select(p => p.PartName));
                 Assert.Equal("Solid Brace", ((BraceArm)hanger.BraceAssemblies[0]).HangerBrace.PartName);
