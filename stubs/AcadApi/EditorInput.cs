@@ -139,7 +139,18 @@ namespace Autodesk.AutoCAD.EditorInput
             Console.Write(format, args);
         }
 
-        public void Regen() { }
+        // Draws every model-space entity again through the overrules, and prints what was drawn.
+        public void Regen() { Regen(Console.Out, false); }
+
+        internal void Regen(TextWriter output, bool plotting)
+        {
+            Database db = document.Database;
+            var space = (BlockTableRecord)db.GetModelSpaceId().GetObject(OpenMode.ForRead);
+            foreach (ObjectId id in space)
+            {
+                ((Entity)id.GetObject(OpenMode.ForRead)).DrawTo(output, plotting);
+            }
+        }
         public void UpdateScreen() { }
 
         public ViewTableRecord GetCurrentView()

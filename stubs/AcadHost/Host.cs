@@ -223,28 +223,7 @@ namespace AcadHost
         // asks for it, for the current view; prints the entity, then what it drew.
         public void Regen(bool plotting)
         {
-            Document doc = Application.DocumentManager.MdiActiveDocument;
-            Database db = doc.Database;
-            var space = (BlockTableRecord)db.GetModelSpaceId().GetObject(OpenMode.ForRead);
-            foreach (ObjectId id in space)
-            {
-                var ent = (Entity)id.GetObject(OpenMode.ForRead);
-                output.WriteLine(id.Handle + " " + id.ObjectClass.Name + " layer=" + ent.Layer);
-                var vd = new ViewportDraw();
-                vd.Viewport.ViewDirection = doc.Editor.ViewDirection;
-                vd.Context.IsPlotGeneration = plotting;
-                vd.Context.Database = db;
-                ent.ApplyTraits(vd.SubEntityTraits);
-                try
-                {
-                    if (!ent.WorldDraw(vd)) { ent.ViewportDraw(vd); }
-                }
-                catch (System.Exception e)
-                {
-                    vd.Log.Add("Error: " + Inner(e));
-                }
-                foreach (string what in vd.Log) { output.WriteLine("    " + what); }
-            }
+            Application.DocumentManager.MdiActiveDocument.Editor.Regen(output, plotting);
         }
 
         private void Plot(string rest)

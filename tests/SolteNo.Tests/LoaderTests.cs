@@ -32,10 +32,10 @@ namespace SolteNo.Tests
             {
                 Assert.Contains("SolteNo - Active...", s.Output);
                 Assert.Equal(AcadVersionEnum.Version2023, AcUtilities.AcadVersion);
-                string regen = s.Run("REGEN");
-                // The fitting's size label and the structure part's tag, drawn by the overrules.
-                Assert.Contains("TEXT \"24 x 12\"", regen);
-                Assert.Contains("TEXT \"ANGLE 1-1/2X1-1/2X1/4\"", regen);
+                // The regen at load draws the fitting's size label and the structure part's tag
+                // through the overrules.
+                Assert.Contains("TEXT \"24 x 12\"", s.Output);
+                Assert.Contains("TEXT \"ANGLE 1-1/2X1-1/2X1/4\"", s.Output);
             }
         }
 

@@ -123,16 +123,28 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         // Draws the entity now, through its overrules, for the active view; what it drew goes to
         // standard output, as the host's REGEN prints it.
-        public void Draw()
+        public void Draw() { DrawTo(Console.Out, false); }
+
+        // The entity's heading, then one line per primitive or entity drawn.
+        internal void DrawTo(System.IO.TextWriter output, bool plotting)
         {
             var vd = new ViewportDraw();
             vd.Viewport.ViewDirection = ApplicationServices.Application.DocumentManager.MdiActiveDocument?.Editor.ViewDirection ?? Vector3d.ZAxis;
+            vd.Context.IsPlotGeneration = plotting;
             vd.Context.Database = Database;
             ApplyTraits(vd.SubEntityTraits);
-            Console.WriteLine(Handle + " " + ObjectId.ObjectClass?.Name + " layer=" + Layer);
-            if (!WorldDraw(vd)) { ViewportDraw(vd); }
-            foreach (string what in vd.Log) { Console.WriteLine("    " + what); }
+            output.WriteLine(Handle + " " + ObjectId.ObjectClass?.Name + " layer=" + Layer);
+            try
+            {
+                if (!WorldDraw(vd)) { ViewportDraw(vd); }
+            }
+            catch (System.Exception e)
+            {
+                vd.Log.Add("Error: " + e.GetType().Name + ": " + e.Message);
+            }
+            foreach (string what in vd.Log) { output.WriteLine("    " + what); }
         }
+
         public void RecordGraphicsModified(bool setModified) { if (setModified) { Transaction.Touch(this); } }
 
         // The traits this entity draws with.
