@@ -80,6 +80,15 @@ namespace Autodesk.AutoCAD.DatabaseServices
     // angles measured in it.
     internal static class Ecs
     {
+        // A box moved with its entity: the box around its transformed corners.
+        internal static Extents3d? Transformed(Extents3d? box, Matrix3d transform)
+        {
+            if (box == null) { return null; }
+            Extents3d e = box.Value;
+            e.TransformBy(transform);
+            return e;
+        }
+
         internal const double TwoPi = 2 * Math.PI;
 
         internal static Vector3d X(Vector3d normal) { return normal.GetPerpendicularVector(); }
@@ -1680,13 +1689,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         protected internal override Extents3d? SubGetExtents() { return box; }
 
-        protected internal override void SubTransformBy(Matrix3d transform)
-        {
-            if (box == null) { return; }
-            Extents3d e = box.Value;
-            e.TransformBy(transform);
-            box = e;
-        }
+        protected internal override void SubTransformBy(Matrix3d transform) { box = Ecs.Transformed(box, transform); }
     }
 
     // No modelling here: a region is the bounding box of the closed loop it was made from.
@@ -1742,13 +1745,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         protected internal override Extents3d? SubGetExtents() { return box; }
 
-        protected internal override void SubTransformBy(Matrix3d transform)
-        {
-            if (box == null) { return; }
-            Extents3d e = box.Value;
-            e.TransformBy(transform);
-            box = e;
-        }
+        protected internal override void SubTransformBy(Matrix3d transform) { box = Ecs.Transformed(box, transform); }
     }
 
     // The attributes of a block reference, by id; they are owned by the reference.
