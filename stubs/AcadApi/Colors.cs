@@ -18,8 +18,6 @@ namespace Autodesk.AutoCAD.Colors
 
         public ColorMethod ColorMethod { get; }
         public short ColorIndex { get; }
-        public bool IsByLayer { get { return ColorMethod == ColorMethod.ByLayer || ColorIndex == 256; } }
-        public bool IsByBlock { get { return ColorMethod == ColorMethod.ByBlock || ColorIndex == 0; } }
 
         public static Color FromColorIndex(ColorMethod method, short index)
         {

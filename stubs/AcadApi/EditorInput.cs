@@ -40,7 +40,6 @@ namespace Autodesk.AutoCAD.EditorInput
     public class PromptStringOptions : PromptOptions
     {
         public PromptStringOptions(string message) : base(message) { }
-        public bool AllowSpaces { get; set; }
         public string DefaultValue { get; set; } = "";
         public bool UseDefaultValue { get; set; }
     }
@@ -151,7 +150,6 @@ namespace Autodesk.AutoCAD.EditorInput
                 ((Entity)id.GetObject(OpenMode.ForRead)).DrawTo(output, plotting);
             }
         }
-        public void UpdateScreen() { }
 
         public ViewTableRecord GetCurrentView()
         {

@@ -62,8 +62,6 @@ namespace Autodesk.AutoCAD.GraphicsInterface
                 return Matrix3d.AlignCoordinateSystem(Point3d.Origin, Vector3d.XAxis, Vector3d.YAxis, Vector3d.ZAxis, CameraTarget, x, y, z);
             }
         }
-
-        public Matrix3d ModelToEyeTransform { get { return EyeToModelTransform.Inverse(); } }
     }
 
     public class SubEntityTraits
@@ -124,9 +122,6 @@ namespace Autodesk.AutoCAD.GraphicsInterface
             owner.DrawNested(value);
             return false;
         }
-
-        public void PushModelTransform(Matrix3d m) { }
-        public void PopModelTransform() { }
     }
 
     public class ViewportGeometry : WorldGeometry
@@ -150,8 +145,6 @@ namespace Autodesk.AutoCAD.GraphicsInterface
         public SubEntityTraits SubEntityTraits { get; internal set; } = new SubEntityTraits();
         public RegenType RegenType { get; set; } = RegenType.StandardDisplay;
         public Context Context { get; }
-        public bool RegenAbort { get { return false; } }
-        public bool IsDragging { get; set; }
 
         // What was drawn, one line per primitive or entity, in order.
         public List<string> Log { get; } = new List<string>();

@@ -1,6 +1,6 @@
 // Stand-in for the CAD host (AutoCAD) API: only what the plug-in calls, plainly working.
-// Overrules: registered per class, filtered by an extension-dictionary entry or an XData
-// application, and chained: each overrule's base call goes on to the next, then to the object.
+// Overrules: registered per class, filtered by an extension-dictionary entry, and chained:
+// each overrule's base call goes on to the next, then to the object.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -50,7 +50,6 @@ namespace Autodesk.AutoCAD.Runtime
     {
         private static readonly List<KeyValuePair<Type, Overrule>> registered = new List<KeyValuePair<Type, Overrule>>();
         private string extensionDictionaryEntry;
-        private string xdataApplication;
 
         public static bool Overruling { get; set; }
 
@@ -65,13 +64,7 @@ namespace Autodesk.AutoCAD.Runtime
             registered.RemoveAll(e => e.Key == targetClass.Type && e.Value == overrule);
         }
 
-        public static bool HasOverrule(RXObject subject, RXClass overruleClass)
-        {
-            return Applicable<Overrule>(subject).Any(o => overruleClass.Type.IsInstanceOfType(o));
-        }
-
         public void SetExtensionDictionaryEntryFilter(string entryName) { extensionDictionaryEntry = entryName; }
-        public void SetXDataFilter(string applicationName) { xdataApplication = applicationName; }
 
         public virtual bool IsApplicable(RXObject overruledSubject) { return true; }
 
@@ -84,7 +77,6 @@ namespace Autodesk.AutoCAD.Runtime
                 var dict = (DBDictionary)obj.ExtensionDictionary.GetObject(OpenMode.ForRead);
                 if (!dict.Contains(extensionDictionaryEntry)) { return false; }
             }
-            if (xdataApplication != null && (obj == null || obj.GetXDataForApplication(xdataApplication) == null)) { return false; }
             return IsApplicable(subject);
         }
 

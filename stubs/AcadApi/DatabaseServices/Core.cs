@@ -301,7 +301,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public bool IsErased { get; private set; }
         public bool IsWriteEnabled { get { return writeEnabled; } }
         public bool IsReadEnabled { get { return true; } }
-        public bool IsNewObject { get { return ObjectId.IsNull; } }
         internal ObjectId ExtensionDictionaryId;
         public ObjectId ExtensionDictionary { get { return ExtensionDictionaryId; } }
 
@@ -437,11 +436,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal TransactionManager(Database db) { this.db = db; }
         public Transaction StartTransaction() { return new Transaction(db); }
         public OpenCloseTransaction StartOpenCloseTransaction() { return new OpenCloseTransaction(db); }
-        public Transaction TopTransaction { get { return Transaction.Open.LastOrDefault(); } }
         public DBObject GetObject(ObjectId id, OpenMode mode) { return id.GetObject(mode); }
         public DBObject GetObject(ObjectId id, OpenMode mode, bool openErased) { return id.GetObject(mode, openErased); }
-        public void QueueForGraphicsFlush() { }
-        public void FlushGraphics() { }
     }
 
     // Objects are live: a transaction hands out the database's own objects and, when committed,
@@ -648,7 +644,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public DBDictionaryEntry(string key, ObjectId value) { Key = key; Value = value; }
         public string Key { get; }
         public ObjectId Value { get; }
-        public ObjectId m_value { get { return Value; } }
     }
 
     public class DbDictionaryEnumerator : IEnumerator<DBDictionaryEntry>
@@ -705,18 +700,14 @@ namespace Autodesk.AutoCAD.DatabaseServices
             Transaction.Touch(this);
         }
 
-        public string NameAt(ObjectId id) { return Entries.FirstOrDefault(e => e.Value == id).Key; }
         public DbDictionaryEnumerator GetEnumerator() { return new DbDictionaryEnumerator(this); }
         IEnumerator<DBDictionaryEntry> IEnumerable<DBDictionaryEntry>.GetEnumerator() { return GetEnumerator(); }
         IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
     }
 
-    // A named selection of entities, kept in the drawing's group dictionary.
+    // A named selection of entities; the plug-in only asks whether an object is one.
     public class Group : DBObject
     {
-        private readonly List<ObjectId> members = new List<ObjectId>();
-        public void Append(ObjectId id) { members.Add(id); Transaction.Touch(this); }
-        public ObjectId[] GetAllEntityIds() { return members.ToArray(); }
     }
 
     public class Xrecord : DBObject
@@ -862,11 +853,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         private double[] dashes = new double[0];
         public string Comments { get; set; } = "";
-        public string AsciiDescription { get { return Comments; } set { Comments = value; } }
         public double PatternLength { get; set; }
         public int NumDashes { get { return dashes.Length; } set { Array.Resize(ref dashes, value); } }
         public void SetDashLengthAt(int index, double value) { dashes[index] = value; }
-        public double DashLengthAt(int index) { return dashes[index]; }
     }
 
     public class TextStyleTableRecord : SymbolTableRecord
@@ -913,7 +902,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         // The host's services: its registry key and its search for support files.
         public string UserRegistryProductRootKey { get; set; } = @"Software\Autodesk\AutoCAD\R24.2\ACAD-6101:409";
-        public string MachineRegistryProductRootKey { get { return UserRegistryProductRootKey; } }
 
         // Folders searched after the drawing's own, as AutoCAD's support file search path.
         public List<string> SupportPaths { get; } = new List<string>();
@@ -939,7 +927,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public static class SymbolUtilityServices
     {
         public static ObjectId GetBlockModelSpaceId(Database db) { return db.GetModelSpaceId(); }
-        public static ObjectId GetBlockPaperSpaceId(Database db) { return ((BlockTable)db.BlockTableId.GetObject(OpenMode.ForRead))[BlockTableRecord.PaperSpace]; }
         public static ObjectId GetLinetypeContinuousId(Database db) { return ((LinetypeTable)db.LinetypeTableId.GetObject(OpenMode.ForRead))["Continuous"]; }
         public static ObjectId GetLayerZeroId(Database db) { return ((LayerTable)db.LayerTableId.GetObject(OpenMode.ForRead))["0"]; }
     }

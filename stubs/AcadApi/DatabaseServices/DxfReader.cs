@@ -713,18 +713,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
                         obj = xr;
                         break;
                     case "GROUP":
-                        var group = new Group();
-                        Add(group, ObjectId.Null, r.Handle);
-                        List<string> members = r.Strs(340).ToList();
-                        later.Add(() =>
-                        {
-                            foreach (string h in members)
-                            {
-                                ObjectId id = Id(h);
-                                if (!id.IsNull) { group.Append(id); }
-                            }
-                        });
-                        obj = group;
+                        obj = new Group();
+                        Add(obj, ObjectId.Null, r.Handle);
                         break;
                     default:
                         obj = new DBObject { DxfClassName = ClassName(r) };
