@@ -141,6 +141,8 @@ namespace SolteNo.Tests
                 Assert.Matches("TEXT \"14Ø\" at [^ ]+ h=4 dir=\\(0,-1,0\\)", turned);
                 string level = s.Run("PLOT 0");
                 Assert.Matches("TEXT \"14Ø\" at [^ ]+ h=4 dir=\\(1,0,0\\)", level);
+                string quarters = s.Run("PLOT 270");
+                Assert.Matches("TEXT \"14Ø\" at [^ ]+ h=4 dir=\\(0,1,0\\)", quarters);
                 // On screen the rotation of the last plot is not applied.
                 s.Run("PLOT 90");
                 Assert.Contains("dir=(1,0,0)", s.Run("REGEN"));

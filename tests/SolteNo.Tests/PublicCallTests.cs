@@ -95,10 +95,15 @@ namespace SolteNo.Tests
         }
 
         [Fact]
-        public void BlockImportReportsAMissingBlockOrFileWithoutThrowing()
+        public void BlockImportCancelledOrMissingLeavesNothingInModelSpace()
         {
             using (var s = new HostSession(null))
             {
+                // The TAG value, then Escape at the insertion point: the reference and its
+                // attribute are taken back.
+                s.Answer("V-1", "");
+                BlockImport.ImportBlockFromExternalDrawing(HostSession.Data("blocks.dxf"), "VAV", true);
+                Assert.DoesNotContain("V-1", s.Run("REGEN"));
                 BlockImport.ImportBlockFromExternalDrawing(HostSession.Data("blocks.dxf"), "NOPE", false);
                 BlockImport.ImportBlockFromExternalDrawing(HostSession.Data("missing.dxf"), "VAV", false);
                 Assert.Contains("Block \"NOPE\" not found.", s.Output);

@@ -44,9 +44,10 @@ namespace SolteNo.Labels
                     case PlotRotation.Degrees180:  // 180 degrees
                         up = up.RotateBy(-Math.PI, vd.Viewport.ViewDirection);
                         break;
-                    // For 270 degrees, as for any value not listed, the up vector is returned
-                    // without rotation.
+                    // Three quarters of a turn back about the view direction keeps labels upright
+                    // on a sheet plotted at 270 degrees.
                     case PlotRotation.Degrees270: // 270 degrees
+                        up = up.RotateBy(-(Math.PI * 1.5), vd.Viewport.ViewDirection);
                         break;
                 }
             return up;

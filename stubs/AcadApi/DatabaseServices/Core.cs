@@ -1,6 +1,7 @@
 // Stand-in for the CAD host (AutoCAD) API: only what the plug-in calls, plainly working.
 // An in-memory drawing database: objects and their ids, symbol tables, dictionaries, xrecords,
-// XData per registered application, extension dictionaries and transactions (no undo).
+// XData per registered application, extension dictionaries and transactions (an abort takes back
+// what was added inside it; no other undo).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -88,6 +89,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             objects[handle] = obj;
             obj.ObjectId = new ObjectId(this, handle);
             obj.OwnerId = owner;
+            Transaction.Adding(obj);
             ObjectAppended?.Invoke(this, new ObjectEventArgs(obj));
             return obj.ObjectId;
         }
@@ -316,6 +318,15 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public void Erase(bool erasing) { IsErased = erasing; Transaction.Touch(this); }
         public void Close() { }
 
+        // Taken back by an aborted transaction: erased, and out of the dictionary or owner that named it.
+        internal void TakeBack()
+        {
+            IsErased = true;
+            DBObject owner = Database.Lookup(OwnerId.Handle.Value);
+            if (owner is DBDictionary d) { foreach (var e in d.Entries.Where(e => e.Value == ObjectId).ToList()) { d.Entries.Remove(e.Key); } }
+            if (owner != null && owner.ExtensionDictionaryId == ObjectId) { owner.ExtensionDictionaryId = ObjectId.Null; }
+        }
+
         public void CreateExtensionDictionary()
         {
             if (!ExtensionDictionaryId.IsNull) { return; }
@@ -441,11 +452,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
     }
 
     // Objects are live: a transaction hands out the database's own objects and, when committed,
-    // raises ObjectModified for those opened for write. Abort undoes nothing.
+    // raises ObjectModified for those opened for write. Abort takes back the objects added inside
+    // it (and inside inner transactions that committed); other changes stay.
     public class Transaction : RXObject
     {
         internal static readonly List<Transaction> Open = new List<Transaction>();
         private readonly List<DBObject> touched = new List<DBObject>();
+        private readonly List<DBObject> added = new List<DBObject>();
         private bool done;
 
         internal Transaction(Database db) { Database = db; Open.Add(this); }
@@ -460,6 +473,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
             Transaction top = Open.LastOrDefault();
             if (top == null) { obj.Database.RaiseModified(obj); }
             else if (!top.touched.Contains(obj)) { top.touched.Add(obj); }
+        }
+
+        internal static void Adding(DBObject obj)
+        {
+            Open.LastOrDefault(t => t.Database == obj.Database)?.added.Add(obj);
         }
 
         public DBObject GetObject(ObjectId id, OpenMode mode) { return id.GetObject(mode); }
@@ -478,9 +496,16 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 else if (obj.Database != null) { obj.Database.RaiseModified(obj); }
             }
             touched.Clear();
+            Open.LastOrDefault(t => t.Database == Database)?.added.AddRange(added);
         }
 
-        public void Abort() { done = true; Open.Remove(this); touched.Clear(); }
+        public void Abort()
+        {
+            done = true;
+            Open.Remove(this);
+            touched.Clear();
+            foreach (DBObject obj in added) { obj.TakeBack(); }
+        }
 
         public override void Dispose()
         {
