@@ -34,9 +34,9 @@ namespace SolteNo.AutoCADClasses
         {
             Point3d returnValue;
 
-            // The centre is offset along AngleLeft.Negate(), so it lies on the side opposite the
-            // preview rectangle, which is built along +AngleLeft.
-            returnValue = Location + (Length / 2 * Direction) + (AngleLeft.Negate() * (Width / 2));
+            // The centre is offset along AngleLeft, on the same side as the preview rectangle,
+            // which is built along +AngleLeft.
+            returnValue = Location + (Length / 2 * Direction) + (AngleLeft * (Width / 2));
 
             return returnValue;
         }
