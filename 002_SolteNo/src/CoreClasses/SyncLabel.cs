@@ -140,8 +140,8 @@ namespace SolteNo.CoreClasses
                 this.LeaderPoint = leaderPtTmp.Convert2d(this.LabelPlaneInt);
             }
 
-            // This evaluates against LabelPlane, not the rebuilt LabelPlaneInt.
-            return this.LabelPlane.EvaluatePoint(this.TextPoint);
+            // This evaluates against LabelPlaneInt, the plane TextPoint is expressed in.
+            return this.LabelPlaneInt.EvaluatePoint(this.TextPoint);
         }
         /// <summary>
         /// Draws the basic label: one MText, plus an optional frame (none, braces, circle, square
@@ -1307,6 +1307,10 @@ namespace SolteNo.CoreClasses
             {
                 mText.ColorIndex = VoidColorIndex;
             }
+            if (this.TextOn == false)
+            {
+                mText.Visible = false;
+            }
             Vector3d visualLeft = this.LabelPlaneInt.EvaluatePoint(new Point2d(0, 0)).GetVectorTo(this.LabelPlaneInt.EvaluatePoint(new Point2d(0, 1)));
             mText.Direction = LabelUtilities.DetermineTextDirection(camUp, this.LabelPlaneInt, this.AutoRotation, this.ManualRotation, planeUp);
 
@@ -1447,14 +1451,13 @@ namespace SolteNo.CoreClasses
                 if (vd.RegenType == RegenType.AllRegens)
                 {
                     clonedLeaderPoly.ViewportDraw(vd);
-                    // In the full-regen path, TextOn hides the text. The other path draws it
-                    // regardless.
+                    // TextOn hides the text on both draw paths.
                     if (this.TextOn == true) mText.ViewportDraw(vd);
                 }
                 else
                 {
                     vd.Geometry.Draw(clonedLeaderPoly);
-                    vd.Geometry.Draw(mText);
+                    if (this.TextOn == true) vd.Geometry.Draw(mText);
                 }
                 mText.Dispose();
                 clonedLeaderPoly.Dispose();
@@ -1547,29 +1550,31 @@ namespace SolteNo.CoreClasses
             //to calculate measurements on so the other things can be drawn in the correct positions.
             double leaderPlateOffsetDist2 = actualTextHeight * 0.5;
             double leaderPlateLineLen2 = actualTextHeight * 0.5;
+            string connTextValue = this.TextValue;
+            string connAltTextValue = this.AlternateTextValue;
             if (CurrConversionType == ConversionType.Met_Met || CurrConversionType == ConversionType.Imp_MetH || CurrConversionType == ConversionType.Imp_MetS)
             {
-                // These assignments rewrite the fields themselves, so each draw with a metric
-                // conversion adds another wrapper to TextValue and AlternateTextValue.
-                this.TextValue = "{\\W0.6;" + this.TextValue + "}";
-                this.AlternateTextValue = "{\\W0.6;" + this.AlternateTextValue + "}";
+                // The wrapper is applied to local copies, so TextValue and AlternateTextValue
+                // keep their stored values.
+                connTextValue = "{\\W0.6;" + connTextValue + "}";
+                connAltTextValue = "{\\W0.6;" + connAltTextValue + "}";
             }
 
             string connSingleLineTxt;
             string connDualLineTxt;
             // Narrow spaces (width factor 0.25) around the "x" keep the single-line form compact.
-            connSingleLineTxt = this.TextValue + "{\\W0.25; }x{\\W0.25; }" + this.AlternateTextValue;
+            connSingleLineTxt = connTextValue + "{\\W0.25; }x{\\W0.25; }" + connAltTextValue;
 
             connDualLineTxt = "";
             // A trailing " " + suffix on the depth value is moved to its own fourth line in the
             // stacked form. With an empty suffix, this tests for a trailing space.
-            if (this.AlternateTextValue.EndsWith(" " + OptionalSpiralConnSuffix))
+            if (connAltTextValue.EndsWith(" " + OptionalSpiralConnSuffix))
             {
-                string tmpAltConnTxt = this.AlternateTextValue.Remove(this.AlternateTextValue.Length - (OptionalSpiralConnSuffix.Length + 1));
+                string tmpAltConnTxt = connAltTextValue.Remove(connAltTextValue.Length - (OptionalSpiralConnSuffix.Length + 1));
                 // "{\H0.7x;X}" draws the stacked separator at 70% height.
-                connDualLineTxt = this.TextValue + Environment.NewLine + "{\\H0.7x;X}" + Environment.NewLine + tmpAltConnTxt + Environment.NewLine + " " + OptionalSpiralConnSuffix;
+                connDualLineTxt = connTextValue + Environment.NewLine + "{\\H0.7x;X}" + Environment.NewLine + tmpAltConnTxt + Environment.NewLine + " " + OptionalSpiralConnSuffix;
             }
-            else connDualLineTxt = this.TextValue + Environment.NewLine + "{\\H0.7x;X}" + Environment.NewLine + this.AlternateTextValue;
+            else connDualLineTxt = connTextValue + Environment.NewLine + "{\\H0.7x;X}" + Environment.NewLine + connAltTextValue;
 
             mText = new MText();
             mText.SetDatabaseDefaults(this.ParentFittingDb);
