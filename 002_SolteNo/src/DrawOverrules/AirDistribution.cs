@@ -82,6 +82,10 @@ namespace SolteNo.DrawOverrules
                     vd.Geometry.Draw(lineToDraw2);
                     vd.Geometry.Draw(lineToDraw3);
                 }
+                lineToDraw1.Dispose();
+                lineToDraw2.Dispose();
+                lineToDraw3.Dispose();
+                lineToDraw4.Dispose();
             }
         }
 
@@ -148,6 +152,10 @@ namespace SolteNo.DrawOverrules
                     vd.Geometry.Draw(lineToDraw2);
                     vd.Geometry.Draw(lineToDraw3);
                 }
+                lineToDraw1.Dispose();
+                lineToDraw2.Dispose();
+                lineToDraw3.Dispose();
+                lineToDraw4.Dispose();
             }
         }
 
