@@ -251,7 +251,8 @@ namespace SolteNo.DrawOverrules
                         }
                         // Round and spiral taps mirror on "VD-L" instead, the reverse of the
                         // rectangular case.
-                        if (dtObj.Props["Accessories"].ToUpper().Contains("VD-L"))
+                        if (dtObj.Props.ContainsKey("Accessories") && !string.IsNullOrEmpty(dtObj.Props["Accessories"])
+                            && dtObj.Props["Accessories"].ToUpper().Contains("VD-L"))
                         {
                             normal = normal.Negate();
                             ductDir = ductDir.Negate();
