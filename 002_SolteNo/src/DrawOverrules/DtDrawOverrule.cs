@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using SolteNo.Enumerations;
 
 namespace SolteNo.DrawOverrules
@@ -180,7 +181,7 @@ namespace SolteNo.DrawOverrules
                             // graphics. A missing key or an unparsable date throws, and the catch
                             // then draws nothing extra for this part.
                             DateTime drawn = Convert.ToDateTime(dtObj.Props["DrawDate"].Split()[0]);
-                            DateTime usedNew = Convert.ToDateTime("08/23/2017");
+                            DateTime usedNew = Convert.ToDateTime("08/23/2017", CultureInfo.InvariantCulture);
                             if (drawn < usedNew)
                             { AirDistribution.DrawOLD(dtObj, (Entity)drawable, vd); }
                             else
