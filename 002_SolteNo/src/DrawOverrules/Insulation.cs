@@ -876,7 +876,7 @@ namespace SolteNo.DrawOverrules
                 #endregion
                 if (straight2 > 0)
                 {
-                    foreach (DBObject obj in dbObjCol1) { obj.Dispose(); }
+                    foreach (DBObject obj in dbObjCol1) { if (obj != arc1) { obj.Dispose(); } }
                     dbObjCol1.Clear();
                     // Drops the side outlet to its bottom: offsetBottom above connection 1's
                     // bottom.
@@ -888,8 +888,8 @@ namespace SolteNo.DrawOverrules
                     dbObjCol1.Add(new Line(pntE1, pntD2));
                     dbObjCol1.Add(new Line(pntD2, pntD1));
                     dbObjCol1.Add(new Line(pntD1, pntC1));
-                    // The arc is reused in the outlet profile. It was already in the earlier
-                    // collection and is disposed once with it at 782.
+                    // The arc is reused in the outlet profile. It is kept out of the loop above
+                    // and disposed once, with this collection, below.
                     dbObjCol1.Add(arc1);
                     Region r1Y = Region.CreateFromCurves(dbObjCol1)[0] as Region;
                     // The outlet is extruded upward by conHeight2 from its bottom.
