@@ -438,6 +438,8 @@ namespace SolteNo.DrawOverrules
                                     // The construction circle, its split collection and the point
                                     // list are released here. In burn mode the arcs appended to
                                     // the block were already disposed by their using blocks.
+                                    if (!BurnLabel)
+                                        foreach (DBObject obj in splits) obj.Dispose();
                                     splits.Dispose();
                                     pts.Dispose();
                                     nellipse.Dispose();
