@@ -206,7 +206,7 @@ namespace SolteNo.DrawOverrules
 
                 // The round end sits Straight2 back from connection 2, against the fitting
                 // direction.
-                Point3d tapLocationRd = dtObj.Connections[2].Location + dtObj.Direction.Negate() * dtObj.Dims.Straight2;
+                Point3d tapLocationRd = dtObj.Connections[2].Location + dtObj.Direction.Negate() * (double.IsNaN(dtObj.Dims.Straight2) ? 0 : dtObj.Dims.Straight2);
 
                 vd.Geometry.WorldLine(dtObj.Location + dtObj.Normal * dtObj.Connections[1].Depth / 2 + vectRotated * dtObj.Connections[1].Width / 2, tapLocationRd + dtObj.Normal * dtObj.Connections[2].Diameter / 2);
 
