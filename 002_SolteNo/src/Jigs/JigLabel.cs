@@ -57,9 +57,10 @@ namespace SolteNo.Jigs
 				jigOptions.UserInputControls = UserInputControls.Accept3dCoordinates | UserInputControls.NullResponseAccepted;
 			}
 
-			PromptPointResult res = Application.DocumentManager.MdiActiveDocument.Editor.Drag(this) as PromptPointResult;
+			PromptPointResult res;
 			do
 			{
+				res = Application.DocumentManager.MdiActiveDocument.Editor.Drag(this) as PromptPointResult;
 				// None, meaning an empty Enter, and Other both return with PickedPt set to the
 				// origin. Callers must treat a zero point as "no pick".
 				switch (res.Status)
