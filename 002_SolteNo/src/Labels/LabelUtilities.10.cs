@@ -311,7 +311,7 @@ namespace SolteNo.Labels
                             thisDtObjectBase.ObjectType == ObjectType.Spiral_Elbow_Square || thisDtObjectBase.ObjectType == ObjectType.Rect_Tee_Square ||
                             thisDtObjectBase.ObjectType == ObjectType.Rect_Offset_Zee)
                         {
-                            if (thisLabel.LabelName == "STRAIGHT1" || thisLabel.LabelName == "STRAIGHT4" || thisLabel.LabelName == "STRAIGHT4")
+                            if (thisLabel.LabelName == "STRAIGHT1" || thisLabel.LabelName == "STRAIGHT3" || thisLabel.LabelName == "STRAIGHT4")
                             {
                                 if (thisLabel.ViewDirection == "FRONT" || thisLabel.ViewDirection == "BACK")
                                 {
