@@ -409,6 +409,16 @@ namespace SolteNo.Labels
 
                     return labelLayerID;
                 }
+                else if (sLayerTypeName == "MEP_PIPE_LABELS")
+                {
+                    //The special layer called MEP_PIPE_LABELS accepts all MEP Pipe Labels.
+                    SetObjectIdFromXrecord(ocTrans, labelDictionary, ref labelLayerID, "MEP_PIPE_LABELS-LAYER");
+                    if (labelLayerID.IsNull || !labelLayerID.IsValid)
+                    {
+                        labelLayerID = FittingLayerID;
+                    }
+                    return labelLayerID;
+                }
                     //just return the fitting layer for anything else
                 else
                 {
@@ -602,7 +612,6 @@ namespace SolteNo.Labels
                 //just return the fitting layer for anything else
             else
             {
-                trans.Commit();
                 return labelLayerID;
             }
 
