@@ -172,7 +172,7 @@ namespace SolteNo.Labels
                     double Connection2Width = 0;
                     if (thisDtObjectBase.Connections.ContainsKey(2))
                     {
-                        Connection2Width = thisDtObjectBase.Connections[2].Width;
+                        Connection2Width = !Double.IsNaN(thisDtObjectBase.Connections[2].Width) ? thisDtObjectBase.Connections[2].Width : thisDtObjectBase.Connections[2].Diameter;
                         Double Connection2Dpeth = thisDtObjectBase.Connections[2].Depth;
                     }
                     double Straight1 = thisDtObjectBase.Dims.Straight1;
@@ -222,7 +222,7 @@ namespace SolteNo.Labels
                     double Square_Connection2Width = 0;
                     if (thisDtObjectBase.Connections.ContainsKey(2))
                     {
-                        Square_Connection2Width = thisDtObjectBase.Connections[2].Width;
+                        Square_Connection2Width = !Double.IsNaN(thisDtObjectBase.Connections[2].Width) ? thisDtObjectBase.Connections[2].Width : thisDtObjectBase.Connections[2].Diameter;
                         double Square_Connection2Dpeth = thisDtObjectBase.Connections[2].Depth;
                     }
                     double Square_Straight1 = thisDtObjectBase.Dims.Straight1;
@@ -498,8 +498,8 @@ namespace SolteNo.Labels
                     double Transition_OffsetRight = thisDtObjectBase.Dims.OffsetRight1;
                     double Transition_OffsetBottom = thisDtObjectBase.Dims.OffsetBottom1;
 
-                    // Tapered laterals have no stored offsets, so the outlet size and offsets are
-                    // rebuilt here from connection 1 instead.
+                    // Tapered laterals have no stored offsets, so the offsets are rebuilt here
+                    // from the connection 1 and outlet sizes instead.
                     if (thisDtObjectBase.ObjectType == Enumerations.ObjectType.Round_Tapered_Lateral || thisDtObjectBase.ObjectType == Enumerations.ObjectType.Round_Tapered_Lateral_Cross
                         || thisDtObjectBase.ObjectType == Enumerations.ObjectType.Spiral_Tapered_Lateral_Straight || thisDtObjectBase.ObjectType == Enumerations.ObjectType.Spiral_Tapered_Lateral_Cross_Straight)
                     {
@@ -508,23 +508,20 @@ namespace SolteNo.Labels
                         {
                             if (!Double.IsNaN(thisDtObjectBase.Connections[1].Width))
                             {
-                                Transition_Connection2Width = thisDtObjectBase.Connections[1].Width;
-                                Transition_Connection2Depth = thisDtObjectBase.Connections[1].Depth;
+                                TransitionConnection1Width = thisDtObjectBase.Connections[1].Width;
                             }
                             else
                             {
-                                Transition_Connection2Width = thisDtObjectBase.Connections[1].Diameter;
-                                Transition_Connection2Depth = thisDtObjectBase.Connections[1].Diameter;
+                                TransitionConnection1Width = thisDtObjectBase.Connections[1].Diameter;
                             }
                         }
 
-                        // With TransitionConnection1Width at 0 this is minus half the outlet
-                        // width. A 10 outlet gives -5, which the clamp below turns into a 5
-                        // overhang on the right.
+                        // This centres the outlet across the inlet. Inlet 12 and outlet 10 give
+                        // 1, which the clamp below turns into no overhang on the right.
                         Transition_OffsetRight = (TransitionConnection1Width - Transition_Connection2Width) / 2;
-                        // This reduces to half the outlet width, so a 10 outlet gives 5. Being
-                        // positive, it clamps to no bottom overhang.
-                        Transition_OffsetBottom = Transition_Connection2Width - Transition_Connection2Width / 2;
+                        // This centres the outlet in the same way, so inlet 12 and outlet 10 give
+                        // 1. Being positive, it clamps to no bottom overhang.
+                        Transition_OffsetBottom = (TransitionConnection1Width - Transition_Connection2Width) / 2;
                     }
 
                     // This is how far the outlet's top edge stays below the inlet's top. A
