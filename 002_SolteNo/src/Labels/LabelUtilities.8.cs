@@ -410,7 +410,7 @@ namespace SolteNo.Labels
                         // side.
                         if (OpeningSizeY == OpeningSizeX)
                         {
-                            DatText = OpeningSizeYText + FontHelper.Diameter(LabelUtilities.CurrEnablerFont);
+                            DatText = OpeningSizeXText + FontHelper.Diameter(LabelUtilities.CurrEnablerFont);
                         }
                         else
                         {
