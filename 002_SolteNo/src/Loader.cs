@@ -242,6 +242,7 @@ namespace SolteNo
         {
             // The block table and model space are opened for write, but each entity is opened for
             // read and upgraded only when it needs an id.
+            using (DocumentLock docLock = AcUtilities.ActiveDoc.LockDocument())
             using (Transaction tr = AcUtilities.TransMan.StartOpenCloseTransaction())
             {
                 BlockTable bt = (tr.GetObject(AcUtilities.ActiveDoc.Database.BlockTableId, OpenMode.ForWrite) as BlockTable);
