@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 using Autodesk.AutoCAD.Colors;
 using Autodesk.AutoCAD.DatabaseServices;
@@ -38,7 +39,8 @@ namespace SolteNo.StructureKit
                         var values = data.AsArray();
                         // A missing or unparsable value leaves res at zero; only the first typed
                         // value of the record is read.
-                        double.TryParse((string)values[0].Value, out res);
+                        if (!double.TryParse((string)values[0].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out res))
+                            double.TryParse((string)values[0].Value, out res);
                     }
                 }
                 // Commit ends the transaction without changes; the result is the same as without
@@ -64,9 +66,9 @@ namespace SolteNo.StructureKit
                         {
                             var xrec = (Xrecord)trans.GetObject(dupsDict["ELEVATIONOFFSET"], OpenMode.ForWrite);
 
-                            // offset.ToString() uses the current culture, and Get parses with the
-                            // current culture too, so both sides must run under the same culture.
-                            var resBuffer = new ResultBuffer(new TypedValue(STR, offset.ToString()));
+                            // The offset is written with the invariant culture, and Get parses it
+                            // with the invariant culture first, so machines with any culture agree.
+                            var resBuffer = new ResultBuffer(new TypedValue(STR, offset.ToString(CultureInfo.InvariantCulture)));
                             xrec.Data = resBuffer;
                         }
                         else
@@ -75,7 +77,7 @@ namespace SolteNo.StructureKit
                             // SetAt adds the new record.
                             dupsDict.UpgradeOpen();
                             var xrec = new Xrecord();
-                            xrec.Data = new ResultBuffer(new TypedValue(STR, offset.ToString()));
+                            xrec.Data = new ResultBuffer(new TypedValue(STR, offset.ToString(CultureInfo.InvariantCulture)));
                             dupsDict.SetAt("ELEVATIONOFFSET", xrec);
                             trans.AddNewlyCreatedDBObject(xrec, true);
                         }
@@ -89,7 +91,7 @@ namespace SolteNo.StructureKit
 
                         var xrec = new Xrecord();
                         var resBuffer = new ResultBuffer();
-                        resBuffer.Add(new TypedValue(STR, offset.ToString()));
+                        resBuffer.Add(new TypedValue(STR, offset.ToString(CultureInfo.InvariantCulture)));
                         xrec.Data = resBuffer;
                         try
                         {
