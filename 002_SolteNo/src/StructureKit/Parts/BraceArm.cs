@@ -112,7 +112,7 @@ namespace SolteNo.StructureKit.Parts
                 Vector3d direction = anchorPoint.GetVectorTo(armPoint);
 
                 //Normalize direction, so direction.Z = 0
-                Vector3d normalizedDirection = new Vector3d(direction.X / direction.Z, direction.Y / direction.Z, 0.0).Negate();
+                Vector3d normalizedDirection = new Vector3d(direction.X, direction.Y, 0.0);
                 normalizedDirection = normalizedDirection.DivideBy(normalizedDirection.Length);
                 direction = direction.DivideBy(direction.Length);
 
