@@ -39,8 +39,8 @@ namespace SolteNo.StructureKit.Parts
 
             Solid3d angleSolid;
 
-            // Span left between the two vertical end angles, measured in unconverted units.
-            double dist = this.Length - (this.Depth * 2);
+            // Span left between the two vertical end angles, using the converted depth.
+            double dist = this.Length - (length * 2);
             // Leg size for each chord angle: half the width less the thickness, 2.5 by default.
             double angleWidth = this.Width/2 - this.Thickness;
             double scaledAngleWidth = ConvertDim(angleWidth);
