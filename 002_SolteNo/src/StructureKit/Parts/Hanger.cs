@@ -120,8 +120,7 @@ namespace SolteNo.StructureKit.Parts
         }
 
         /// <summary>
-        /// Braces are not moved here, so a brace assembly keeps its old position unless it is moved
-        /// separately.
+        /// Braces are moved here along with the arms, lowers and uppers.
         /// </summary>
         public void TransformLocation(Vector3d moveDir)
         {
@@ -136,6 +135,16 @@ namespace SolteNo.StructureKit.Parts
             foreach (Part3d upper in this.Uppers)
             {
                 upper.Location += moveDir;
+            }
+            // A brace assembly is drawn from its ceiling brace, hanger brace and suspension part,
+            // so each of them moves with it.
+            foreach (BraceArm brace in this.BraceAssemblies)
+            {
+                brace.Location += moveDir;
+                brace.AttachmentPoint += moveDir;
+                brace.CeilingBrace.Location += moveDir;
+                brace.HangerBrace.Location += moveDir;
+                brace.SuspensionPart.Location += moveDir;
             }
         }
 
