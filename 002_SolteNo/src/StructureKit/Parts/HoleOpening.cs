@@ -228,7 +228,7 @@ namespace SolteNo.StructureKit.Parts
                 Point3d vp3 = new Point3d(this.Width, adjustedLength, 0);
                 Point3d vp4 = new Point3d(0, adjustedLength, 0);
 
-                Solid viewSlab = new Solid(vp1, vp2, vp3, vp4);
+                Solid viewSlab = new Solid(vp1, vp2, vp4, vp3);
 
                 Vector3d baseVecX = bp1.GetVectorTo(bp2);
                 baseVecX = baseVecX.GetNormal();
