@@ -261,7 +261,7 @@ namespace SolteNo.StructureKit.Parts
             var rem = d - (t * 2);
 
             // number of bolts
-            var bc = (int)(span / (rem * 2));
+            var bc = System.Math.Max(1, (int)(span / (rem * 2)));
 
             // remaining distance over 1/2 in
             var rem_space = Length - ((bc - 1) * ((rem * 2)));
@@ -306,7 +306,7 @@ namespace SolteNo.StructureKit.Parts
             ssopt.BasePoint = plm.StartPoint;
             ssopt.Bank = true;
 
-            // With zero panels pts has one point and pts[1] throws before the try block.
+            // bc is at least one, so pts holds at least three points here.
             var dir = pts[0].GetVectorTo(pts[1]);
             var cir = new Circle(pts[0], dir, t);
            
