@@ -244,25 +244,28 @@ namespace SolteNo.StructureKit.Parts
             }
             pl = new Polyline3d(Poly3dType.SimplePoly, pts, false);
 
-            SweepOptionsBuilder tube_sob = new SweepOptionsBuilder();
-            tube_sob.Align = SweepOptionsAlignOption.AlignSweepEntityToPath;
-            tube_sob.BasePoint = pl.StartPoint;
-            tube_sob.Bank = true;
-            // The sweep circle faces the first path segment so the profile starts square to the
-            // path.
-            Vector3d dir = pts[0].GetVectorTo(pts[1]);
+            if (pts.Count > 1)
+            {
+                SweepOptionsBuilder tube_sob = new SweepOptionsBuilder();
+                tube_sob.Align = SweepOptionsAlignOption.AlignSweepEntityToPath;
+                tube_sob.BasePoint = pl.StartPoint;
+                tube_sob.Bank = true;
+                // The sweep circle faces the first path segment so the profile starts square to the
+                // path.
+                Vector3d dir = pts[0].GetVectorTo(pts[1]);
 
-            Circle c = new Circle(pts[0], dir, thickness);
-            // A failed sweep is dropped and the joist is returned without the zigzag web.
-            try
-            {
-                tempJoist.CreateSweptSolid(c, pl, tube_sob.ToSweepOptions());
-                newJoist.BooleanOperation(BooleanOperationType.BoolUnite, tempJoist);
+                Circle c = new Circle(pts[0], dir, thickness);
+                // A failed sweep is dropped and the joist is returned without the zigzag web.
+                try
+                {
+                    tempJoist.CreateSweptSolid(c, pl, tube_sob.ToSweepOptions());
+                    newJoist.BooleanOperation(BooleanOperationType.BoolUnite, tempJoist);
+                }
+                catch (Exception)
+                {
+                }
+                c.Dispose();
             }
-            catch (Exception)
-            {
-            }
-            c.Dispose();
 
             // Steps back one spacing from the loop's final advance to the last vertical for the
             // far end diagonal.
