@@ -118,6 +118,7 @@ namespace SolteNo.StructureKit.Parts
             this.anchorPart = anchorPart;
             this.suspensionPart = braceArmPart;
             attachArmsToBrace = false;
+            angle = double.NaN;
 
             braceArms = new List<BraceArm>();
         }
@@ -198,8 +199,8 @@ namespace SolteNo.StructureKit.Parts
                 return null;
             }
 
-            // false picks Lowers[0] and true picks Lowers[1]; a null value converts to 0.
-            lowerPart = parentHanger.Lowers[Convert.ToInt32(attachArmsToBrace)];
+            // false picks Lowers[0] and true picks Lowers[1] when present, else Lowers[0]; a null value converts to 0.
+            lowerPart = parentHanger.Lowers[Math.Min(Convert.ToInt32(attachArmsToBrace), parentHanger.Lowers.Count - 1)];
 
             bracketAttachPoint = parentHanger.Arms[pArmIndex].Location;
 
