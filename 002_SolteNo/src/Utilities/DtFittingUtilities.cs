@@ -15,21 +15,23 @@ namespace SolteNo.Utilities
         public static SolteNo.SyroDexClasses.DtObject GetDtObject(ObjectId id)
         {
             Entity e = null;
+            SolteNo.SyroDexClasses.DtObject result = null;
 
             try
             {
                 using (Transaction DwgTrans = AcUtilities.TransMan.StartTransaction())
                 {
                     e = DwgTrans.GetObject(id, OpenMode.ForRead) as Entity;
-                    // The transaction only locates the entity. The entity is then read by the
-                    // overload below.
+                    // The entity is read by the overload below while the transaction is still
+                    // open.
+                    result = DtFittingUtilities.GetDtObject(e);
                     DwgTrans.Commit();
                 }
             }
             catch { }
 
             // When the id cannot be opened, e stays null and this returns null.
-            return DtFittingUtilities.GetDtObject(e);
+            return result;
         }
 
         public static SolteNo.SyroDexClasses.DtObject GetDtObject(Entity thisFitting)
