@@ -95,7 +95,7 @@ namespace SolteNo.Tests
                 string regen = s.Run("REGEN");
                 Assert.Contains("SOLID3D box (0,-6,116) (24,6,124)", regen);
                 // Horizontal opening: its plane; vertical one: the cross over its top.
-                Assert.Contains("POLYGON (0,6,120) (0,-6,120) (24,6,120) (24,-6,120)", regen);
+                Assert.Contains("POLYGON (0,6,120) (0,-6,120) (24,-6,120) (24,6,120)", regen);
                 Assert.Contains("LINE (54,3,112) (46,-3,112)", regen);
                 Assert.Contains("LINE (46,3,112) (54,-3,112)", regen);
                 // Tag at its pick with its leader, top elevation 124 less the offset 100; numbers

@@ -146,7 +146,7 @@ namespace SolteNo.DrawOverrules
                     Point3d lowRight = new Point3d(part.Width, 0, 0);
                     Point3d upRight = new Point3d(part.Width, totalLength, 0); //start
                     Point3d upLeft = new Point3d(0, totalLength, 0);
-                    Solid plane = new Solid(lowCorner, lowRight, upRight, upLeft);
+                    Solid plane = new Solid(lowCorner, lowRight, upLeft, upRight);
 
                     Vector3d fromBotToTop = topCntr.GetVectorTo(botCntr); fromBotToTop = fromBotToTop.GetNormal();
                     Vector3d fromLocToStart = topCntr.GetVectorTo(start); fromLocToStart = fromLocToStart.GetNormal();
