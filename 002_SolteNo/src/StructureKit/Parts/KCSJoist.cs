@@ -235,7 +235,7 @@ namespace SolteNo.StructureKit.Parts
             var rem = d - (t * 2);
 
             // number of bolts
-            var bc = (int)(span / (rem * 2));
+            var bc = System.Math.Max(1, (int)(span / (rem * 2)));
 
             // remaining distance over 1/2 in
             var rem_space = Length - ((bc - 1) * ((rem * 2)));
@@ -279,8 +279,8 @@ namespace SolteNo.StructureKit.Parts
             ssopt.BasePoint = plm.StartPoint;
             ssopt.Bank = true;
 
-            // The circle is placed at the path start facing the first segment; with zero panels
-            // pts holds one point and pts[1] throws.
+            // The circle is placed at the path start facing the first segment; bc is at least
+            // one, so pts holds at least three points here.
             var dir = pts[0].GetVectorTo(pts[1]);
             // The web bar radius is t, giving a diameter of 2 * t, the same as the end rods.
             var cir = new Circle(pts[0], dir, t);
