@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
@@ -115,7 +116,8 @@ namespace SolteNo.Tests
                     {
                         var ent = (Entity)tr.GetObject(HostSession.Id(handle), OpenMode.ForRead);
                         DtObject dtObj = DtFittingUtilities.GetDtObject(ent);
-                        dtObj.Props["Accessories"] = accessories;
+                        if (accessories == null) { dtObj.Props.Remove("Accessories"); }
+                        else { dtObj.Props["Accessories"] = accessories; }
                         var vd = new ViewportDraw();
                         DamperHandle.Draw(dtObj, ent, vd);
                         return string.Join("\n", vd.Log);
@@ -126,6 +128,7 @@ namespace SolteNo.Tests
                     Assert.Contains("SOLID3D box (490.75,8.875,99.5) (509,13,100.5)", draw(0x160, "VD-R"));
                     // An end cap with a VD tap always has one, sized from the round tap; VD-L hands it.
                     Assert.Contains("SOLID3D box (594,5.5,99.5) (606.25,10.5,100.5)", draw(0x170, ""));
+                    Assert.Contains("SOLID3D box (594,5.5,99.5) (606.25,10.5,100.5)", draw(0x170, null));
                     Assert.Contains("SOLID3D box (593.75,5.875,99.5) (606,10,100.5)", draw(0x170, "VD-L"));
                 }
             }
@@ -193,6 +196,12 @@ namespace SolteNo.Tests
                 Assert.Equal(3, Count(face, "ENTITY Line [layer=DUCT ltype=ByLayer"));
                 Assert.Contains("LINE (1200,6,97) (1200,0,100)", face);
                 Assert.Equal(3, Count(HostSession.Drawn(s.Run("VPOINT -1,0,0", "REGEN"), "1D0"), "ENTITY Line [layer=DUCT ltype=DASHED"));
+
+                // A day-first machine reads the dates its own way and still draws the graphics.
+                CultureInfo culture = CultureInfo.CurrentCulture;
+                CultureInfo.CurrentCulture = new CultureInfo("en-GB");
+                try { Assert.Equal(2, Count(HostSession.Drawn(s.Run("VPOINT 0,0,1", "REGEN"), "1E0"), "ENTITY Line")); }
+                finally { CultureInfo.CurrentCulture = culture; }
             }
         }
 

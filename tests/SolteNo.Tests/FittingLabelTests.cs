@@ -95,6 +95,9 @@ namespace SolteNo.Tests
                 Assert.Equal("24x12", LabelText(fitting, "CONN1", "TOP"));
                 Assert.Equal("12x24", LabelText(fitting, "CONN1", "LEFT"));
                 Assert.Equal("14%%c", LabelText(fitting, "CONN2", "TOP"));
+                // A round spiral end has only its diameter.
+                fitting.Connections[2].ConnContext = DtConnection.DuctConnectionContext.Spiral;
+                Assert.Equal("14%%c", LabelText(fitting, "CONN2", "TOP"));
                 // Each top offset label takes its own bottom offset: the outlet top rises 12 - 2 - 14,
                 // or lies centred with equal offsets (12 + 1 - 14 = -1).
                 fitting.Dims.OffsetBottom1 = 2;
@@ -104,6 +107,14 @@ namespace SolteNo.Tests
                 // Inches round to quarters.
                 fitting.Connections[1].Width = 24.3;
                 Assert.Equal("24.25x12", LabelText(fitting, "CONN1", "TOP"));
+                // A square elbow's straights are throats seen from the front.
+                fitting.ObjectType = ObjectType.Rect_Elbow_Square;
+                fitting.Dims.Straight3 = 4;
+                Assert.Equal("4\"TH", LabelText(fitting, "STRAIGHT3", "FRONT"));
+                // A spiral elbow's back face lies past its round outlet.
+                fitting.ObjectType = ObjectType.Spiral_Elbow_Radius;
+                fitting.Dims.Straight1 = 8;
+                Assert.Equal(fitting.Location + fitting.Direction * (8 + 14), LabelUtilities.GetLabelPlane(fitting, "BACK", Vector3d.YAxis).PointOnPlane);
             }
             using (var s = new HostSession("labels_metric.dxf"))
             {

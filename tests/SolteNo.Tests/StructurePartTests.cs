@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
@@ -143,6 +144,13 @@ namespace SolteNo.Tests
                     AssertSame(p, ReadBack(p.ObjId));
                 }
 
+                // Joists too short for two web panels are still built.
+                foreach (Joist j in new Joist[] { new KJoist(), new KCSJoist(), new LHJoist() })
+                {
+                    j.Length = 24;
+                    Assert.True(j.AddToDatabase(), j.GetType().Name);
+                }
+
                 // A clevis written before the depth format (no Version) comes back converted:
                 // its object width is the pipe size, its depth the pipe with two walls and the gap.
                 var clevis = new Clevis { ObjectWidth = 4, Thickness = 0.25 };
@@ -218,6 +226,13 @@ namespace SolteNo.Tests
                 Assert.Equal(12.5, ElevationOffset.Get());
                 ElevationOffset.Set(-3);
                 Assert.Equal(-3, ElevationOffset.Get());
+
+                // Saved on a machine with a decimal comma, opened on one with a decimal point.
+                CultureInfo culture = CultureInfo.CurrentCulture;
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                try { ElevationOffset.Set(1.5); }
+                finally { CultureInfo.CurrentCulture = culture; }
+                Assert.Equal(1.5, ElevationOffset.Get());
             }
             // A drawing whose settings dictionary has no offset yet, as the duct program leaves it.
             using (var s = new HostSession(null))
