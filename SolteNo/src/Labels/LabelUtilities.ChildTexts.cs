@@ -246,30 +246,30 @@ namespace SolteNo.Labels
                                 }
                             case "EQELEVATION":
                                 {
-                                    string testHeight = "";
-                                    string _height = "";
+                                    string bottomElevText = "";
+                                    string topElevText = "";
                                     string _txt = "";
                                     string _s = "";
                                     // The elevation texts come from the shared helpers. This case
                                     // takes the bottom text and the next case takes the top text,
                                     // each with its configurable prefix.
                                     double offset = GetElevOffset(ent, ref _s);
-                                    GetElevationTexts(ent, ref _height, ref testHeight, ref _txt, offset);
-                                    testHeight = testHeight.Insert(0, UserData.GetString("ElevBottomPrefix", "B"));
-                                    ChildText = testHeight;
+                                    GetElevationTexts(ent, ref topElevText, ref bottomElevText, ref _txt, offset);
+                                    bottomElevText = bottomElevText.Insert(0, UserData.GetString("ElevBottomPrefix", "B"));
+                                    ChildText = bottomElevText;
                                     break;
                                 }
                             case "EQTOPELEVATION":
                                 {
-                                    string testHeight = "";
-                                    string _height = "";
+                                    string bottomElevText = "";
+                                    string topElevText = "";
                                     string _txt = "";
                                     string _s = "";
                                     double offset = GetElevOffset(ent, ref _s);
 
-                                    GetElevationTexts(ent, ref _height, ref testHeight, ref _txt, offset);
-                                    _height = _height.Insert(0, UserData.GetString("ElevTopPrefix", "T"));
-                                    ChildText = _height;
+                                    GetElevationTexts(ent, ref topElevText, ref bottomElevText, ref _txt, offset);
+                                    topElevText = topElevText.Insert(0, UserData.GetString("ElevTopPrefix", "T"));
+                                    ChildText = topElevText;
                                     break;
                                 }
                         }
@@ -304,15 +304,15 @@ namespace SolteNo.Labels
             ////// Check to see if there are any children
             if (thisLabel.Children == null) return;
 
-            var _height = "";
-            var testHeight = "";
-            var _hString = "";
+            var topElevText = "";
+            var bottomElevText = "";
+            var centerElevText = "";
             string s = "";
             // The offset and the three elevation strings are computed once, before any child is
             // checked. The elevation children below output these precomputed strings, and "s"
             // holds an extra note that is appended later.
             double eoffset = GetElevOffset(thisEntity, thisDtObject, ref s);
-            GetElevationTexts(thisDtObject, thisEntity, ref _height, ref testHeight, ref _hString, eoffset);
+            GetElevationTexts(thisDtObject, thisEntity, ref topElevText, ref bottomElevText, ref centerElevText, eoffset);
 
             string _txt = "";
 
@@ -417,12 +417,12 @@ namespace SolteNo.Labels
                     if (topElev < 0)
                     {
                         _txt += UserData.GetString("ElevTopPrefix", "T");
-                        _txt += _height;
+                        _txt += topElevText;
                     }
                     else
                     {
                         _txt += UserData.GetString("ElevTopPrefix", "T");
-                        _txt += _height;
+                        _txt += topElevText;
                     }
                 }
             }
@@ -453,12 +453,12 @@ namespace SolteNo.Labels
                     if (bottomElev < 0)
                     {
                         _txt += UserData.GetString("ElevBottomPrefix", "B");
-                        _txt += testHeight;
+                        _txt += bottomElevText;
                     }
                     else
                     {
                         _txt += UserData.GetString("ElevBottomPrefix", "B");
-                        _txt += testHeight;
+                        _txt += bottomElevText;
                     }
                 }
             }
@@ -485,12 +485,12 @@ namespace SolteNo.Labels
                     if (centerElev < 0)
                     {
                         _txt += UserData.GetString("ElevClPrefix", "CL");
-                        _txt += _hString;
+                        _txt += centerElevText;
                     }
                     else
                     {
                         _txt += UserData.GetString("ElevClPrefix", "CL");
-                        _txt += _hString;
+                        _txt += centerElevText;
                     }
                 }
             }

@@ -324,15 +324,15 @@ namespace SolteNo.Labels
             if (showTag == false && thisLabel.Children.ContainsKey("THROW") && thisLabel.Children["THROW"])
             {
 
-                string cfm = "";
-                thisDtObjectBase.Props.TryGetValue("Throw", out cfm);
-                if (!String.IsNullOrEmpty(LabelText) & !String.IsNullOrEmpty(cfm))
+                string throwStr = "";
+                thisDtObjectBase.Props.TryGetValue("Throw", out throwStr);
+                if (!String.IsNullOrEmpty(LabelText) & !String.IsNullOrEmpty(throwStr))
                 {
-                    LabelText = System.Environment.NewLine + LabelText + System.Environment.NewLine + cfm;
+                    LabelText = System.Environment.NewLine + LabelText + System.Environment.NewLine + throwStr;
                 }
-                else if (!String.IsNullOrEmpty(cfm))
+                else if (!String.IsNullOrEmpty(throwStr))
                 {
-                    LabelText = cfm.ToUpper();
+                    LabelText = throwStr.ToUpper();
                 }
             }
 
@@ -408,8 +408,8 @@ namespace SolteNo.Labels
                 // If the id does not resolve to an Entity, no elevation line is added.
                 if (thisEntity != null)
                 {
-                    string centerLineElev = "";
                     string bottomElev = "";
+                    string centerLineElev = "";
                     string topElev = "";
                     string elevOffsetText = "";
 
@@ -417,16 +417,16 @@ namespace SolteNo.Labels
                     // elevation texts take it into account.
                     double Offset = GetElevOffset(thisEntity, thisDtObjectBase, ref elevOffsetText);
 
-                    GetElevationTexts(thisDtObjectBase, thisEntity, ref topElev, ref centerLineElev, ref bottomElev, Offset);
+                    GetElevationTexts(thisDtObjectBase, thisEntity, ref topElev, ref bottomElev, ref centerLineElev, Offset);
 
                     topElev = topElev.Insert(0, UserData.GetString("ElevTopPrefix", "T"));
-                    bottomElev = bottomElev.Insert(0, UserData.GetString("ElevClPrefix", "CL"));
-                    centerLineElev = centerLineElev.Insert(0, UserData.GetString("ElevBottomPrefix", "B"));
+                    centerLineElev = centerLineElev.Insert(0, UserData.GetString("ElevClPrefix", "CL"));
+                    bottomElev = bottomElev.Insert(0, UserData.GetString("ElevBottomPrefix", "B"));
 
 
-                    // Only the centerLineElev variable is appended here, together with the prefix
+                    // Only the bottomElev variable is appended here, together with the prefix
                     // that was inserted into it just above.
-                    LabelText = System.Environment.NewLine + LabelText + System.Environment.NewLine + centerLineElev;
+                    LabelText = System.Environment.NewLine + LabelText + System.Environment.NewLine + bottomElev;
                     
                 }
             }
@@ -766,21 +766,21 @@ namespace SolteNo.Labels
 
                 if (thisEntity != null)
                 {
-                    string centerLineElev = "";
                     string bottomElev = "";
+                    string centerLineElev = "";
                     string topElev = "";
                     string elevOffsetText = "";
 
                     double Offset = GetElevOffset(thisEntity, thisDtObjectBase, ref elevOffsetText);
 
-                    GetElevationTexts(thisDtObjectBase, thisEntity, ref topElev, ref centerLineElev, ref bottomElev, Offset);
+                    GetElevationTexts(thisDtObjectBase, thisEntity, ref topElev, ref bottomElev, ref centerLineElev, Offset);
 
                     topElev = topElev.Insert(0, UserData.GetString("ElevTopPrefix", "T"));
-                    bottomElev = bottomElev.Insert(0, UserData.GetString("ElevClPrefix", "CL"));
-                    centerLineElev = centerLineElev.Insert(0, UserData.GetString("ElevBottomPrefix", "B"));
+                    centerLineElev = centerLineElev.Insert(0, UserData.GetString("ElevClPrefix", "CL"));
+                    bottomElev = bottomElev.Insert(0, UserData.GetString("ElevBottomPrefix", "B"));
 
 
-                    LabelText = System.Environment.NewLine + LabelText + System.Environment.NewLine + centerLineElev;
+                    LabelText = System.Environment.NewLine + LabelText + System.Environment.NewLine + bottomElev;
                 }
             }
 
@@ -848,15 +848,13 @@ namespace SolteNo.Labels
 
             double Offset = GetElevOffset(thisDtObject, thisDtObjectBase, ref elevOffsetText);
 
-            // The ref arguments here are passed as top, bottom, centre line, while the ADTAG
-            // methods pass top, centre line, bottom to the same method.
             GetElevationTexts(thisDtObjectBase, thisDtObject, ref topElev, ref bottomElev, ref centerLineElev, Offset);
 
             topElev = topElev.Insert(0, UserData.GetString("ElevTopPrefix", "T"));
             centerLineElev = centerLineElev.Insert(0, UserData.GetString("ElevClPrefix", "CL"));
             bottomElev = bottomElev.Insert(0, UserData.GetString("ElevBottomPrefix", "B"));
 
-            bool bAddBlankLine = false;
+            bool hasElevationLine = false;
 
             if (thisLabel.Children.ContainsKey("SIZE") && thisLabel.Children["SIZE"])
             {
@@ -898,7 +896,7 @@ namespace SolteNo.Labels
             if (thisLabel.Children.ContainsKey("EQTOPELEV") && thisLabel.Children["EQTOPELEV"])
             {
                 LabelText = System.Environment.NewLine + LabelText + System.Environment.NewLine + topElev;
-                bAddBlankLine = true;
+                hasElevationLine = true;
             }
 
             // EQTOPELEV and EQTOPELEVATION each add the top elevation, so enabling both repeats
@@ -906,26 +904,26 @@ namespace SolteNo.Labels
             if (thisLabel.Children.ContainsKey("EQTOPELEVATION") && thisLabel.Children["EQTOPELEVATION"])
             {
                 LabelText = System.Environment.NewLine + LabelText + System.Environment.NewLine + topElev;
-                bAddBlankLine = true;
+                hasElevationLine = true;
             }
 
             if (thisLabel.Children.ContainsKey("EQCLELEV") && thisLabel.Children["EQCLELEV"])
             {
                 LabelText = System.Environment.NewLine + LabelText + System.Environment.NewLine + centerLineElev;
-                bAddBlankLine = true;
+                hasElevationLine = true;
             }
 
             if (thisLabel.Children.ContainsKey("EQBOTELEV") && thisLabel.Children["EQBOTELEV"])
             {
                 LabelText = System.Environment.NewLine + LabelText + System.Environment.NewLine + bottomElev;
-                bAddBlankLine = true;
+                hasElevationLine = true;
             }
 
             // EQELEVATION shows the bottom elevation, the same value as EQBOTELEV.
             if (thisLabel.Children.ContainsKey("EQELEVATION") && thisLabel.Children["EQELEVATION"])
             {
                 LabelText = System.Environment.NewLine + LabelText + System.Environment.NewLine + bottomElev;
-                bAddBlankLine = true;
+                hasElevationLine = true;
             }
 
             if (thisLabel.Children.ContainsKey("CFM") && thisLabel.Children["CFM"])
@@ -941,7 +939,7 @@ namespace SolteNo.Labels
 
             // The elevation offset note only accompanies an elevation line and is always placed
             // last.
-            if (bAddBlankLine & !String.IsNullOrEmpty(elevOffsetText))
+            if (hasElevationLine & !String.IsNullOrEmpty(elevOffsetText))
             {
                 LabelText = System.Environment.NewLine + LabelText + System.Environment.NewLine + elevOffsetText;
             }

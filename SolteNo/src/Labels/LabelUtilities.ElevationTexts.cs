@@ -246,7 +246,7 @@ namespace SolteNo.Labels
                 }
 
                 // Lifts the 2D leader point onto the label's plane to get a 3D point.
-                Point3d closestPt = new Point3d(thisLabel.LabelPlane, thisLabel.LeaderPoint);
+                Point3d leaderPt = new Point3d(thisLabel.LabelPlane, thisLabel.LeaderPoint);
                 // A unit length is used when Length1 is NaN, giving the direction vector a finite
                 // segment to project onto.
                 double length = 1;
@@ -257,11 +257,11 @@ namespace SolteNo.Labels
                 Curve centerLine = new Line(thisDtObjectBase.Location, thisDtObjectBase.Location + thisDtObjectBase.Direction * length);
                 // With extend set to false, the result is clamped to the segment between Location
                 // and Location + Direction * length.
-                Point3d referencePt = centerLine.GetClosestPointTo(closestPt, false);
+                Point3d closestPt = centerLine.GetClosestPointTo(leaderPt, false);
 
                 // Only Z of the projected point is used; the offset is subtracted as on the other
                 // paths.
-                thisDims_OverallZ = referencePt.Z - ElevationOffset;
+                thisDims_OverallZ = closestPt.Z - ElevationOffset;
             }
             else if (thisDtObjectBase.Bounds != null)
             {

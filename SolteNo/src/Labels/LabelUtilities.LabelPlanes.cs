@@ -265,7 +265,7 @@ namespace SolteNo.Labels
 
                     // When Radius1 is NaN this reads Connections[1] directly without a ContainsKey
                     // check, so connection 1 must exist for that path.
-                    double Round_Connection2Width = !Double.IsNaN(thisDtObjectBase.Dims.Radius1) ? thisDtObjectBase.Dims.Radius1 : thisDtObjectBase.Connections[1].Diameter;
+                    double Round_Radius = !Double.IsNaN(thisDtObjectBase.Dims.Radius1) ? thisDtObjectBase.Dims.Radius1 : thisDtObjectBase.Connections[1].Diameter;
                     switch (ViewString)
                     {
                         case "TOP":
@@ -279,7 +279,7 @@ namespace SolteNo.Labels
                         case "RIGHT":
                             // Right face reach is half Width plus the radius term. Width 10 and
                             // Radius1 15 give 20.
-                            pl = new Plane(thisDtObjectBase.Location + (thisDtObjectBase.Direction.RotateBy(-Math.PI / 2, thisDtObjectBase.Normal) * (Width / 2 + Round_Connection2Width)),
+                            pl = new Plane(thisDtObjectBase.Location + (thisDtObjectBase.Direction.RotateBy(-Math.PI / 2, thisDtObjectBase.Normal) * (Width / 2 + Round_Radius)),
                             thisDtObjectBase.Normal.Negate(), thisDtObjectBase.Direction); break;
                         case "FRONT":
                             pl = new Plane(thisDtObjectBase.Location, thisDtObjectBase.Normal.RotateBy(-Math.PI / 2, thisDtObjectBase.Direction.Negate()), thisDtObjectBase.Normal); break;

@@ -78,13 +78,11 @@ namespace SolteNo.Labels
                             break;
                         }
 
-                        string diamText = "N/A";
                         // The size rounding setting is a step in inches and is turned into a
                         // denominator. For example, the default 0.25 gives 1/0.25 = 4, so sizes
                         // round to quarters. A setting of zero gives an infinite reciprocal, which
                         // Convert.ToInt32 cannot hold.
-                        diamText = GetTextFraction(thisDtObjectBase.Dims.Radius3, FractionType.RoundedDecimal, Convert.ToInt32(1.0 / UserData.GetDouble("SizeDispRounding", 0.25)), false);
-                        thisLabel.TextValue = diamText + FontHelper.Diameter(CurrEnablerFont);
+                        thisLabel.TextValue = GetTextFraction(thisDtObjectBase.Dims.Radius3, FractionType.RoundedDecimal, Convert.ToInt32(1.0 / UserData.GetDouble("SizeDispRounding", 0.25)), false) + FontHelper.Diameter(CurrEnablerFont);
                         break;
                     }
                 case "FLEXSIZE":

@@ -144,16 +144,16 @@ namespace SolteNo.Labels
                     }
                     else
                     {
-                        var tempOffset = ltTopUp;
-                        var tempOffset2 = ltTopDown;
+                        var upText = ltTopUp;
+                        var downText = ltTopDown;
 
                         // When the two offsets are equal and opposite at one decimal, the generic
                         // up/down words replace the top-specific ones, e.g. Offset 3.0 and
                         // offStream1 -3.0 gives "UP 3".
                         if (Math.Round(Offset, 1) == -Math.Round(offStream1, 1))
                         {
-                            tempOffset = ltOffsetUp;
-                            tempOffset2 = ltOffsetDown;
+                            upText = ltOffsetUp;
+                            downText = ltOffsetDown;
                         }
 
                         // The magnitude is formatted alone, because the sign is expressed by the
@@ -165,12 +165,12 @@ namespace SolteNo.Labels
                         // up. The RIGHT view pairs the signs the other way round.
                         if (offStream1 > 0)
                         {
-                            labelText = tempOffset2 + " " + labelText;
+                            labelText = downText + " " + labelText;
                         }
 
                         if (offStream1 < 0)
                         {
-                            labelText = tempOffset + " " + labelText;
+                            labelText = upText + " " + labelText;
                         }
 
                         switch (currConversionType)
@@ -197,15 +197,15 @@ namespace SolteNo.Labels
                     }
                     else
                     {
-                        var tempOffset = ltBottomUp;
-                        var tempOffset2 = ltBottomDown;
+                        var upText = ltBottomUp;
+                        var downText = ltBottomDown;
 
                         // Same rule as the LEFT view, but the bottom-specific words are swapped
                         // for the generic up/down words.
                         if (Math.Round(Offset, 1) == -Math.Round(offStream1, 1))
                         {
-                            tempOffset = ltOffsetUp;
-                            tempOffset2 = ltOffsetDown;
+                            upText = ltOffsetUp;
+                            downText = ltOffsetDown;
                         }
 
                         labelText = LabelUtilities.ConvertToLabel(Math.Abs(offStream1), currConversionType,
@@ -213,12 +213,12 @@ namespace SolteNo.Labels
 
                         if (offStream1 > 0)
                         {
-                            labelText = tempOffset + " " + labelText;
+                            labelText = upText + " " + labelText;
                         }
 
                         if (offStream1 < 0)
                         {
-                            labelText = tempOffset2 + " " + labelText;
+                            labelText = downText + " " + labelText;
                         }
 
                         switch (currConversionType)
@@ -468,10 +468,7 @@ namespace SolteNo.Labels
 
             var structuralType = thisDtObjectBase.Props["StructuralType"].ToString();
 
-            var currObjType = thisDtObjectBase.ObjectType;
-
-
-            switch (currObjType)
+            switch (thisDtObjectBase.ObjectType)
             {
                 case ObjectType.Rect_RectOpening:
                 case ObjectType.Rect_RectSleeve:

@@ -374,9 +374,8 @@ namespace SolteNo.Labels
                     thisDtdObjectBase.Props.TryGetValue("Tag", out tag);
                     return tag;
                 case ObjectType.CeilingAccessPanel:
-                    String capTag = @"CAP";
                     // The CAP size is printed raw, with no unit conversion or rounding.
-                    return thisDtdObjectBase.Dims.Length1.ToString() + "x" + thisDtdObjectBase.Dims.Length2.ToString() + " " + capTag;
+                    return thisDtdObjectBase.Dims.Length1.ToString() + "x" + thisDtdObjectBase.Dims.Length2.ToString() + " CAP";
                 default:
                     String rSys = "";
                     thisDtdObjectBase.Props.TryGetValue("SystemName", out rSys);
@@ -535,10 +534,10 @@ namespace SolteNo.Labels
                                             String bottomText = "";
                                             String topText = "";
                                             String centreText = "";
-                                            String axisPlane = "";
+                                            String elevOffsetText = "";
                                             // The offset comes from the entity's placement and is
                                             // applied when the elevation texts are built.
-                                            Double elevOffset = GetElevOffset(thisDtObject, thisDtObjectBase, ref axisPlane);
+                                            Double elevOffset = GetElevOffset(thisDtObject, thisDtObjectBase, ref elevOffsetText);
                                             GetElevationTexts(thisDtObjectBase, thisDtObject, ref topText, ref bottomText, ref centreText, elevOffset);
                                             // The bottom elevation gets a prefix the user can
                                             // configure, which defaults to "B".
@@ -551,8 +550,8 @@ namespace SolteNo.Labels
                                             String bottomText = "";
                                             String topText = "";
                                             String centreText = "";
-                                            String axisPlane = "";
-                                            Double elevOffset = GetElevOffset(thisDtObject, thisDtObjectBase, ref axisPlane);
+                                            String elevOffsetText = "";
+                                            Double elevOffset = GetElevOffset(thisDtObject, thisDtObjectBase, ref elevOffsetText);
                                             GetElevationTexts(thisDtObjectBase, thisDtObject, ref topText, ref bottomText, ref centreText, elevOffset);
                                             topText = topText.Insert(0, UserData.GetString("ElevTopPrefix", "T"));
                                             selectLabel = topText;
@@ -587,17 +586,17 @@ namespace SolteNo.Labels
                                         }
                                         break;
                                     case "TYPE":
-                                        int iType = 1;
+                                        int connIndex = 1;
                                         // A label named CONNn takes its connection index from the
                                         // digits after "CONN"; any other label uses connection 1.
                                         // Non-numeric digits throw, and the child then shows
                                         // "N/A".
                                         if (thisLabel.LabelName.StartsWith("CONN"))
-                                            iType = Convert.ToInt32(thisLabel.LabelName.Remove(0, 4));
-                                        selectLabel = thisDtObjectBase.Connections[iType].translateConnTypeToAbbr().ToUpper();
+                                            connIndex = Convert.ToInt32(thisLabel.LabelName.Remove(0, 4));
+                                        selectLabel = thisDtObjectBase.Connections[connIndex].translateConnTypeToAbbr().ToUpper();
                                         if (selectLabel.Contains("FLG"))
                                         {
-                                            double connectorSize = thisDtObjectBase.Connections[iType].ConnSize;
+                                            double connectorSize = thisDtObjectBase.Connections[connIndex].ConnSize;
                                             if (CurrConversionType == ConversionType.Met_Met || CurrConversionType == ConversionType.Met_ImpH || CurrConversionType == ConversionType.Met_ImpS)
                                             {
                                                 // In metric modes a size with an absolute value of
@@ -615,7 +614,7 @@ namespace SolteNo.Labels
                                             if (CurrConversionType == ConversionType.Imp_Imp || CurrConversionType == ConversionType.Met_ImpH || CurrConversionType == ConversionType.Met_ImpS)
                                             {
                                                 if (CurrConversionType != ConversionType.Imp_Imp)
-                                                    connectorSize = ConvertMetImp(Convert.ToDouble(connectorSize), CurrConversionType == ConversionType.Met_ImpS, 1);
+                                                    connectorSize = ConvertMetImp(connectorSize, CurrConversionType == ConversionType.Met_ImpS, 1);
                                                 // A negative size marks an inward flange. Its
                                                 // absolute value is shown with "FLG-IN".
                                                 if (connectorSize < 0)
@@ -626,7 +625,7 @@ namespace SolteNo.Labels
                                             else
                                             {
                                                 if (CurrConversionType != ConversionType.Met_Met)
-                                                    connectorSize = ConvertImpMet(Convert.ToDouble(connectorSize), CurrConversionType == ConversionType.Imp_MetS, 1);
+                                                    connectorSize = ConvertImpMet(connectorSize, CurrConversionType == ConversionType.Imp_MetS, 1);
                                                 if (connectorSize < 0)
                                                     selectLabel = Math.Abs(connectorSize).ToString() + "FLG-IN";
                                                 else

@@ -566,9 +566,9 @@ namespace SolteNo.Labels
         }
         public static string DetermineView(Vector3d CurrentView, Vector3d EntityNormal, Vector3d EntityDirection, Point3d EntityLocation)
         {
-            double topWindow = 10.0;
-            double leftWindow = 65.0;
-            double stillLeftWindow = 70.0;
+            double sideWindow = 10.0;
+            double topWindow = 65.0;
+            double crossWindow = 70.0;
             string currentView = "";
             // Angles from Vector3d.GetAngleTo with a reference axis are in 0..360 degrees, so each
             // window is tested on both sides of 0 or 180. If the view is within 65 degrees of the
@@ -580,14 +580,14 @@ namespace SolteNo.Labels
             // If neither the TOP nor the BOTTOM branch assigns a name, the result is an empty
             // string and no side view is tried. For example, an angle to the normal of 30 degrees
             // with an angle to the cross axis of 100 degrees returns "".
-            if ((cvAngletoNormal < leftWindow) || (cvAngletoNormal > (360.0 - leftWindow)))
+            if ((cvAngletoNormal < topWindow) || (cvAngletoNormal > (360.0 - topWindow)))
             {
-                if ((cViewAngletoCross < stillLeftWindow) || (cViewAngletoCross > (360.0 - stillLeftWindow)))
+                if ((cViewAngletoCross < crossWindow) || (cViewAngletoCross > (360.0 - crossWindow)))
                     currentView = "TOP";
             }
-            else if ((cvAngletoNormal < (180.0 + leftWindow)) && (cvAngletoNormal > (180.0 - leftWindow)))
+            else if ((cvAngletoNormal < (180.0 + topWindow)) && (cvAngletoNormal > (180.0 - topWindow)))
             {
-                if ((cViewAngletoCross < (180.0 + stillLeftWindow)) && (cViewAngletoCross > (180.0 - stillLeftWindow)))
+                if ((cViewAngletoCross < (180.0 + crossWindow)) && (cViewAngletoCross > (180.0 - crossWindow)))
                     currentView = "BOTTOM";
             }
             else
@@ -595,13 +595,13 @@ namespace SolteNo.Labels
                 // The four side ranges are checked in turn, so a later match overwrites an earlier
                 // one. Angles that fall exactly on 10, 170, 190 or 350 degrees match none of them
                 // and give an empty string.
-                if ((pjCVtoNANDAngletoStartA < (180.0 - topWindow)) && (pjCVtoNANDAngletoStartA > (topWindow)))
+                if ((pjCVtoNANDAngletoStartA < (180.0 - sideWindow)) && (pjCVtoNANDAngletoStartA > (sideWindow)))
                     currentView = "RIGHT";
-                if ((pjCVtoNANDAngletoStartA < (360.0 - topWindow)) && (pjCVtoNANDAngletoStartA > (180.0 + topWindow)))
+                if ((pjCVtoNANDAngletoStartA < (360.0 - sideWindow)) && (pjCVtoNANDAngletoStartA > (180.0 + sideWindow)))
                     currentView = "LEFT";
-                if ((pjCVtoNANDAngletoStartA < (topWindow)) || (pjCVtoNANDAngletoStartA > (360.0 - topWindow)))
+                if ((pjCVtoNANDAngletoStartA < (sideWindow)) || (pjCVtoNANDAngletoStartA > (360.0 - sideWindow)))
                     currentView = "BACK";
-                if ((pjCVtoNANDAngletoStartA < (180.0 + topWindow)) && (pjCVtoNANDAngletoStartA > (180.0 - topWindow)))
+                if ((pjCVtoNANDAngletoStartA < (180.0 + sideWindow)) && (pjCVtoNANDAngletoStartA > (180.0 - sideWindow)))
                     currentView = "FRONT";
             }
             return currentView;

@@ -197,7 +197,7 @@ namespace SolteNo.Labels
 
                     // Group code 290 is the DXF boolean code. Values stored under any other code
                     // leave refBool unchanged.
-                    if (aryTypedValues[0].TypeCode == (short)290)
+                    if (aryTypedValues[0].TypeCode == (short)DxfCode.Bool)
                     {
                         // Only a value whose text is exactly "0" means false. Every other value
                         // under code 290 means true.
@@ -346,7 +346,7 @@ namespace SolteNo.Labels
 
                     // The same rule as SetBooleanFromXrecord applies: only group code 290 counts,
                     // and only the text "0" is false.
-                    if (aryTypedValues[0].TypeCode == (short)290)
+                    if (aryTypedValues[0].TypeCode == (short)DxfCode.Bool)
                     {
                         if (String.Compare(aryTypedValues[0].Value.ToString(), "0") == 0)
                             returnBool = false;
@@ -437,7 +437,7 @@ namespace SolteNo.Labels
                 try
                 {
                     DBDictionary namesDict = (DBDictionary)trans.GetObject(db.NamedObjectsDictionaryId, OpenMode.ForRead);
-                    DBDictionary dtJobfileDictionary = (DBDictionary)trans.GetObject((ObjectId)namesDict["dtdsLabelStandards"], OpenMode.ForRead);
+                    DBDictionary dtJobfileDictionary = (DBDictionary)trans.GetObject(namesDict["dtdsLabelStandards"], OpenMode.ForRead);
                     SetStringFromXrecord(trans, dtJobfileDictionary, ref textFont, "DUCTFONT");
                 }
                 catch
@@ -712,7 +712,7 @@ namespace SolteNo.Labels
                     // Undefined.
                     if (namesDict.Contains("dtdsLabelStandards"))
                     {
-                        dtJobfileDictionary = (DBDictionary)trans.GetObject(((ObjectId)namesDict["dtdsLabelStandards"]), OpenMode.ForRead);
+                        dtJobfileDictionary = (DBDictionary)trans.GetObject(namesDict["dtdsLabelStandards"], OpenMode.ForRead);
                     }
                     else
                     {
