@@ -62,13 +62,13 @@ namespace SolteNo.BlockUtilities
                 // the block was not found unless the current drawing already has it.
                 if (idCol.Count != 0)
                 {
-                    ObjectId destinationDb = doc.Database.BlockTableId;
+                    ObjectId destinationBlockTableId = doc.Database.BlockTableId;
 
                     IdMapping mapping = new IdMapping();
 
                     // With Replace, an existing definition of the same name in the current drawing
                     // is overwritten by the source copy.
-                    sourceDb.WblockCloneObjects(idCol, destinationDb, mapping, DuplicateRecordCloning.Replace, false);
+                    sourceDb.WblockCloneObjects(idCol, destinationBlockTableId, mapping, DuplicateRecordCloning.Replace, false);
                 }
             }
             

@@ -825,28 +825,28 @@ namespace SolteNo.CoreClasses
                         pctOffset = Math.Max(16 * AnnoScaleFactor - flatSpacing, pctOffset);
                         // Two-line EquipHex is shifted down by 0.75 × height along the plane-down
                         // side, so the text sits in the upper part with a divider below.
-                        Vector2d shiftUp = twoLines ? (actualTextHeight / 2 + (actualTextHeight * .25)) * normDir.Negate() : 0 * normDir.Negate();
+                        Vector2d shiftDown = twoLines ? (actualTextHeight / 2 + (actualTextHeight * .25)) * normDir.Negate() : 0 * normDir.Negate();
 
-                        hexTRC = hexTRC + (dir * (pctOffset)) + (shiftUp);
-                        hexBRC = hexBRC + (dir * (pctOffset)) + (shiftUp);
-                        hexBLC = hexBLC + (dir.Negate() * (pctOffset)) + (shiftUp);
-                        hexTLC = hexTLC + (dir.Negate() * (pctOffset)) + (shiftUp);
-                        hexTC = hexTC + (dir * (pctOffset)) + (shiftUp);
-                        hexBC = hexBC + (dir.Negate() * (pctOffset)) + (shiftUp);
+                        hexTRC = hexTRC + (dir * (pctOffset)) + (shiftDown);
+                        hexBRC = hexBRC + (dir * (pctOffset)) + (shiftDown);
+                        hexBLC = hexBLC + (dir.Negate() * (pctOffset)) + (shiftDown);
+                        hexTLC = hexTLC + (dir.Negate() * (pctOffset)) + (shiftDown);
+                        hexTC = hexTC + (dir * (pctOffset)) + (shiftDown);
+                        hexBC = hexBC + (dir.Negate() * (pctOffset)) + (shiftDown);
                     }
                     else
                     {
                         // A plain Hex only widens once the text is wider than 1.3 × flatSpacing.
                         double pctOffset = (mText.ActualWidth - (flatSpacing * 1.3)) / 2;
                         pctOffset = Math.Max(0.0d, pctOffset);
-                        Vector2d shiftUp = twoLines ? (actualTextHeight / 2 + (actualTextHeight * .25)) * normDir.Negate() : 0 * normDir.Negate();
+                        Vector2d shiftDown = twoLines ? (actualTextHeight / 2 + (actualTextHeight * .25)) * normDir.Negate() : 0 * normDir.Negate();
 
-                        hexTRC = hexTRC + (dir * (pctOffset)) + (shiftUp);
-                        hexBRC = hexBRC + (dir * (pctOffset)) + (shiftUp);
-                        hexBLC = hexBLC + (dir.Negate() * (pctOffset)) + (shiftUp);
-                        hexTLC = hexTLC + (dir.Negate() * (pctOffset)) + (shiftUp);
-                        hexTC = hexTC + (dir * (pctOffset)) + (shiftUp);
-                        hexBC = hexBC + (dir.Negate() * (pctOffset)) + (shiftUp);
+                        hexTRC = hexTRC + (dir * (pctOffset)) + (shiftDown);
+                        hexBRC = hexBRC + (dir * (pctOffset)) + (shiftDown);
+                        hexBLC = hexBLC + (dir.Negate() * (pctOffset)) + (shiftDown);
+                        hexTLC = hexTLC + (dir.Negate() * (pctOffset)) + (shiftDown);
+                        hexTC = hexTC + (dir * (pctOffset)) + (shiftDown);
+                        hexBC = hexBC + (dir.Negate() * (pctOffset)) + (shiftDown);
                     }
 
                     // Nearest vertex for the leader spur. Ties keep the earlier vertex in the
@@ -1007,14 +1007,11 @@ namespace SolteNo.CoreClasses
                 //get current user coordinate system matrix
                 ucs = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor.CurrentUserCoordinateSystem;
 
-                Point3d tmp1 = (Point3d)Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("VIEWDIR");
-                Vector3d tmp2 = tmp1.GetAsVector();
-                camDir = tmp2.TransformBy(ucs);
+                camDir = ((Point3d)Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("VIEWDIR")).GetAsVector().TransformBy(ucs);
 
                 //The following code sets the camUp Vector X, Y, Z to the camera direction, rotates it 90 degrees around the Z axis using the
                 //right hand rule, then it recalculates the camera up vector to be perpendicular to the camera normal so the text can be rotated.
-                Vector3d tmp3 = camDir.GetPerpendicularVector();
-                camUp = tmp3.RotateBy(-Math.PI / 2, camDir.Negate());
+                camUp = camDir.GetPerpendicularVector().RotateBy(-Math.PI / 2, camDir.Negate());
             }
             else
             {
@@ -1272,8 +1269,7 @@ namespace SolteNo.CoreClasses
             mText = new MText();
             mText.SetDatabaseDefaults(this.ParentFittingDb);
             mText.TextHeight = actualTextHeight;
-            // Tighter line spacing keeps the two lines inside the box height set by
-            // thresholdPoint.
+            // Tighter line spacing keeps the two lines inside the box height (boxHeight).
             mText.LineSpacingFactor = .925;
 
             bool isDual = true;
@@ -1318,12 +1314,12 @@ namespace SolteNo.CoreClasses
             // 2 heights plus 4 gaps, i.e. 3.5 × height. Example at height 4: the length is at
             // least 24 and the height is 14.
             double elevCntrLineLen = Math.Max(mText.ActualWidth + (2 * xtraWidth), actualTextHeight * 6);
-            double thresholdPoint = actualTextHeight * 2 + (gap * 4);
+            double boxHeight = actualTextHeight * 2 + (gap * 4);
             if (this.ContainerType == NumberShape.ElevationRounded)
             {
                 // The rounded style lengthens the box by half its height less 0.35 × height, to
                 // make room for the rounded ends.
-                elevCntrLineLen += (thresholdPoint / 2) - (actualTextHeight * 0.35);
+                elevCntrLineLen += (boxHeight / 2) - (actualTextHeight * 0.35);
             }
             Polyline elevCntrLinePoly = new Polyline();
             elevCntrLinePoly.SetDatabaseDefaults(this.ParentFittingDb);
@@ -1332,24 +1328,24 @@ namespace SolteNo.CoreClasses
                 // The dual box is traced as R → BR → BL → L → R → TR → TL → L, so the path through
                 // R and L draws the centre line between the two text lines.
                 Point2d dblCntR = this.TextPoint + (labelDir * (elevCntrLineLen / 2));
-                Point2d dblCntBR = this.TextPoint + (labelDir * (elevCntrLineLen / 2)) + (labelPerpDir.Negate() * (thresholdPoint / 2));
-                Point2d dblCntBL = this.TextPoint + (labelDir.Negate() * (elevCntrLineLen / 2)) + (labelPerpDir.Negate() * (thresholdPoint / 2));
+                Point2d dblCntBR = this.TextPoint + (labelDir * (elevCntrLineLen / 2)) + (labelPerpDir.Negate() * (boxHeight / 2));
+                Point2d dblCntBL = this.TextPoint + (labelDir.Negate() * (elevCntrLineLen / 2)) + (labelPerpDir.Negate() * (boxHeight / 2));
                 Point2d dblCntL = this.TextPoint + (labelDir.Negate() * (elevCntrLineLen / 2));
-                Point2d dblCntTL = this.TextPoint + (labelDir.Negate() * (elevCntrLineLen / 2)) + (labelPerpDir * (thresholdPoint / 2));
-                Point2d dblCntTR = this.TextPoint + (labelDir * (elevCntrLineLen / 2)) + (labelPerpDir * (thresholdPoint / 2));
+                Point2d dblCntTL = this.TextPoint + (labelDir.Negate() * (elevCntrLineLen / 2)) + (labelPerpDir * (boxHeight / 2));
+                Point2d dblCntTR = this.TextPoint + (labelDir * (elevCntrLineLen / 2)) + (labelPerpDir * (boxHeight / 2));
 
-                double depthOffset = 0;
+                double endBulge = 0;
                 if (this.ContainerType == NumberShape.ElevationRounded)
                 {
                     // The rounded style pulls the corners in by half the box height. A bulge of
                     // tan(π/8) gives each end segment a 90° arc (bulge = tan(angle/4)). Opposite
                     // signs on the lower and upper passes make both ends bulge outward.
-                    Vector2d labelDirTrimmed = ((thresholdPoint) / 2) * labelDir.Negate();
+                    Vector2d labelDirTrimmed = ((boxHeight) / 2) * labelDir.Negate();
                     dblCntTR += labelDirTrimmed;
                     dblCntBR += labelDirTrimmed;
                     dblCntTL += labelDirTrimmed.Negate();
                     dblCntBL += labelDirTrimmed.Negate();
-                    depthOffset = Math.Tan(Math.PI / 8);
+                    endBulge = Math.Tan(Math.PI / 8);
                 }
 
                 // The leader attaches at the centre line's right or left end, whichever is nearer;
@@ -1362,38 +1358,38 @@ namespace SolteNo.CoreClasses
                     elevCntrLinePoly.AddVertexAt(elevCntrLinePoly.NumberOfVertices, dblCntR, 0, 0, 0);
                     elevCntrLinePoly.AddVertexAt(elevCntrLinePoly.NumberOfVertices, this.LeaderPoint, 0, 0, 0);
                 }
-                elevCntrLinePoly.AddVertexAt(elevCntrLinePoly.NumberOfVertices, dblCntR, -1 * depthOffset, 0, 0);
+                elevCntrLinePoly.AddVertexAt(elevCntrLinePoly.NumberOfVertices, dblCntR, -1 * endBulge, 0, 0);
                 elevCntrLinePoly.AddVertexAt(elevCntrLinePoly.NumberOfVertices, dblCntBR, 0, 0, 0);
-                elevCntrLinePoly.AddVertexAt(elevCntrLinePoly.NumberOfVertices, dblCntBL, -1 * depthOffset, 0, 0);
+                elevCntrLinePoly.AddVertexAt(elevCntrLinePoly.NumberOfVertices, dblCntBL, -1 * endBulge, 0, 0);
                 elevCntrLinePoly.AddVertexAt(elevCntrLinePoly.NumberOfVertices, dblCntL, 0, 0, 0);
                 if (closesElevCntrLinePnt == dblCntL && this.LeaderOn)
                 {
                     elevCntrLinePoly.AddVertexAt(elevCntrLinePoly.NumberOfVertices, this.LeaderPoint, 0, 0, 0);
                     elevCntrLinePoly.AddVertexAt(elevCntrLinePoly.NumberOfVertices, dblCntL, 0, 0, 0);
                 }
-                elevCntrLinePoly.AddVertexAt(elevCntrLinePoly.NumberOfVertices, dblCntR, depthOffset, 0, 0);
+                elevCntrLinePoly.AddVertexAt(elevCntrLinePoly.NumberOfVertices, dblCntR, endBulge, 0, 0);
                 elevCntrLinePoly.AddVertexAt(elevCntrLinePoly.NumberOfVertices, dblCntTR, 0, 0, 0);
-                elevCntrLinePoly.AddVertexAt(elevCntrLinePoly.NumberOfVertices, dblCntTL, depthOffset, 0, 0);
+                elevCntrLinePoly.AddVertexAt(elevCntrLinePoly.NumberOfVertices, dblCntTL, endBulge, 0, 0);
                 elevCntrLinePoly.AddVertexAt(elevCntrLinePoly.NumberOfVertices, dblCntL, 0, 0, 0);
             }
             else
             {
                 // The single box is one text height shorter than the dual box. Example at height
                 // 4: half-height 7 − 2 = 5.
-                Point2d sglCntTR = this.TextPoint + (labelDir * (elevCntrLineLen / 2)) + (labelPerpDir * ((thresholdPoint / 2) - (actualTextHeight / 2)));
-                Point2d sglCntBR = this.TextPoint + (labelDir * (elevCntrLineLen / 2)) + (labelPerpDir.Negate() * ((thresholdPoint / 2) - (actualTextHeight / 2)));
-                Point2d sglCntBL = this.TextPoint + (labelDir.Negate() * (elevCntrLineLen / 2)) + (labelPerpDir.Negate() * ((thresholdPoint / 2) - (actualTextHeight / 2)));
-                Point2d sglCntTL = this.TextPoint + (labelDir.Negate() * (elevCntrLineLen / 2)) + (labelPerpDir * ((thresholdPoint / 2) - (actualTextHeight / 2)));
+                Point2d sglCntTR = this.TextPoint + (labelDir * (elevCntrLineLen / 2)) + (labelPerpDir * ((boxHeight / 2) - (actualTextHeight / 2)));
+                Point2d sglCntBR = this.TextPoint + (labelDir * (elevCntrLineLen / 2)) + (labelPerpDir.Negate() * ((boxHeight / 2) - (actualTextHeight / 2)));
+                Point2d sglCntBL = this.TextPoint + (labelDir.Negate() * (elevCntrLineLen / 2)) + (labelPerpDir.Negate() * ((boxHeight / 2) - (actualTextHeight / 2)));
+                Point2d sglCntTL = this.TextPoint + (labelDir.Negate() * (elevCntrLineLen / 2)) + (labelPerpDir * ((boxHeight / 2) - (actualTextHeight / 2)));
 
-                double depthOffset = 0;
+                double endBulge = 0;
                 if (this.ContainerType == NumberShape.ElevationRounded)
                 {
-                    Vector2d labelDirTrimmed = ((thresholdPoint) / 2) * labelDir.Negate();
+                    Vector2d labelDirTrimmed = ((boxHeight) / 2) * labelDir.Negate();
                     sglCntTR += labelDirTrimmed;
                     sglCntBR += labelDirTrimmed;
                     sglCntTL += labelDirTrimmed.Negate();
                     sglCntBL += labelDirTrimmed.Negate();
-                    depthOffset = Math.Tan(Math.PI / 8);
+                    endBulge = Math.Tan(Math.PI / 8);
                 }
 
                 // The single-line leader attaches at the top-right or top-left corner.
@@ -1405,16 +1401,16 @@ namespace SolteNo.CoreClasses
                     elevCntrLinePoly.AddVertexAt(elevCntrLinePoly.NumberOfVertices, sglCntTR, 0, 0, 0);
                     elevCntrLinePoly.AddVertexAt(elevCntrLinePoly.NumberOfVertices, this.LeaderPoint, 0, 0, 0);
                 }
-                elevCntrLinePoly.AddVertexAt(elevCntrLinePoly.NumberOfVertices, sglCntTR, -1 * depthOffset, 0, 0);
+                elevCntrLinePoly.AddVertexAt(elevCntrLinePoly.NumberOfVertices, sglCntTR, -1 * endBulge, 0, 0);
                 elevCntrLinePoly.AddVertexAt(elevCntrLinePoly.NumberOfVertices, sglCntBR, 0, 0, 0);
-                elevCntrLinePoly.AddVertexAt(elevCntrLinePoly.NumberOfVertices, sglCntBL, -1 * depthOffset, 0, 0);
+                elevCntrLinePoly.AddVertexAt(elevCntrLinePoly.NumberOfVertices, sglCntBL, -1 * endBulge, 0, 0);
                 elevCntrLinePoly.AddVertexAt(elevCntrLinePoly.NumberOfVertices, sglCntTL, 0, 0, 0);
                 if (closesElevCntrLinePnt == sglCntTL && this.LeaderOn)
                 {
                     elevCntrLinePoly.AddVertexAt(elevCntrLinePoly.NumberOfVertices, this.LeaderPoint, 0, 0, 0);
                     elevCntrLinePoly.AddVertexAt(elevCntrLinePoly.NumberOfVertices, sglCntTL, 0, 0, 0);
                 }
-                elevCntrLinePoly.AddVertexAt(elevCntrLinePoly.NumberOfVertices, sglCntTR, depthOffset, 0, 0);
+                elevCntrLinePoly.AddVertexAt(elevCntrLinePoly.NumberOfVertices, sglCntTR, endBulge, 0, 0);
             }
 
             Polyline clonedLeaderPoly = (Polyline)elevCntrLinePoly.Clone();
@@ -1486,20 +1482,20 @@ namespace SolteNo.CoreClasses
             if (!string.IsNullOrEmpty(this.ObjLayerNameUsedForVoids)) VoidColorIndex = UserData.GetInt(this.ObjLayerNameUsedForVoids + "-VoidColorIndex", VoidColorIndex);
             string OptionalSpiralConnSuffix = UserData.GetString("OptionalSpiralConnSuffix", "");
 
-            bool setTextOverride = false;
+            bool textAtDefault = false;
             // A text point still at its default means the user has not moved it. Only then is
             // FollowConnection honoured; a moved label falls back to FollowView.
-            if (this.TextPoint == this.TextPointDefault) setTextOverride = true;
+            if (this.TextPoint == this.TextPointDefault) textAtDefault = true;
             try
             {
                 vd.SubEntityTraits.Layer = this.TextLayerId;
             }
             catch { }
 
-            bool NumberOverride = false;
+            bool useStackedText = false;
             double TextRotation = this.ManualRotation;
             AutoRotateType ActualAutoRot = this.AutoRotation;
-            if (this.AutoRotation == AutoRotateType.FollowConnection & !setTextOverride) ActualAutoRot = AutoRotateType.FollowView;
+            if (this.AutoRotation == AutoRotateType.FollowConnection & !textAtDefault) ActualAutoRot = AutoRotateType.FollowView;
 
             this.LabelPlaneInt = this.LabelPlane;
 
@@ -1599,8 +1595,7 @@ namespace SolteNo.CoreClasses
 
             mText.Contents = connDualLineTxt;
             double yTentsTmp = mText.ActualHeight;
-            // Despite its name, this holds the stacked form's width.
-            double yTentFMinusLastLine = mText.ActualWidth;
+            double dualLineWidth = mText.ActualWidth;
 
             switch (ActualAutoRot)
             {
@@ -1612,7 +1607,7 @@ namespace SolteNo.CoreClasses
                     switch (ViewQuadrant)
                     {
                         case "FR":
-                            NumberOverride = false;
+                            useStackedText = false;
                             if (xtentsTmp > (VisibleConnWidth) - leaderPlateOffsetDist2)
                             {
                                 TextRotation = 0;
@@ -1628,17 +1623,17 @@ namespace SolteNo.CoreClasses
                             TextRotation = 0;
                             if (yTentsTmp > (VisibleConnWidth) - leaderPlateOffsetDist2)
                             {
-                                NumberOverride = false;
+                                useStackedText = false;
                                 mText.Location = this.LabelPlaneInt.EvaluatePoint(new Point2d(0, (xtentsTmp / 2) + leaderPlateLineLen2));
                             }
                             else
                             {
-                                NumberOverride = true;
-                                mText.Location = this.LabelPlaneInt.EvaluatePoint(new Point2d(0, (yTentFMinusLastLine / 2) + leaderPlateLineLen2));
+                                useStackedText = true;
+                                mText.Location = this.LabelPlaneInt.EvaluatePoint(new Point2d(0, (dualLineWidth / 2) + leaderPlateLineLen2));
                             }
                             break;
                         case "BR":
-                            NumberOverride = false;
+                            useStackedText = false;
                             if (xtentsTmp > (VisibleConnWidth) - leaderPlateOffsetDist2)
                             {
                                 TextRotation = 0;
@@ -1647,11 +1642,11 @@ namespace SolteNo.CoreClasses
                             else
                             {
                                 TextRotation = Math.PI / 2;
-                                mText.Location = this.LabelPlaneInt.EvaluatePoint(new Point2d(0, (yTentFMinusLastLine / 2) + leaderPlateLineLen2));
+                                mText.Location = this.LabelPlaneInt.EvaluatePoint(new Point2d(0, (dualLineWidth / 2) + leaderPlateLineLen2));
                             }
                             break;
                         case "BL":
-                            NumberOverride = false;
+                            useStackedText = false;
                             if (xtentsTmp > (VisibleConnWidth) - leaderPlateOffsetDist2)
                             {
                                 TextRotation = Math.PI;
@@ -1660,24 +1655,24 @@ namespace SolteNo.CoreClasses
                             else
                             {
                                 TextRotation = Math.PI / 2;
-                                mText.Location = this.LabelPlaneInt.EvaluatePoint(new Point2d(0, (yTentFMinusLastLine / 2) + leaderPlateLineLen2));
+                                mText.Location = this.LabelPlaneInt.EvaluatePoint(new Point2d(0, (dualLineWidth / 2) + leaderPlateLineLen2));
                             }
                             break;
                         case "L":
                             TextRotation = Math.PI;
                             if (yTentsTmp > (VisibleConnWidth) - leaderPlateOffsetDist2)
                             {
-                                NumberOverride = false;
+                                useStackedText = false;
                                 mText.Location = this.LabelPlaneInt.EvaluatePoint(new Point2d(0, (xtentsTmp / 2) + leaderPlateLineLen2));
                             }
                             else
                             {
-                                NumberOverride = true;
-                                mText.Location = this.LabelPlaneInt.EvaluatePoint(new Point2d(0, (yTentFMinusLastLine / 2) + leaderPlateLineLen2));
+                                useStackedText = true;
+                                mText.Location = this.LabelPlaneInt.EvaluatePoint(new Point2d(0, (dualLineWidth / 2) + leaderPlateLineLen2));
                             }
                             break;
                         case "FL":
-                            NumberOverride = false;
+                            useStackedText = false;
                             if (xtentsTmp > (VisibleConnWidth) - leaderPlateOffsetDist2)
                             {
                                 TextRotation = Math.PI;
@@ -1686,7 +1681,7 @@ namespace SolteNo.CoreClasses
                             else
                             {
                                 TextRotation = -Math.PI / 2;
-                                mText.Location = this.LabelPlaneInt.EvaluatePoint(new Point2d(0, (yTentFMinusLastLine / 2) + leaderPlateLineLen2));
+                                mText.Location = this.LabelPlaneInt.EvaluatePoint(new Point2d(0, (dualLineWidth / 2) + leaderPlateLineLen2));
                             }
                             break;
                         default:
@@ -1695,7 +1690,7 @@ namespace SolteNo.CoreClasses
                     break;
                 case AutoRotateType.FollowZero:
                 case AutoRotateType.FollowView:
-                    NumberOverride = false;
+                    useStackedText = false;
                     Vector3d planeNormal = this.LabelPlaneInt.Normal;
                     Vector3d devicePlaneUpVector = new Vector3d(this.LabelPlaneInt, new Vector2d(0, 1));
                     // Rotation is the angle from the plane Y axis to the on-plane camera up, less
@@ -1729,7 +1724,7 @@ namespace SolteNo.CoreClasses
 
             // Stacked text is used when the quadrant logic chose it, or whenever ForceVertical is
             // set.
-            if (NumberOverride == true) mText.Contents = connDualLineTxt;
+            if (useStackedText == true) mText.Contents = connDualLineTxt;
             else mText.Contents = connSingleLineTxt;
             if (this.ForceVertical == true) mText.Contents = connDualLineTxt;
             if (string.IsNullOrEmpty(this.MessageText) == false) mText.Contents = Environment.NewLine + mText.Contents + Environment.NewLine + this.MessageText;
@@ -2008,15 +2003,15 @@ namespace SolteNo.CoreClasses
             }
             catch { }
 
-            bool setTextOverride = false;
-            if (this.TextPoint == this.TextPointDefault) setTextOverride = true;
+            bool textAtDefault = false;
+            if (this.TextPoint == this.TextPointDefault) textAtDefault = true;
 
             this.AnnoScaleFactor = Math.Round(1 / this.AnnoScale.Scale, 0) / 48;
             double actualTextHeight = TextHeight48 * this.AnnoScaleFactor;
 
             double TextRotation = this.ManualRotation;
             AutoRotateType ActualAutoRot = this.AutoRotation;
-            if (this.AutoRotation == AutoRotateType.FollowConnection & !setTextOverride) ActualAutoRot = AutoRotateType.FollowView;
+            if (this.AutoRotation == AutoRotateType.FollowConnection & !textAtDefault) ActualAutoRot = AutoRotateType.FollowView;
             this.LabelPlaneInt = this.LabelPlane;
             Vector3d camUp = new Vector3d(0, 1, 0);
 
@@ -2513,51 +2508,51 @@ namespace SolteNo.CoreClasses
             // Example at height 4: r = 0.375, so the disc is 1.5 across.
             double leaderDotRadius = actualTextHeight * 0.09375;
 
-            Polyline arrowPoly = new Polyline();
-            arrowPoly.SetDatabaseDefaults(this.ParentFittingDb);
+            Polyline dotPoly = new Polyline();
+            dotPoly.SetDatabaseDefaults(this.ParentFittingDb);
 
-            arrowPoly.AddVertexAt(arrowPoly.NumberOfVertices, new Point2d(LeaderPoint.X - leaderDotRadius, LeaderPoint.Y), 1, leaderDotRadius * 2, leaderDotRadius * 2);
-            arrowPoly.AddVertexAt(arrowPoly.NumberOfVertices, new Point2d(LeaderPoint.X + leaderDotRadius, LeaderPoint.Y), 1, leaderDotRadius * 2, leaderDotRadius * 2);
-            arrowPoly.AddVertexAt(arrowPoly.NumberOfVertices, new Point2d(LeaderPoint.X - leaderDotRadius, LeaderPoint.Y), 1, leaderDotRadius * 2, leaderDotRadius * 2);
+            dotPoly.AddVertexAt(dotPoly.NumberOfVertices, new Point2d(LeaderPoint.X - leaderDotRadius, LeaderPoint.Y), 1, leaderDotRadius * 2, leaderDotRadius * 2);
+            dotPoly.AddVertexAt(dotPoly.NumberOfVertices, new Point2d(LeaderPoint.X + leaderDotRadius, LeaderPoint.Y), 1, leaderDotRadius * 2, leaderDotRadius * 2);
+            dotPoly.AddVertexAt(dotPoly.NumberOfVertices, new Point2d(LeaderPoint.X - leaderDotRadius, LeaderPoint.Y), 1, leaderDotRadius * 2, leaderDotRadius * 2);
 
-            Polyline clonedArrowPoly = (Polyline)arrowPoly.Clone();
+            Polyline clonedDotPoly = (Polyline)dotPoly.Clone();
             Matrix3d adjustLabelPlaneToWCS = Matrix3d.AlignCoordinateSystem(Point3d.Origin, Vector3d.XAxis, Vector3d.YAxis, Vector3d.ZAxis,
                 this.LabelPlaneInt.EvaluatePoint(new Point2d(0, 0)), new Vector3d(this.LabelPlaneInt, new Vector2d(1, 0)), new Vector3d(this.LabelPlaneInt, new Vector2d(0, 1)), this.LabelPlaneInt.Normal);
 
             LabelUtilities.RemoveScaling(ref adjustLabelPlaneToWCS);
             try
             {
-                clonedArrowPoly.TransformBy(adjustLabelPlaneToWCS);
+                clonedDotPoly.TransformBy(adjustLabelPlaneToWCS);
             }
             catch { }
 
-            clonedArrowPoly.LayerId = this.TextLayerId;
+            clonedDotPoly.LayerId = this.TextLayerId;
             if (this.Voided)
             {
-                clonedArrowPoly.ColorIndex = VoidColorIndex;
+                clonedDotPoly.ColorIndex = VoidColorIndex;
             }
             if (TextColorIndexOverride > 0)
             {
-                clonedArrowPoly.ColorIndex = TextColorIndexOverride;
+                clonedDotPoly.ColorIndex = TextColorIndexOverride;
             }
             if (BurnLabel)
             {
-                btr.AppendEntity(clonedArrowPoly);
-                trans.AddNewlyCreatedDBObject(clonedArrowPoly, true);
+                btr.AppendEntity(clonedDotPoly);
+                trans.AddNewlyCreatedDBObject(clonedDotPoly, true);
             }
             else
             {
                 // Update the graphics (required when outside of Transaction context)
                 if (vd.RegenType == RegenType.AllRegens)
                 {
-                    clonedArrowPoly.ViewportDraw(vd);
+                    clonedDotPoly.ViewportDraw(vd);
                 }
                 else
                 {
-                    vd.Geometry.Draw(clonedArrowPoly);
+                    vd.Geometry.Draw(clonedDotPoly);
                 }
-                clonedArrowPoly.Dispose();
-                arrowPoly.Dispose();
+                clonedDotPoly.Dispose();
+                dotPoly.Dispose();
             }
         }
 
@@ -2594,12 +2589,12 @@ namespace SolteNo.CoreClasses
             double xTent = actualTextHeight * .5;
             double yTent = actualTextHeight * 1.2;
 
-            Point2d actavtp1 = LeaderPoint + (dirVec.Negate() * yTent);
-            Point2d actavtp2 = actavtp1 + (normDir.Negate() * (xTent / 2));
-            Point2d actavtp3 = actavtp1 + (normDir * (xTent / 2));
+            Point2d arrowBaseMid = LeaderPoint + (dirVec.Negate() * yTent);
+            Point2d arrowBaseCorner1 = arrowBaseMid + (normDir.Negate() * (xTent / 2));
+            Point2d arrowBaseCorner2 = arrowBaseMid + (normDir * (xTent / 2));
             Point3d arrowSt1 = new Point3d(LeaderPoint.X, LeaderPoint.Y, 0);
-            Point3d arrowSt2 = new Point3d(actavtp2.X, actavtp2.Y, 0);
-            Point3d arrowSt3 = new Point3d(actavtp3.X, actavtp3.Y, 0);
+            Point3d arrowSt2 = new Point3d(arrowBaseCorner1.X, arrowBaseCorner1.Y, 0);
+            Point3d arrowSt3 = new Point3d(arrowBaseCorner2.X, arrowBaseCorner2.Y, 0);
             // A Solid given three points draws a triangle.
             Solid arrowArr = new Solid(arrowSt1, arrowSt2, arrowSt3);
             arrowArr.SetDatabaseDefaults(this.ParentFittingDb);
@@ -2780,9 +2775,9 @@ namespace SolteNo.CoreClasses
 
             // The circle radius is 0.75 of the rendered "R" height, and the lines stop at that
             // radius.
-            double blockHeight = mText.ActualHeight * .75;
+            double circleRadius = mText.ActualHeight * .75;
 
-            Circle rCircle = new Circle(mText.Location, mText.Normal, blockHeight);
+            Circle rCircle = new Circle(mText.Location, mText.Normal, circleRadius);
             rCircle.SetDatabaseDefaults(this.ParentFittingDb);
             rCircle.LayerId = this.TextLayerId;
 
@@ -2792,8 +2787,8 @@ namespace SolteNo.CoreClasses
             Point3d lineInsPt = new Point3d(endPt.X, endPt.Y, basePt.Z);
             Vector3d lineDir = basePt.GetVectorTo(lineInsPt);
             lineDir = lineDir / lineDir.Length;
-            lineInsPt = lineInsPt + (lineDir.Negate() * blockHeight);
-            endPt = endPt + (lineDir.Negate() * blockHeight);
+            lineInsPt = lineInsPt + (lineDir.Negate() * circleRadius);
+            endPt = endPt + (lineDir.Negate() * circleRadius);
 
             Line line = new Line(basePt, lineInsPt);
             line.SetDatabaseDefaults(this.ParentFittingDb);

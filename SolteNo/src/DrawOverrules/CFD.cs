@@ -15,7 +15,7 @@ namespace SolteNo.DrawOverrules
         /// </summary>
         public static void Draw(SolteNo.SyroDexClasses.DtObject dtObj, Entity ent, ViewportDraw vd)
         {
-            Point3d centerlinePt = Point3d.Origin;
+            Point3d takeOffPt = Point3d.Origin;
 
             //Return if not a valid object:
             if (dtObj == null)
@@ -68,7 +68,7 @@ namespace SolteNo.DrawOverrules
                 if (dtObj.Dims.Option3 == true)
                 {
                     //TakeOff is drawn
-                    centerlinePt = centerlinePt1;
+                    takeOffPt = centerlinePt1;
                 }
                 if (dtObj.Connections[1].ConnContext == SolteNo.SyroDexClasses.DtConnection.DuctConnectionContext.Round) {
                     dtObj.Connections[1].Width = dtObj.Connections[1].Diameter;
@@ -100,10 +100,10 @@ namespace SolteNo.DrawOverrules
             double distance = centerlinePt1.DistanceTo(centerlinePt2);
 
             //Draw the CL using line segments if no take-off point is set:
-            if ((distance > 0) && centerlinePt.Equals(Point3d.Origin))
+            if ((distance > 0) && takeOffPt.Equals(Point3d.Origin))
             {
                 //Move every other space point into left or right position:
-                int side_movement = (int)(spacer_dist);
+                int side_movement = spacer_dist;
 
                 //Start drawing from the middle:
                 double pos = 0;
@@ -127,15 +127,15 @@ namespace SolteNo.DrawOverrules
             }
 
             //Draw circles if a take-off point is set:
-            if (!centerlinePt.Equals(Point3d.Origin))
+            if (!takeOffPt.Equals(Point3d.Origin))
             {
                 // A NaN diameter leaves the take-off with no circles.
                 if (!double.IsNaN(dtObj.Connections[1].Diameter))
                 {
-                    vd.Geometry.Circle(centerlinePt, dtObj.Connections[1].Diameter / 2.0, dtObj.Direction);
+                    vd.Geometry.Circle(takeOffPt, dtObj.Connections[1].Diameter / 2.0, dtObj.Direction);
                     // Three circles one step apart along the direction show the take-off.
-                    vd.Geometry.Circle(centerlinePt + spacer_dist * dtObj.Direction, dtObj.Connections[1].Diameter / 2.0, dtObj.Direction);
-                    vd.Geometry.Circle(centerlinePt + (spacer_dist*2) * dtObj.Direction, dtObj.Connections[1].Diameter / 2.0, dtObj.Direction);
+                    vd.Geometry.Circle(takeOffPt + spacer_dist * dtObj.Direction, dtObj.Connections[1].Diameter / 2.0, dtObj.Direction);
+                    vd.Geometry.Circle(takeOffPt + (spacer_dist*2) * dtObj.Direction, dtObj.Connections[1].Diameter / 2.0, dtObj.Direction);
                 }
             }
 

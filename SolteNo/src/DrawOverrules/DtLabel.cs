@@ -429,11 +429,11 @@ namespace SolteNo.DrawOverrules
 
             // Each point is half the arrow length from the original text point, so the segment
             // stays centred there.
-            Point2d endOfLabel = thisLabel.TextPoint + (baseVec.Negate() * labelLength / 2);
-            Point2d newLabelLoc = thisLabel.TextPoint + (baseVec * labelLength / 2);
+            Point2d arrowTail = thisLabel.TextPoint + (baseVec.Negate() * labelLength / 2);
+            Point2d arrowHead = thisLabel.TextPoint + (baseVec * labelLength / 2);
 
-            thisLabel.TextPoint = endOfLabel;
-            thisLabel.LeaderPoint = newLabelLoc;
+            thisLabel.TextPoint = arrowTail;
+            thisLabel.LeaderPoint = arrowHead;
             return true;
         }
 
@@ -1008,28 +1008,28 @@ namespace SolteNo.DrawOverrules
             //show core dia in chord, not effective dia in displayed full round size
             if (thisLabel.Children != null && thisLabel.Children.ContainsKey("BASEDIAMETER") && thisLabel.Children["BASEDIAMETER"] && !double.IsNaN(dtObj.Dims.Radius1))
             {
-                double tempInsulThickness = dtObj.Dims.Radius1;
-                string tempLiningFraction = "";
+                double tempChordDiameter = dtObj.Dims.Radius1;
+                string tempChordDiameterStr = "";
                 switch (convType)
                 {
                     case ConversionType.Imp_Imp:
                     case ConversionType.Met_Met:
-                        tempLiningFraction = LabelUtilities.GetTextFraction(tempInsulThickness, FractionType.RoundedDecimal, Convert.ToInt32(1 / displayRounding), false);
+                        tempChordDiameterStr = LabelUtilities.GetTextFraction(tempChordDiameter, FractionType.RoundedDecimal, Convert.ToInt32(1 / displayRounding), false);
                         break;
                     case ConversionType.Imp_MetH:
                     case ConversionType.Imp_MetS:
-                        tempInsulThickness = LabelUtilities.ConvertImpMet(tempInsulThickness, convType == ConversionType.Imp_MetS, impToMetDispRounding);
-                        tempLiningFraction = LabelUtilities.GetTextFraction(tempInsulThickness, FractionType.RoundedDecimal, Convert.ToInt32(1 / displayRounding), false);
+                        tempChordDiameter = LabelUtilities.ConvertImpMet(tempChordDiameter, convType == ConversionType.Imp_MetS, impToMetDispRounding);
+                        tempChordDiameterStr = LabelUtilities.GetTextFraction(tempChordDiameter, FractionType.RoundedDecimal, Convert.ToInt32(1 / displayRounding), false);
                         break;
                     case ConversionType.Met_ImpH:
                     case ConversionType.Met_ImpS:
-                        tempInsulThickness = LabelUtilities.ConvertMetImp(tempInsulThickness, convType == ConversionType.Met_ImpS, metToImpDispRounding);
-                        tempLiningFraction = LabelUtilities.GetTextFraction(tempInsulThickness, FractionType.RoundedDecimal, Convert.ToInt32(1 / displayRounding), false);
+                        tempChordDiameter = LabelUtilities.ConvertMetImp(tempChordDiameter, convType == ConversionType.Met_ImpS, metToImpDispRounding);
+                        tempChordDiameterStr = LabelUtilities.GetTextFraction(tempChordDiameter, FractionType.RoundedDecimal, Convert.ToInt32(1 / displayRounding), false);
                         break;
                 }
-                if (!string.IsNullOrEmpty(tempLiningFraction))
+                if (!string.IsNullOrEmpty(tempChordDiameterStr))
                 {
-                    thisLabel.TextValue = thisLabel.TextValue + "/" + tempLiningFraction + FontHelper.Diameter(LabelUtilities.CurrEnablerFont);
+                    thisLabel.TextValue = thisLabel.TextValue + "/" + tempChordDiameterStr + FontHelper.Diameter(LabelUtilities.CurrEnablerFont);
 
                 }
 

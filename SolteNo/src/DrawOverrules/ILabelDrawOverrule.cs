@@ -112,12 +112,12 @@ namespace SolteNo.DrawOverrules
                 return;
             }
 
-            string exc = "";
+            string cmd = "";
             if (AcUtilities.ActiveDoc != null)
             {
-                exc = AcUtilities.ActiveDoc.CommandInProgress;
+                cmd = AcUtilities.ActiveDoc.CommandInProgress;
             }
-            if (exc.ToUpper() == "WBLOCK") { return; }
+            if (cmd.ToUpper() == "WBLOCK") { return; }
             base.ViewportDraw(drawable, vd);
 
 
@@ -148,12 +148,12 @@ namespace SolteNo.DrawOverrules
                     Point3d upLeft = new Point3d(0, totalLength, 0);
                     Solid plane = new Solid(lowCorner, lowRight, upLeft, upRight);
 
-                    Vector3d fromBotToTop = topCntr.GetVectorTo(botCntr); fromBotToTop = fromBotToTop.GetNormal();
+                    Vector3d fromTopToBot = topCntr.GetVectorTo(botCntr); fromTopToBot = fromTopToBot.GetNormal();
                     Vector3d fromLocToStart = topCntr.GetVectorTo(start); fromLocToStart = fromLocToStart.GetNormal();
 
                     Matrix3d tform = Matrix3d.AlignCoordinateSystem(
                         Point3d.Origin, Vector3d.XAxis, Vector3d.YAxis, Vector3d.ZAxis,
-                        topCntr, fromBotToTop, fromLocToStart, Vector3d.ZAxis);
+                        topCntr, fromTopToBot, fromLocToStart, Vector3d.ZAxis);
                     plane.TransformBy(tform);
 
                     plane.LayerId = opening.LayerID;
@@ -191,7 +191,7 @@ namespace SolteNo.DrawOverrules
 
             AnnotationScale annoScale = null;
 
-            bool usrDatCheck = true;
+            bool textLayerVisible = true;
             // need to check if cached values need to be updated
             if (UserData.GetBoolean("UserDataRequiresUpdate", true))
             {
@@ -245,7 +245,7 @@ namespace SolteNo.DrawOverrules
                             if (check != null)
                             {
                                 if (check.IsOff || check.IsFrozen || check.IsHidden)
-                                { usrDatCheck = false; }
+                                { textLayerVisible = false; }
                             }
                         }
                         tr.Commit();
@@ -262,7 +262,7 @@ namespace SolteNo.DrawOverrules
             // voided. A part with no Status property is never voided.
             if (part.Props.ContainsKey("Status"))
             {
-                string stat = (string)part.Props["Status"];
+                string stat = part.Props["Status"];
                 switch (stat.ToUpper())
                 {
                     case "UNDEFINED":
@@ -288,7 +288,7 @@ namespace SolteNo.DrawOverrules
                 try
                 {
                     //only the number label is drawn while the text layer is hidden
-                    if (!usrDatCheck && lbl.LabelName != "NUMBER") { continue; }
+                    if (!textLayerVisible && lbl.LabelName != "NUMBER") { continue; }
 
                     #region LabelParams
                     lbl.ParentFittingDb = HostApplicationServices.WorkingDatabase;

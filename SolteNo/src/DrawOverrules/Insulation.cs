@@ -70,8 +70,8 @@ namespace SolteNo.DrawOverrules
                 default:
                     break;
             }
-            // insulatedDuct is assigned at 20, so this block runs for every type, including when
-            // no builder added geometry.
+            // insulatedDuct is assigned a new Solid3d at the top of Draw, so this block runs for
+            // every type, including when no builder added geometry.
             if (insulatedDuct != null)
             {
                 insulatedDuct.Linetype = "DOT2";
@@ -180,15 +180,15 @@ namespace SolteNo.DrawOverrules
                 double startAngle1 = v1.GetAngleTo(N1, arcAxis.Negate());
                 double endAngle1 = v2.GetAngleTo(N1, arcAxis.Negate());
                 Arc arc1 = new Arc(pnt3, arcAxis, radius1, startAngle1, endAngle1);
-                double arc1Radius = Connection1W + radius1;
-                Point3d arc2Start = new Point3d();
+                double arc2Radius = Connection1W + radius1;
+                Point3d arc2Center = new Point3d();
                 Arc arc2 = null;
                 Line topLine = null;
                 // The wider end decides which corner the outer arc is built from. When widths are
                 // equal this branch runs with no top line.
                 if (Connection1W >= Connection2W)
                 {
-                    arc1Radius = Connection2W + radius1;
+                    arc2Radius = Connection2W + radius1;
                     #region Get Distances
                     double Cos1 = 0.0;
                     double Tan1 = 0.0;
@@ -206,19 +206,19 @@ namespace SolteNo.DrawOverrules
                         // runs out to the far side of connection 2. With Connection1W 300,
                         // Connection2W 200, radius1 100 and angle1 45: (300 / 0.7071 - 300 - 100)
                         // / 1 / 0.4142 = 58.57.
-                        arc1Radius = (((Connection2W + radius1) / Cos1) - Connection1W - radius1) / Tan1 / Tan1Half;
+                        arc2Radius = (((Connection2W + radius1) / Cos1) - Connection1W - radius1) / Tan1 / Tan1Half;
                     }
                     #endregion
-                    arc2Start = pnt1 + (connector1Normal * arc1Radius);
-                    Vector3d v3 = arc2Start.GetVectorTo(pnt1);
+                    arc2Center = pnt1 + (connector1Normal * arc2Radius);
+                    Vector3d v3 = arc2Center.GetVectorTo(pnt1);
                     Vector3d v4 = v3.RotateBy(-(angle1 * Math.PI / 180), normalVec);
-                    Point3d pnt1ArcEnd = arc2Start + v4;
-                    arc2 = new Arc(arc2Start, arcAxis, arc1Radius, startAngle1, endAngle1);
+                    Point3d pnt1ArcEnd = arc2Center + v4;
+                    arc2 = new Arc(arc2Center, arcAxis, arc2Radius, startAngle1, endAngle1);
                     topLine = new Line(pnt1ArcEnd, pnt5);
                 }
                 else if (Connection1W < Connection2W)
                 {
-                    arc1Radius = Connection1W + radius1;
+                    arc2Radius = Connection1W + radius1;
                     if (angle1 < 90)
                     {
                         double angle1Rads = angle1 * (Math.PI / 180);
@@ -228,18 +228,18 @@ namespace SolteNo.DrawOverrules
                         // Mirror of the narrowing formula with the two widths swapped. The arc is
                         // then hung off connection 2's far corner (pnt5) instead of connection 1's
                         // corner.
-                        arc1Radius = (((Connection1W + radius1) / Cos2) - Connection2W - radius1) / Tan2 / Tan2Half;
+                        arc2Radius = (((Connection1W + radius1) / Cos2) - Connection2W - radius1) / Tan2 / Tan2Half;
                     }
 
                     Vector3d tempV5 = (pnt5.GetVectorTo(pnt4));
                     tempV5 = tempV5.DivideBy(tempV5.Length);
-                    arc2Start = pnt5 + (tempV5 * arc1Radius);
-                    Vector3d v3 = arc2Start.GetVectorTo(pnt5);
+                    arc2Center = pnt5 + (tempV5 * arc2Radius);
+                    Vector3d v3 = arc2Center.GetVectorTo(pnt5);
                     Vector3d v4 = v3.RotateBy(angle1 * (Math.PI / 180), normalVec);
-                    Point3d pnt5ArcEnd = arc2Start + v4;
+                    Point3d pnt5ArcEnd = arc2Center + v4;
                     // Normal reversed for this arc so the same start and end angles sweep the
                     // needed side when it hangs from pnt5.
-                    arc2 = new Arc(arc2Start, normalVec.Negate(), arc1Radius, startAngle1, endAngle1);//Reversed the normal of this arc so it works in both situations
+                    arc2 = new Arc(arc2Center, normalVec.Negate(), arc2Radius, startAngle1, endAngle1);//Reversed the normal of this arc so it works in both situations
                     topLine = new Line(pnt5ArcEnd, pnt1);
                 }
                 DBObjectCollection dbObjCol1 = new DBObjectCollection();
@@ -288,11 +288,11 @@ namespace SolteNo.DrawOverrules
                     connector1Normal = connector1Normal.DivideBy(connector1Normal.Length);
                     // A positive offset uses a slab 1 unit thick. A negative offset grows it to 1
                     // + 2|offset|, so -10 gives 21.
-                    double sign = offsetBottom1 > 0 ? 1 : 1 + (2 * Math.Abs(offsetBottom1));
+                    double slabThickness = offsetBottom1 > 0 ? 1 : 1 + (2 * Math.Abs(offsetBottom1));
                     Point3d zeroSidePoint1 = zeroPoint + (connector1Vector * straight1) + (connector1Normal * ((Connection1W / 2) + (bitInMM))) + (normalVec.Negate() * (Connection1H / 2));
-                    Point3d zeroSidepoint2 = zeroSidePoint1 + normalVec.Negate() * sign;
+                    Point3d zeroSidepoint2 = zeroSidePoint1 + normalVec.Negate() * slabThickness;
                     pnt1 = zeroSidepoint2 + connector1Normal.Negate() * (maxConnecWidth + (bitInMM * 2));
-                    pnt2 = pnt1 + (normalVec * (sign));
+                    pnt2 = pnt1 + (normalVec * (slabThickness));
 
                     Point3dCollection ptsColl2 = new Point3dCollection();
                     ptsColl2.Add(zeroSidePoint1);
@@ -301,7 +301,7 @@ namespace SolteNo.DrawOverrules
                     ptsColl2.Add(pnt2);
                     Polyline3d polyLine2 = new Polyline3d(Poly3dType.SimplePoly, ptsColl2, true);
 
-                    Point3d curveCenter = zeroSidePoint1 + ((normalVec.Negate() * sign) / 2);
+                    Point3d curveCenter = zeroSidePoint1 + ((normalVec.Negate() * slabThickness) / 2);
                     Point3d trimCenter = curveCenter + (connector1Normal * (radius1 - bitInMM));
                     Vector3d v2ch = trimCenter.GetVectorTo(curveCenter);
                     Vector3d v3ch = v2ch.RotateBy(-angle1 * (Math.PI / 180), normalVec);
@@ -352,8 +352,8 @@ namespace SolteNo.DrawOverrules
                     // Subtracting the result cuts the bottom face into a ramp that follows the
                     // bend.
                     solidToSubtract.CreateLoftedSolid(polyColl1, arc1Coll, null, new LoftOptions());
-                    // Subtraction must follow the main extrusion at 225; before that solidOut has
-                    // no body to cut.
+                    // Subtraction must follow the main extrusion (ExtrudeAlongPath of r1); before
+                    // that solidOut has no body to cut.
                     solidOut.BooleanOperation(BooleanOperationType.BoolSubtract, solidToSubtract);
 
                     #region Cleanup useless variables garbage collect
@@ -370,16 +370,16 @@ namespace SolteNo.DrawOverrules
 
                 }
                 // Same cut for the top face, driven by OB2 instead of offsetBottom1. The slab
-                // starts sign above the top face so it grows downward into the duct.
+                // starts slabThickness above the top face so it grows downward into the duct.
                 if (OB2 != 0)
                 {
                     double maxConnecWidth = Math.Max(Connection1W, Connection2W);
                     connector1Normal = connector1Normal.DivideBy(connector1Normal.Length);
-                    double sign = OB2 > 0 ? 1 : 1 + (2 * Math.Abs(OB2));
-                    Point3d zeroSidePoint1 = zeroPoint + (connector1Vector * straight1) + (connector1Normal * ((Connection1W / 2) + (bitInMM))) + (normalVec * (Connection1H / 2 + sign));
-                    Point3d zeroSidepoint2 = zeroSidePoint1 + normalVec.Negate() * sign;
+                    double slabThickness = OB2 > 0 ? 1 : 1 + (2 * Math.Abs(OB2));
+                    Point3d zeroSidePoint1 = zeroPoint + (connector1Vector * straight1) + (connector1Normal * ((Connection1W / 2) + (bitInMM))) + (normalVec * (Connection1H / 2 + slabThickness));
+                    Point3d zeroSidepoint2 = zeroSidePoint1 + normalVec.Negate() * slabThickness;
                     pnt1 = zeroSidepoint2 + connector1Normal.Negate() * (maxConnecWidth + (bitInMM * 2));
-                    pnt2 = pnt1 + (normalVec * (sign));
+                    pnt2 = pnt1 + (normalVec * (slabThickness));
 
                     Point3dCollection ptsColl2 = new Point3dCollection();
                     ptsColl2.Add(zeroSidePoint1);
@@ -388,7 +388,7 @@ namespace SolteNo.DrawOverrules
                     ptsColl2.Add(pnt2);
                     Polyline3d polyLine2 = new Polyline3d(Poly3dType.SimplePoly, ptsColl2, true);
 
-                    Point3d curveCenter = zeroSidePoint1 + ((normalVec.Negate() * sign) / 2);
+                    Point3d curveCenter = zeroSidePoint1 + ((normalVec.Negate() * slabThickness) / 2);
                     Point3d trimCenter = curveCenter + (connector1Normal * (radius1 - bitInMM));
                     Vector3d v2ch = trimCenter.GetVectorTo(curveCenter);
                     Vector3d v3ch = v2ch.RotateBy(-angle1 * (Math.PI / 180), normalVec);
@@ -533,14 +533,14 @@ namespace SolteNo.DrawOverrules
                 Vector3d connector1Vector = dtObj.Direction;
                 //Connection 1
                 double connec1W = dtObj.Connections[1].Width;
-                double conneWDiff = dtObj.Connections[2].Width;
+                double connec2W = dtObj.Connections[2].Width;
                 double connec1H = dtObj.Connections[1].Depth;
                 double connec2H = dtObj.Connections[2].Depth;
                 //Longitudinal
                 double offsetRight = dtObj.Dims.OffsetRight1;
                 // Side room left beside connection 2. With connec1W 400, offsetRight 100 and
-                // conneWDiff 300, it is 0.
-                double offsetRightDiff = connec1W - offsetRight - conneWDiff;
+                // connec2W 300, it is 0.
+                double offsetRightDiff = connec1W - offsetRight - connec2W;
                 //Vertical
                 double offsetBottom = dtObj.Dims.OffsetBottom1;
                 double offsetBottomDiff = connec1H - offsetBottom - connec2H;
@@ -557,14 +557,14 @@ namespace SolteNo.DrawOverrules
                     double temp = connec1W;
                     connec1W = connec1H;
                     connec1H = temp;
-                    double temp2 = conneWDiff;
-                    conneWDiff = connec2H;
+                    double temp2 = connec2W;
+                    connec2W = connec2H;
                     connec2H = temp2;
                     normalVec = normalVec.RotateBy(Math.PI / 2, connector1Vector);
                     offsetRight = offsetBottom;
                     offsetBottom = 0;
                     offsetBottomDiff = connec1H - offsetBottom - connec2H;
-                    offsetRightDiff = connec1W - offsetRight - conneWDiff;
+                    offsetRightDiff = connec1W - offsetRight - connec2W;
                 }
                 // For a negative side offset the normal is flipped and each offset is swapped with
                 // its remainder, so the shift is always to the same side in plan.
@@ -590,7 +590,7 @@ namespace SolteNo.DrawOverrules
                 // The far end sits the full length ahead and offsetRight to the side.
                 Vector3d vecLong = connector1Vector * (straight1 + straight2 + length1) + (connector1Normal.Negate() * offsetRight);
                 Point3d pntC1 = pntA1 + vecLong;
-                Point3d pntC2 = pntC1 + (connector1Normal.Negate() * conneWDiff);
+                Point3d pntC2 = pntC1 + (connector1Normal.Negate() * connec2W);
                 Point3d pntD1 = pntC2 + connector1Vector.Negate() * straight2;
                 Point3d pntE1 = pntC1 + connector1Vector.Negate() * straight2;
                 #endregion
@@ -599,12 +599,12 @@ namespace SolteNo.DrawOverrules
                 Point3d pntY1; Point3d pntY2; Point3d pntY3; Point3d pntY4;
                 Point3d pntArc1; Point3d pntArc2; Point3d pntArc3; Point3d pntArc4;
                 // The narrower end's half width sets the centreline the S-curve arcs follow.
-                if (connec1W >= conneWDiff)
+                if (connec1W >= connec2W)
                 {
                     #region Offset frame square calculation
-                    pntMid3 = pntB1 + connector1Normal.Negate() * (conneWDiff / 2);
-                    pntMid1 = pntB2 + connector1Normal * (conneWDiff / 2);
-                    pntMid2 = pntD1 + connector1Normal * (conneWDiff / 2);
+                    pntMid3 = pntB1 + connector1Normal.Negate() * (connec2W / 2);
+                    pntMid1 = pntB2 + connector1Normal * (connec2W / 2);
+                    pntMid2 = pntD1 + connector1Normal * (connec2W / 2);
                     // A quarter of the way along the centreline, projected at right angles onto
                     // the end plane, gives the centre of the first arc. Two arcs with this
                     // construction meet at mid-length to form the S.
@@ -937,7 +937,7 @@ namespace SolteNo.DrawOverrules
                 double straight3 = dtObj.Dims.Straight3;
                 // The value is in degrees, capped at 90. It is converted to radians where it is
                 // used.
-                double radianAngle = dtObj.Dims.Angle1 < 90 ? dtObj.Dims.Angle1 : 90;
+                double angleDegrees = dtObj.Dims.Angle1 < 90 ? dtObj.Dims.Angle1 : 90;
                 double offsetBottom2 = dtObj.Dims.OffsetBottom2;
                 double C2H_CutOff_CenterBranch = C1H - offsetBottom2 - C3H;
                 double offsetBottom1 = dtObj.Dims.OffsetBottom1;
@@ -959,7 +959,7 @@ namespace SolteNo.DrawOverrules
                 Point3d pntB2 = pntA2 + connector1Vector * straight1;
                 Point3d pntC1 = pntB1 + connector1Normal * radius1;
                 Vector3d vectC1 = pntC1.GetVectorTo(pntB1);
-                Vector3d vectC2 = vectC1.RotateBy(-radianAngle * (Math.PI / 180), normalVec);
+                Vector3d vectC2 = vectC1.RotateBy(-angleDegrees * (Math.PI / 180), normalVec);
                 Point3d pntC2 = pntC1 + vectC2;
                 Vector3d vecColOffset = vectC2.DivideBy(vectC2.Length);
                 //D2 is the center of the inside arc of the center branch
@@ -1026,8 +1026,7 @@ namespace SolteNo.DrawOverrules
                 double arcParamHeight = C2H_CutOff_CenterBranch / 8;
                 for (int i = 0; i <= 8; i++)
                 {
-                    Point3d tempPNts = arcMain1.GetPointAtParameter(arcMain1.EndParam - (arcParam * i)) + normalVec.Negate() * (arcParamHeight * i);
-                    arcPC1.Add(tempPNts);
+                    arcPC1.Add(arcMain1.GetPointAtParameter(arcMain1.EndParam - (arcParam * i)) + normalVec.Negate() * (arcParamHeight * i));
                 }
                 // A degree-2 spline fitted through the 9 samples gives a helical-looking rail that
                 // loft can follow.
@@ -1039,14 +1038,14 @@ namespace SolteNo.DrawOverrules
                 arcParamHeight = C2H_CutOff_CenterBranch / 8;
                 for (int i = 0; i <= 8; i++)
                 {
-                    Point3d tempPNts = arc1.GetPointAtParameter(arc1.EndParam - (arcParam * i)) + normalVec.Negate() * (arcParamHeight * i);
-                    arcPC1.Add(tempPNts);
+                    arcPC1.Add(arc1.GetPointAtParameter(arc1.EndParam - (arcParam * i)) + normalVec.Negate() * (arcParamHeight * i));
                 }
                 Spline splineB1 = new Spline(arcPC1, 2, 0);
 
 
-                // The arcs were raised to the top face at 879. Moving them down by the full C1H
-                // puts them on the bottom face for the lower rails.
+                // The arcs were raised to the top face by C1H / 2 before the upper rails were
+                // sampled. Moving them down by the full C1H puts them on the bottom face for the
+                // lower rails.
                 mtx = Matrix3d.Displacement(normalVec.Negate() * (C1H));
                 arcMain1.TransformBy(mtx);
                 arcPC1.Clear();
@@ -1056,8 +1055,7 @@ namespace SolteNo.DrawOverrules
                 arcParamHeight = offsetBottom2 / 8;
                 for (int i = 0; i <= 8; i++)
                 {
-                    Point3d tempPNts = arcMain1.GetPointAtParameter(arcMain1.EndParam - (arcParam * i)) + normalVec * (arcParamHeight * i);
-                    arcPC1.Add(tempPNts);
+                    arcPC1.Add(arcMain1.GetPointAtParameter(arcMain1.EndParam - (arcParam * i)) + normalVec * (arcParamHeight * i));
                 }
                 Spline splineA2 = new Spline(arcPC1, 2, 0);
                 arcPC1.Clear();
@@ -1067,8 +1065,7 @@ namespace SolteNo.DrawOverrules
                 arcParamHeight = offsetBottom2 / 8;
                 for (int i = 0; i <= 8; i++)
                 {
-                    Point3d tempPNts = arc1.GetPointAtParameter(arc1.EndParam - (arcParam * i)) + normalVec * (arcParamHeight * i);
-                    arcPC1.Add(tempPNts);
+                    arcPC1.Add(arc1.GetPointAtParameter(arc1.EndParam - (arcParam * i)) + normalVec * (arcParamHeight * i));
                 }
                 Spline splineB2 = new Spline(arcPC1, 2, 0);
                 #endregion
@@ -1085,13 +1082,13 @@ namespace SolteNo.DrawOverrules
                 arcPC1.Add(splineB2.EndPoint);
                 arcPC1.Add(splineA2.EndPoint);
                 Polyline3d ptEnd = new Polyline3d(Poly3dType.SimplePoly, arcPC1, true);
-                Polyline3d[] pathCol = { ptStart, ptEnd };
+                Polyline3d[] crossSections = { ptStart, ptEnd };
                 Entity[] entCol1 = { splineA1, splineB1, splineB2, splineA2 };
                 // The loft only runs when both closed sections are flat. Otherwise this part of
                 // the body is skipped and nothing is reported.
                 if ((ptStart.IsPlanar & ptEnd.IsPlanar))
                 {
-                    solidOut.CreateLoftedSolid(pathCol, entCol1, null, new LoftOptions());
+                    solidOut.CreateLoftedSolid(crossSections, entCol1, null, new LoftOptions());
                 }
                 #region GarbageCollect
                 ptStart.Dispose();
@@ -1125,14 +1122,14 @@ namespace SolteNo.DrawOverrules
                 arcPC1.Add(pntH4);
                 arcPC1.Add(pntH2);
                 Polyline3d ptEnd2 = new Polyline3d(Poly3dType.SimplePoly, arcPC1, true);
-                pathCol = new Polyline3d[] { ptStart2, ptEnd2 };
+                crossSections = new Polyline3d[] { ptStart2, ptEnd2 };
                 // Two rails, top-inner and bottom-outer, steer the loft from the straight end to
                 // connection 2.
                 Line[] guideLines = { new Line(pntTop3, pntH3), new Line(pntBot2, pntH2) };
                 Solid3d loftedSolid = new Solid3d();
                 if ((ptStart2.IsPlanar & ptEnd2.IsPlanar))
                 {
-                    loftedSolid.CreateLoftedSolid(pathCol, guideLines, null, new LoftOptions());
+                    loftedSolid.CreateLoftedSolid(crossSections, guideLines, null, new LoftOptions());
                     solidOut.BooleanOperation(BooleanOperationType.BoolUnite, loftedSolid);
                 }
                 #region GarbageCollect
@@ -1154,10 +1151,10 @@ namespace SolteNo.DrawOverrules
                 arcPC1.Add(pntBot2);
                 arcPC1.Add(pntBot3);
                 Polyline3d ptEnd3 = new Polyline3d(Poly3dType.SimplePoly, arcPC1, true);
-                pathCol = new Polyline3d[] { ptStart3, ptEnd3 };
+                crossSections = new Polyline3d[] { ptStart3, ptEnd3 };
                 entCol1 = new Entity[] { new Line(pntTop1, pntBot1), new Line(pntTop2, pntBot2), new Line(pntTop3, pntBot3) };
                 loftedSolid = new Solid3d();
-                loftedSolid.CreateLoftedSolid(pathCol, entCol1, null, new LoftOptions());
+                loftedSolid.CreateLoftedSolid(crossSections, entCol1, null, new LoftOptions());
                 entCol1[0].Dispose();
                 entCol1[1].Dispose();
                 entCol1[2].Dispose();
@@ -1275,8 +1272,8 @@ namespace SolteNo.DrawOverrules
                 double straight2 = dtObj.Dims.Straight2;
                 double straight3 = dtObj.Dims.Straight3;
                 double straight4 = dtObj.Dims.Straight4;
-                double radian1 = dtObj.Dims.Angle1;
-                double radian2 = dtObj.Dims.Angle2;
+                double angle1Deg = dtObj.Dims.Angle1;
+                double angle2Deg = dtObj.Dims.Angle2;
                 double offsetBottom2 = dtObj.Dims.OffsetBottom2;
                 // Gap left above connection 3 when it is offsetBottom2 up from connection 1's
                 // bottom. With C1H 400, offsetBottom2 50 and C3H 300, the gap is 50.
@@ -1297,7 +1294,7 @@ namespace SolteNo.DrawOverrules
                 Point3d pntB2 = pntA2 + connector1Vector * straight1;
                 Point3d pntC1 = pntB1 + connector1Normal * radius2;
                 Vector3d vectC1 = pntC1.GetVectorTo(pntB1);
-                Vector3d vectC2 = vectC1.RotateBy(-radian2 * (Math.PI / 180), normalVec);
+                Vector3d vectC2 = vectC1.RotateBy(-angle2Deg * (Math.PI / 180), normalVec);
                 Point3d pntC2 = pntC1 + vectC2;
                 Vector3d vecColOffset = vectC2.DivideBy(vectC2.Length);
                 //D2 is the center of the inside arc of the center branch
@@ -1310,7 +1307,7 @@ namespace SolteNo.DrawOverrules
                 Vector3d vectE1 = pntE1.GetVectorTo(pntB2);
                 // Positive rotation here, against negative for the left branch, mirrors the right
                 // branch across connection 1's axis.
-                Vector3d vectE2 = vectE1.RotateBy(radian1 * (Math.PI / 180), normalVec);
+                Vector3d vectE2 = vectE1.RotateBy(angle1Deg * (Math.PI / 180), normalVec);
                 Point3d pntE2 = pntE1 + vectE2;
                 Vector3d vecColOffset2 = vectE2.DivideBy(vectE2.Length);
                 //F2 is the center of the inside arc of the right branch
@@ -1391,8 +1388,7 @@ namespace SolteNo.DrawOverrules
                 double arcParamHeight = C2D_WithBottomOffset / 8;
                 for (int i = 0; i <= 8; i++)
                 {
-                    Point3d tempPNts = arcMain1.GetPointAtParameter(arcMain1.EndParam - (arcParam * i)) + normalVec.Negate() * (arcParamHeight * i);
-                    arcPC1.Add(tempPNts);
+                    arcPC1.Add(arcMain1.GetPointAtParameter(arcMain1.EndParam - (arcParam * i)) + normalVec.Negate() * (arcParamHeight * i));
                 }
                 Spline splineA1 = new Spline(arcPC1, 2, 0);
                 arcPC1.Clear();
@@ -1402,8 +1398,7 @@ namespace SolteNo.DrawOverrules
                 arcParamHeight = C2D_WithBottomOffset / 8;
                 for (int i = 0; i <= 8; i++)
                 {
-                    Point3d tempPNts = arc1.GetPointAtParameter(arc1.EndParam - (arcParam * i)) + normalVec.Negate() * (arcParamHeight * i);
-                    arcPC1.Add(tempPNts);
+                    arcPC1.Add(arc1.GetPointAtParameter(arc1.EndParam - (arcParam * i)) + normalVec.Negate() * (arcParamHeight * i));
                 }
                 Spline splineB1 = new Spline(arcPC1, 2, 0);
                 arcPC1.Clear();
@@ -1416,8 +1411,7 @@ namespace SolteNo.DrawOverrules
                     // The right-hand arc turns the opposite way, so it is sampled from StartParam
                     // forward. This makes its spline start at the shared junction end, as the
                     // splines from arcMain1 do.
-                    Point3d tempPNts = arcMain2.GetPointAtParameter(arcMain2.StartParam + (arcParam * i)) + normalVec.Negate() * (arcParamHeight * i);
-                    arcPC1.Add(tempPNts);
+                    arcPC1.Add(arcMain2.GetPointAtParameter(arcMain2.StartParam + (arcParam * i)) + normalVec.Negate() * (arcParamHeight * i));
                 }
                 Spline splineC1 = new Spline(arcPC1, 2, 0);
                 arcPC1.Clear();
@@ -1427,8 +1421,7 @@ namespace SolteNo.DrawOverrules
                 arcParamHeight = C1D_WithBottomOffset / 8;
                 for (int i = 0; i <= 8; i++)
                 {
-                    Point3d tempPNts = arc2.GetPointAtParameter(arc2.StartParam + (arcParam * i)) + normalVec.Negate() * (arcParamHeight * i);
-                    arcPC1.Add(tempPNts);
+                    arcPC1.Add(arc2.GetPointAtParameter(arc2.StartParam + (arcParam * i)) + normalVec.Negate() * (arcParamHeight * i));
                 }
                 Spline splineD1 = new Spline(arcPC1, 2, 0);
 
@@ -1441,8 +1434,7 @@ namespace SolteNo.DrawOverrules
                 arcParamHeight = offsetBottom2 / 8;
                 for (int i = 0; i <= 8; i++)
                 {
-                    Point3d tempPNts = arcMain1.GetPointAtParameter(arcMain1.EndParam - (arcParam * i)) + normalVec * (arcParamHeight * i);
-                    arcPC1.Add(tempPNts);
+                    arcPC1.Add(arcMain1.GetPointAtParameter(arcMain1.EndParam - (arcParam * i)) + normalVec * (arcParamHeight * i));
                 }
                 Spline splineA2 = new Spline(arcPC1, 2, 0);
                 arcPC1.Clear();
@@ -1452,8 +1444,7 @@ namespace SolteNo.DrawOverrules
                 arcParamHeight = offsetBottom2 / 8;
                 for (int i = 0; i <= 8; i++)
                 {
-                    Point3d tempPNts = arc1.GetPointAtParameter(arc1.EndParam - (arcParam * i)) + normalVec * (arcParamHeight * i);
-                    arcPC1.Add(tempPNts);
+                    arcPC1.Add(arc1.GetPointAtParameter(arc1.EndParam - (arcParam * i)) + normalVec * (arcParamHeight * i));
                 }
                 Spline splineB2 = new Spline(arcPC1, 2, 0);
                 arcPC1.Clear();
@@ -1463,8 +1454,7 @@ namespace SolteNo.DrawOverrules
                 arcParamHeight = offsetBottom1 / 8;
                 for (int i = 0; i <= 8; i++)
                 {
-                    Point3d tempPNts = arcMain2.GetPointAtParameter(arcMain2.StartParam + (arcParam * i)) + normalVec * (arcParamHeight * i);
-                    arcPC1.Add(tempPNts);
+                    arcPC1.Add(arcMain2.GetPointAtParameter(arcMain2.StartParam + (arcParam * i)) + normalVec * (arcParamHeight * i));
                 }
                 Spline splineC2 = new Spline(arcPC1, 2, 0);
                 arcPC1.Clear();
@@ -1474,8 +1464,7 @@ namespace SolteNo.DrawOverrules
                 arcParamHeight = offsetBottom1 / 8;
                 for (int i = 0; i <= 8; i++)
                 {
-                    Point3d tempPNts = arc2.GetPointAtParameter(arc2.StartParam + (arcParam * i)) + normalVec * (arcParamHeight * i);
-                    arcPC1.Add(tempPNts);
+                    arcPC1.Add(arc2.GetPointAtParameter(arc2.StartParam + (arcParam * i)) + normalVec * (arcParamHeight * i));
                 }
                 Spline splineD2 = new Spline(arcPC1, 2, 0);
                 #endregion
@@ -1492,13 +1481,13 @@ namespace SolteNo.DrawOverrules
                 arcPC1.Add(splineB2.EndPoint);
                 arcPC1.Add(splineA2.EndPoint);
                 Polyline3d ptEnd = new Polyline3d(Poly3dType.SimplePoly, arcPC1, true);
-                Polyline3d[] pathCol = { ptStart, ptEnd };
+                Polyline3d[] crossSections = { ptStart, ptEnd };
                 // Guide order (A1, B1, A2, B2) differs from the section point order (A1, B1, B2,
                 // A2). Loft matches guides to the section edges.
                 Entity[] entCol1 = { splineA1, splineB1, splineA2, splineB2 };
                 if (ptStart.IsPlanar && ptEnd.IsPlanar)
                 {
-                    solidOut.CreateLoftedSolid(pathCol, entCol1, null, new LoftOptions());
+                    solidOut.CreateLoftedSolid(crossSections, entCol1, null, new LoftOptions());
                 }
                 ptStart.Dispose();
                 ptEnd.Dispose();
@@ -1516,12 +1505,12 @@ namespace SolteNo.DrawOverrules
                 arcPC1.Add(splineD2.EndPoint);
                 arcPC1.Add(splineC2.EndPoint);
                 Polyline3d ptEnda = new Polyline3d(Poly3dType.SimplePoly, arcPC1, true);
-                pathCol = new Polyline3d[] { ptStarta, ptEnda };
+                crossSections = new Polyline3d[] { ptStarta, ptEnda };
                 entCol1 = new Entity[] { splineC1, splineD1, splineC2, splineD2 };
                 Solid3d loftedSolid = new Solid3d();
                 if (ptStarta.IsPlanar && ptEnda.IsPlanar)
                 {
-                    loftedSolid.CreateLoftedSolid(pathCol, entCol1, null, new LoftOptions());
+                    loftedSolid.CreateLoftedSolid(crossSections, entCol1, null, new LoftOptions());
                     solidOut.BooleanOperation(BooleanOperationType.BoolUnite, loftedSolid);
                 }
                 ptStarta.Dispose();
@@ -1541,12 +1530,12 @@ namespace SolteNo.DrawOverrules
                 arcPC1.Add(splineD2.StartPoint);
                 arcPC1.Add(splineA2.StartPoint);
                 Polyline3d ptEnd3 = new Polyline3d(Poly3dType.SimplePoly, arcPC1, true);
-                pathCol = new Polyline3d[] { ptStart3, ptEnd3 };
+                crossSections = new Polyline3d[] { ptStart3, ptEnd3 };
                 entCol1 = new Entity[] { new Line(splineC1.StartPoint, splineC2.StartPoint), new Line(splineD1.StartPoint, splineD2.StartPoint), new Line(splineA1.StartPoint, splineA2.StartPoint) };
                 var loftedSolid3 = new Solid3d();
                 if (ptStart3.IsPlanar && ptEnd3.IsPlanar)
                 {
-                    loftedSolid3.CreateLoftedSolid(pathCol, entCol1, null, new LoftOptions());
+                    loftedSolid3.CreateLoftedSolid(crossSections, entCol1, null, new LoftOptions());
                 }
                 entCol1[0].Dispose();
                 entCol1[1].Dispose();

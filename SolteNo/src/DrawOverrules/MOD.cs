@@ -63,14 +63,13 @@ namespace SolteNo.DrawOverrules
             width = dtObj.Connections[1].Diameter;
          }
 
-         Point3d presenterLoc = dtObj.Location + (dir * (width / 2)) + (dir * dtObj.Dims.OffsetBottom1) + (dir * (size / 2));
+         Point3d pt = dtObj.Location + (dir * (width / 2)) + (dir * dtObj.Dims.OffsetBottom1) + (dir * (size / 2));
          // Screen "up" mapped into model space keeps the letter upright however the view is
          // twisted.
          Vector3d yOffset = (new Vector3d(0, 1, 0).TransformBy(vd.Viewport.EyeToModelTransform));
          Vector3d xOffset = yOffset.RotateBy(Math.PI / 2, vd.Viewport.ViewDirection);
          xOffset = xOffset.GetNormal();
          double pSize = size / 3.0;
-         Point3d pt = presenterLoc;
 
          // Strokes run p2→p1→pt→p3→p4, forming an M of height and width 2·pSize centered on pt.
          Point3d p1 = pt + (yOffset * pSize);

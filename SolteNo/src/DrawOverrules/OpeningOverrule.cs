@@ -47,9 +47,8 @@ namespace SolteNo.DrawOverrules
 
                 Point3d mplfirst = tpl2 + dtObj.Normal * (dtObj.Dims.Length2 / 2);
                 Point3d mplsecond = tpl2 + dtObj.Normal * (dtObj.Dims.Length3 / 2);
-                Point3d negmplsecond = tpl2 + dtObj.Normal.Negate() * (dtObj.Dims.Length3 / 2);
 
-                Point3d mpl = negmplsecond;
+                Point3d mpl = tpl2 + dtObj.Normal.Negate() * (dtObj.Dims.Length3 / 2);
                 Point3d mpl2 = mpl + (rotated.Negate() * (dtObj.Dims.Length2));
 
 

@@ -201,7 +201,7 @@ namespace SolteNo.DrawOverrules
                                     // dimension. It is cut into two halves, and the halves are
                                     // pushed apart by d1 along the long axis. The circle is only a
                                     // construction curve and is never added to the database.
-                                    Circle nellipse;
+                                    Circle splitCircle;
                                     Point3d ptw;
                                     Point3d pte;
                                     Vector3d offsetVector = Vector3d.ZAxis;
@@ -211,25 +211,25 @@ namespace SolteNo.DrawOverrules
                                     // separates along normalCross; otherwise the roles swap.
                                     if (ductWidth > ductDepth)
                                     {
-                                        nellipse = new Circle(basePt, conn.Direction,
+                                        splitCircle = new Circle(basePt, conn.Direction,
                                             ductDepth / 2.0);
                                         ptw = basePt + conn.Normal * (ductDepth / 2.0);
                                         // Projecting onto the circle keeps the split points
                                         // exactly on the curve, so GetSplitCurves can cut there.
-                                        ptw = nellipse.GetClosestPointTo(ptw, false);
+                                        ptw = splitCircle.GetClosestPointTo(ptw, false);
                                         pte = basePt + conn.Normal.Negate() * (ductDepth / 2.0);
-                                        pte = nellipse.GetClosestPointTo(pte, false);
+                                        pte = splitCircle.GetClosestPointTo(pte, false);
 
                                         offsetVector = normalCross;
                                     }
                                     else
                                     {
-                                        nellipse = new Circle(basePt, conn.Direction,
+                                        splitCircle = new Circle(basePt, conn.Direction,
                                             ductWidth / 2.0);
                                         ptw = basePt + normalCross * (ductWidth / 2.0);
-                                        ptw = nellipse.GetClosestPointTo(ptw, false);
+                                        ptw = splitCircle.GetClosestPointTo(ptw, false);
                                         pte = basePt + normalCross.Negate() * (ductWidth / 2.0);
-                                        pte = nellipse.GetClosestPointTo(pte, false);
+                                        pte = splitCircle.GetClosestPointTo(pte, false);
 
                                         offsetVector = conn.Normal;
                                     }
@@ -240,7 +240,7 @@ namespace SolteNo.DrawOverrules
 
                                     //Get the split curves
                                     DBObjectCollection splits = new DBObjectCollection();
-                                    splits = nellipse.GetSplitCurves(pts);
+                                    splits = splitCircle.GetSplitCurves(pts);
                                     // For flat-oval, d1 is how far each end arc sits from the
                                     // center and d2 is the end radius. Example: width 24 and depth
                                     // 12 give d1 = (24 - 12) / 2 = 6 and d2 = 6, so the outermost
@@ -442,7 +442,7 @@ namespace SolteNo.DrawOverrules
                                         foreach (DBObject obj in splits) obj.Dispose();
                                     splits.Dispose();
                                     pts.Dispose();
-                                    nellipse.Dispose();
+                                    splitCircle.Dispose();
                                 }
                             }
                             catch { }

@@ -247,9 +247,8 @@ public class Vanes
                 }
                 try
                 {
-                    // Straight1 is used as a distance along Direction here, even though the name
-                    // elbowAngle suggests an angle.
-                    var elbowAngle = dtObj.Dims.Straight1;
+                    // Straight1 is the inlet straight, used as a distance along Direction.
+                    var inletStraight = dtObj.Dims.Straight1;
                     var heelAngle = Math.PI / 2;
                     // Half the inlet width measured sideways. Adding it to and subtracting it from
                     // Location gives the two side walls of the inlet.
@@ -258,7 +257,7 @@ public class Vanes
                     Point3d startExit = dtObj.Location + BelowSideRun;
                     // Lifts the points to mid-depth so the vanes sit at half the duct height.
                     Vector3d ToTop = dtObj.Normal * 0.5 * dtObj.Connections[1].Depth;
-                    Vector3d ToElbow = dtObj.Direction * elbowAngle;
+                    Vector3d ToElbow = dtObj.Direction * inletStraight;
                     Point3d ElbowMark = startExit + ToElbow;
                     ElbowMark = ElbowMark + ToTop;
 
@@ -294,28 +293,28 @@ public class Vanes
 
                     // Two guide lines meet at MarkLoc2, one toward each branch. Vanes are spaced
                     // along each line.
-                    LineSegment3d arc = new LineSegment3d(MarkLoc2, ElbowMark);
-                    LineSegment3d arc2 = new LineSegment3d(MarkLoc2, LastLoc2);
-                    Vector3d arcVec = arc.Direction * vaneHeelOffset;
-                    Vector3d arcVec2 = arc2.Direction * vaneHeelOffset;
+                    LineSegment3d guideLine = new LineSegment3d(MarkLoc2, ElbowMark);
+                    LineSegment3d guideLine2 = new LineSegment3d(MarkLoc2, LastLoc2);
+                    Vector3d guideVec = guideLine.Direction * vaneHeelOffset;
+                    Vector3d guideVec2 = guideLine2.Direction * vaneHeelOffset;
                     // Round then Floor gives a whole count of spacings along the line. A length of
                     // 20 with spacing 2.5 gives 8, and the loop below places vanes at 1/8 through
                     // 6/8 of the line (6 vanes), each pushed forward by the heel offset. A line
                     // shorter than about 3.75 spacings produces no vanes.
-                    var arcSteps = Math.Floor(Math.Round(arc.Length / vaneSpacing));
+                    var guideSteps = Math.Floor(Math.Round(guideLine.Length / vaneSpacing));
 
                     Point3dCollection pc = new Point3dCollection();
                     Point3dCollection pc2 = new Point3dCollection();
-                    for (int i = 1; i < (arcSteps - 1); i++)
+                    for (int i = 1; i < (guideSteps - 1); i++)
                     {
-                        // arcSteps is a double, so i / arcSteps is a real fraction and not integer
+                        // guideSteps is a double, so i / guideSteps is a real fraction and not integer
                         // division.
-                        pc2.Add(arc.EvaluatePoint(i / arcSteps) + arcVec);
+                        pc2.Add(guideLine.EvaluatePoint(i / guideSteps) + guideVec);
                     }
-                    arcSteps = Math.Floor(Math.Round(arc2.Length / vaneSpacing));
-                    for (int i = 1; i < (arcSteps - 1); i++)
+                    guideSteps = Math.Floor(Math.Round(guideLine2.Length / vaneSpacing));
+                    for (int i = 1; i < (guideSteps - 1); i++)
                     {
-                        pc.Add(arc2.EvaluatePoint(i / arcSteps) + arcVec2);
+                        pc.Add(guideLine2.EvaluatePoint(i / guideSteps) + guideVec2);
                     }
 
                     RunForward = dtObj.Direction;
@@ -327,10 +326,10 @@ public class Vanes
                         // The sweep from 0.75 pi to 1.25 pi is a 90-degree arc centred on the side
                         // opposite the reference vector. The reference vector is the guide line's
                         // direction, so each vane bulges backward along the line.
-                        using (CircularArc3d ca = new CircularArc3d(p, dtObj.Normal, arc2.Direction, vaneRadius, Math.PI * 0.75, Math.PI * 1.25))
+                        using (CircularArc3d ca = new CircularArc3d(p, dtObj.Normal, guideLine2.Direction, vaneRadius, Math.PI * 0.75, Math.PI * 1.25))
                         {   // The arc needs to be drawn facing 'forward' (direction of the connector) - since STraIGhT drwaing the 'startangle' shows up at the 'right/back', AKA 'towards the start' wheras the proper start angle should be pointing 'forward'
                             if (!BurnLabel)
-                                vd.Geometry.CircularArc(ca.StartPoint, ca.Center + arc2.Direction.Negate() * vaneRadius, ca.EndPoint, G.ArcType.ArcSimple);
+                                vd.Geometry.CircularArc(ca.StartPoint, ca.Center + guideLine2.Direction.Negate() * vaneRadius, ca.EndPoint, G.ArcType.ArcSimple);
                             else
                             {
                                 // A database Arc measures its angles from the plane's own X axis,
@@ -363,10 +362,10 @@ public class Vanes
                     }
                     foreach (Point3d p in pc2)
                     {
-                        using (CircularArc3d ca = new CircularArc3d(p, dtObj.Normal, arc.Direction, vaneRadius, Math.PI * 0.75, Math.PI * 1.25))
+                        using (CircularArc3d ca = new CircularArc3d(p, dtObj.Normal, guideLine.Direction, vaneRadius, Math.PI * 0.75, Math.PI * 1.25))
                         {   // The arc needs to be drawn facing 'forward' (direction of the connector) - since STraIGhT drwaing the 'startangle' shows up at the 'right/back', AKA 'towards the start' wheras the proper start angle should be pointing 'forward'
                             if (!BurnLabel)
-                                vd.Geometry.CircularArc(ca.StartPoint, ca.Center + arc.Direction.Negate() * vaneRadius, ca.EndPoint, G.ArcType.ArcSimple);
+                                vd.Geometry.CircularArc(ca.StartPoint, ca.Center + guideLine.Direction.Negate() * vaneRadius, ca.EndPoint, G.ArcType.ArcSimple);
                             else
                             {
                                 double rotationAngle = 0;
@@ -443,27 +442,27 @@ public class Vanes
                         Point3d LastLoc2 = LastLoc + ToElbow;
 
 
-                        LineSegment3d arc = new LineSegment3d(PipeMark, LastLoc);
-                        LineSegment3d arc2 = new LineSegment3d(LastLoc2, ElbowMark);
+                        LineSegment3d guideLine = new LineSegment3d(PipeMark, LastLoc);
+                        LineSegment3d guideLine2 = new LineSegment3d(LastLoc2, ElbowMark);
                         // The zee offsets its vanes by vaneRadius, while the tee uses
                         // vaneHeelOffset. The two are always equal in Draw.
-                        Vector3d arcVec = arc.Direction * vaneRadius;
-                        Vector3d arcVec2 = arc2.Direction * vaneRadius;
-                        var arcSteps = Math.Floor(Math.Round(arc.Length / vaneSpacing));
+                        Vector3d guideVec = guideLine.Direction * vaneRadius;
+                        Vector3d guideVec2 = guideLine2.Direction * vaneRadius;
+                        var guideSteps = Math.Floor(Math.Round(guideLine.Length / vaneSpacing));
 
                         Point3dCollection pc = new Point3dCollection();
                         Point3dCollection pc2 = new Point3dCollection();
                         int i = 0;
                         // This loop uses <=, so one more vane is placed per line than in the tee
                         // loops. A step count of 8 gives vanes at 1/8 through 7/8.
-                        for (i = 1; i <= (arcSteps - 1); i++)
+                        for (i = 1; i <= (guideSteps - 1); i++)
                         {
-                            pc2.Add(arc.EvaluatePoint(i / arcSteps) + arcVec);
+                            pc2.Add(guideLine.EvaluatePoint(i / guideSteps) + guideVec);
                         }
-                        arcSteps = Math.Floor(Math.Round(arc2.Length / vaneSpacing));
-                        for (i = 1; i <= (arcSteps - 1); i++)
+                        guideSteps = Math.Floor(Math.Round(guideLine2.Length / vaneSpacing));
+                        for (i = 1; i <= (guideSteps - 1); i++)
                         {
-                            pc.Add(arc2.EvaluatePoint(i / arcSteps) + arcVec2);
+                            pc.Add(guideLine2.EvaluatePoint(i / guideSteps) + guideVec2);
                         }
 
                         RunForward = dtObj.Direction;
@@ -472,10 +471,10 @@ public class Vanes
                         var mitedAngle2 = RunForward.RotateBy((Math.PI / 2 - heelAngle) / 2, dtObj.Normal);
                         foreach (Point3d p in pc)
                         {
-                            using (CircularArc3d ca = new CircularArc3d(p, dtObj.Normal, arc2.Direction, vaneRadius, Math.PI * 0.75, Math.PI * 1.25))
+                            using (CircularArc3d ca = new CircularArc3d(p, dtObj.Normal, guideLine2.Direction, vaneRadius, Math.PI * 0.75, Math.PI * 1.25))
                             {   // The arc needs to be drawn facing 'forward' (direction of the connector) - since STraIGhT drwaing the 'startangle' shows up at the 'right/back', AKA 'towards the start' wheras the proper start angle should be pointing 'forward'
                                 if (!BurnLabel)
-                                    vd.Geometry.CircularArc(ca.StartPoint, ca.Center + arc2.Direction.Negate() * vaneRadius, ca.EndPoint, G.ArcType.ArcSimple);
+                                    vd.Geometry.CircularArc(ca.StartPoint, ca.Center + guideLine2.Direction.Negate() * vaneRadius, ca.EndPoint, G.ArcType.ArcSimple);
                                 else
                                 {
                                     double rotationAngle = 0;
@@ -498,10 +497,10 @@ public class Vanes
                         }
                         foreach (Point3d p in pc2)
                         {
-                            using (CircularArc3d ca = new CircularArc3d(p, dtObj.Normal, arc.Direction, vaneRadius, Math.PI * 0.75, Math.PI * 1.25))
+                            using (CircularArc3d ca = new CircularArc3d(p, dtObj.Normal, guideLine.Direction, vaneRadius, Math.PI * 0.75, Math.PI * 1.25))
                             {   // The arc needs to be drawn facing 'forward' (direction of the connector) - since STraIGhT drwaing the 'startangle' shows up at the 'right/back', AKA 'towards the start' wheras the proper start angle should be pointing 'forward'
                                 if (!BurnLabel)
-                                    vd.Geometry.CircularArc(ca.StartPoint, ca.Center + arc.Direction.Negate() * vaneRadius, ca.EndPoint, G.ArcType.ArcSimple);
+                                    vd.Geometry.CircularArc(ca.StartPoint, ca.Center + guideLine.Direction.Negate() * vaneRadius, ca.EndPoint, G.ArcType.ArcSimple);
                                 else
                                 {
                                     double rotationAngle = 0;
@@ -544,43 +543,44 @@ public class Vanes
 
             // The fallback throat radius depends on units. For METRIC it is 25; otherwise it is 1.
             string units = Units.GetUnitString();
-            double inner, outer, m, n;
+            double logThroatRadius, throatRadius, m, n;
             if (double.IsNaN(dtObj.Dims.Radius1))
             {
-                // When Radius1 is NaN, inner is ln(outer), so a radius of 1 gives an inner of 0.
-                inner = Math.Log(units == "METRIC" ? 25 : 1);
-                outer = (units == "METRIC" ? 25.0 : 1.0);
+                // When Radius1 is NaN, logThroatRadius is ln(throatRadius), so a radius of 1
+                // gives a logThroatRadius of 0.
+                logThroatRadius = Math.Log(units == "METRIC" ? 25 : 1);
+                throatRadius = (units == "METRIC" ? 25.0 : 1.0);
             }
             else
             {
-                inner = Math.Log(dtObj.Dims.Radius1);
-                outer = dtObj.Dims.Radius1;
+                logThroatRadius = Math.Log(dtObj.Dims.Radius1);
+                throatRadius = dtObj.Dims.Radius1;
             }
             // Vane positions are spaced evenly in log space between the throat radius and the
             // throat radius plus each connection width. This puts vanes closer together near the
             // throat.
-            m = Math.Log(outer + dtObj.Connections[1].Width);
-            n = Math.Log(outer + dtObj.Connections[2].Width);
+            m = Math.Log(throatRadius + dtObj.Connections[1].Width);
+            n = Math.Log(throatRadius + dtObj.Connections[2].Width);
 
             var maxSize = Math.Max(dtObj.Connections[1].Width, dtObj.Connections[2].Width);
             int counter = 1;
             // The ratio of the heel to the throat radius chooses the vane count: 1 vane up to a
-            // ratio of 4, 2 above 4, and 3 above 8. For example, a width of 12 with outer 1 gives
-            // 13 / 1 = 13, so 3 vanes.
-            if ((maxSize + outer) / outer > 4)
+            // ratio of 4, 2 above 4, and 3 above 8. For example, a width of 12 with throatRadius 1
+            // gives 13 / 1 = 13, so 3 vanes.
+            if ((maxSize + throatRadius) / throatRadius > 4)
                 counter = 2;
 
-            if ((maxSize + outer) / outer > 8)
+            if ((maxSize + throatRadius) / throatRadius > 8)
                 counter = 3;
 
             // Dividing by counter + 1 leaves a gap on both sides of the vane set. With a width of
-            // 12 and outer 1, ln(13) / 4 per step places vanes at about 13^0.75 - 1 = 5.85, 13^0.5
-            // - 1 = 2.61 and 13^0.25 - 1 = 0.90 from the throat.
-            double sizeOfM = (m - inner) / (counter + 1);
-            double sizeOfN = (n - inner) / (counter + 1);
+            // 12 and throatRadius 1, ln(13) / 4 per step places vanes at about 13^0.75 - 1 = 5.85,
+            // 13^0.5 - 1 = 2.61 and 13^0.25 - 1 = 0.90 from the throat.
+            double sizeOfM = (m - logThroatRadius) / (counter + 1);
+            double sizeOfN = (n - logThroatRadius) / (counter + 1);
 
             //we need to create multiple arcs to get the shape of the flowvanes we want
-            Point3d start = dtObj.Location + dtObj.Direction * dtObj.Dims.Straight1 + (direction * (dtObj.Connections[1].Width / 2 + outer)) + (dtObj.Normal * dtObj.Connections[1].Depth / 2);
+            Point3d start = dtObj.Location + dtObj.Direction * dtObj.Dims.Straight1 + (direction * (dtObj.Connections[1].Width / 2 + throatRadius)) + (dtObj.Normal * dtObj.Connections[1].Depth / 2);
             if(!BurnLabel)
             {
                 // Flow vanes are shown on screen in the hidden linetype, which replaces the
@@ -593,20 +593,20 @@ public class Vanes
                 //generate points
                 m = m - sizeOfM;
                 n = n - sizeOfN;
-                double mm = Math.Exp(m) - outer;
-                double nn = Math.Exp(n) - outer;
+                double mm = Math.Exp(m) - throatRadius;
+                double nn = Math.Exp(n) - throatRadius;
                 // The mid-point radius averages the two side offsets. This lets the arc blend
                 // between unequal inlet and outlet widths.
                 double middleSize = (mm + nn) / 2;
                 Vector3d dir1 = direction.Negate();
 
-                Point3d p1 = start + dir1 * (outer + mm);
+                Point3d p1 = start + dir1 * (throatRadius + mm);
                 // Two half turns of Angle1, converted from degrees to radians, make p3 lie on the
                 // outlet end of the bend. p2 lies at the half-way angle.
                 dir1 = dir1.RotateBy(dtObj.Dims.Angle1 * (Math.PI / 180) / -2, dtObj.Normal);
-                Point3d p2 = start + (dir1 * (outer + middleSize));
+                Point3d p2 = start + (dir1 * (throatRadius + middleSize));
                 dir1 = dir1.RotateBy(dtObj.Dims.Angle1 * (Math.PI / 180) / -2, dtObj.Normal);
-                Point3d p3 = start + (dir1 * (outer + nn));
+                Point3d p3 = start + (dir1 * (throatRadius + nn));
 
                 if(!BurnLabel)
                     vd.Geometry.CircularArc(p1, p2, p3, G.ArcType.ArcSimple);
@@ -655,14 +655,14 @@ public class Vanes
                 if (dtObj.Dims.Straight2 > 0 && includeStraights)
                 {
                     // Square-throat elbows have no throat radius built into their outlet straight.
-                    // The straight is shortened by outer so that it ends at the same place.
+                    // The straight is shortened by throatRadius so that it ends at the same place.
                     if (dtObj.ObjectType.ToString().ToUpper().EndsWith("ELBOW_SQUARE") | dtObj.ObjectType.ToString().ToUpper().Contains("ELBOW_SQUARET"))
                     {
                         if (!BurnLabel)
-                            vd.Geometry.WorldLine(p3, p3 + dir1.RotateBy(-Math.PI / 2, dtObj.Normal) * (dtObj.Dims.Straight2 - outer));
+                            vd.Geometry.WorldLine(p3, p3 + dir1.RotateBy(-Math.PI / 2, dtObj.Normal) * (dtObj.Dims.Straight2 - throatRadius));
                         else
                         {
-                            using (Line line = new Line(p3, p3 + dir1.RotateBy(-Math.PI / 2, dtObj.Normal) * (dtObj.Dims.Straight2 - outer)))
+                            using (Line line = new Line(p3, p3 + dir1.RotateBy(-Math.PI / 2, dtObj.Normal) * (dtObj.Dims.Straight2 - throatRadius)))
                             {
                                 line.SetDatabaseDefaults(AcUtilities.WorkingDB);
                                 line.LayerId = dtObj.LayerId;
@@ -755,21 +755,21 @@ public class Vanes
                 if (!BurnLabel)
                     vd.SubEntityTraits.Sectionable = true;
 
-                using (LineSegment3d arc = new LineSegment3d(ch1Loc, ch2Loc))
+                using (LineSegment3d guideLine = new LineSegment3d(ch1Loc, ch2Loc))
                 {
                     //need to calculate heel dist for the 'long' portion of the elbow, and for the 'straight' portion on the other end
-                    int arcSteps = Convert.ToInt32(Math.Floor(Math.Round(arc.Length / vaneSpacing)));
+                    int guideSteps = Convert.ToInt32(Math.Floor(Math.Round(guideLine.Length / vaneSpacing)));
                     Point3dCollection pc = new Point3dCollection();
-                    for (int i = 1; i < arcSteps - 1; i++)
+                    for (int i = 1; i < guideSteps - 1; i++)
                     {   // ignore 2nd and last points since these overlap with the 'miter line'
-                        pc.Add(arc.EvaluatePoint((double)i / arcSteps) + arc.Direction * vaneHeelOffset);
+                        pc.Add(guideLine.EvaluatePoint((double)i / guideSteps) + guideLine.Direction * vaneHeelOffset);
                     }
                     foreach (Point3d p in pc)
                     {
-                        using (CircularArc3d ca = new CircularArc3d(p, dtObj.Normal, arc.Direction, vaneRadius, Math.PI * 0.75, Math.PI * 1.25))
+                        using (CircularArc3d ca = new CircularArc3d(p, dtObj.Normal, guideLine.Direction, vaneRadius, Math.PI * 0.75, Math.PI * 1.25))
                         {   // The arc needs to be drawn facing 'forward' (direction of the connector) - since STraIGhT drwaing the 'startangle' shows up at the 'right/back', AKA 'towards the start' wheras the proper start angle should be pointing 'forward'
                             if (!BurnLabel)
-                                vd.Geometry.CircularArc(ca.StartPoint, ca.Center + arc.Direction.Negate() * vaneRadius, ca.EndPoint, G.ArcType.ArcSimple);
+                                vd.Geometry.CircularArc(ca.StartPoint, ca.Center + guideLine.Direction.Negate() * vaneRadius, ca.EndPoint, G.ArcType.ArcSimple);
                             else
                             {
                                 double rotationAngle = 0;   //rotation counterclockwise from 3:00
@@ -827,21 +827,21 @@ public class Vanes
                 if (!BurnLabel)
                     vd.SubEntityTraits.Sectionable = true;
 
-                using (LineSegment3d arc = new LineSegment3d(ch1Loc, ch2Loc))
+                using (LineSegment3d guideLine = new LineSegment3d(ch1Loc, ch2Loc))
                 {
                     //need to calculate heel dist for the 'long' portion of the elbow, and for the 'straight' portion on the other end
-                    int arcSteps = Convert.ToInt32(Math.Floor(Math.Round(arc.Length / vaneSpacing)));
+                    int guideSteps = Convert.ToInt32(Math.Floor(Math.Round(guideLine.Length / vaneSpacing)));
                     Point3dCollection pc = new Point3dCollection();
-                    for (int i = 1; i < arcSteps - 1; i++)
+                    for (int i = 1; i < guideSteps - 1; i++)
                     {   // ignore 2nd and last points since these overlap with the 'miter line'
-                        pc.Add(arc.EvaluatePoint((double)i / arcSteps) + arc.Direction * vaneHeelOffset);
+                        pc.Add(guideLine.EvaluatePoint((double)i / guideSteps) + guideLine.Direction * vaneHeelOffset);
                     }
                     foreach (Point3d p in pc)
                     {
-                        using (CircularArc3d ca = new CircularArc3d(p, dtObj.Normal, arc.Direction, vaneRadius, Math.PI * 0.75, Math.PI * 1.25))
+                        using (CircularArc3d ca = new CircularArc3d(p, dtObj.Normal, guideLine.Direction, vaneRadius, Math.PI * 0.75, Math.PI * 1.25))
                         {   // The arc needs to be drawn facing 'forward' (direction of the connector) - since STraIGhT drwaing the 'startangle' shows up at the 'right/back', AKA 'towards the start' wheras the proper start angle should be pointing 'forward'
                             if (!BurnLabel)
-                                vd.Geometry.CircularArc(ca.StartPoint, ca.Center + arc.Direction.Negate() * vaneRadius, ca.EndPoint, G.ArcType.ArcSimple);
+                                vd.Geometry.CircularArc(ca.StartPoint, ca.Center + guideLine.Direction.Negate() * vaneRadius, ca.EndPoint, G.ArcType.ArcSimple);
                             else
                             {
                                 double rotationAngle = 0;
@@ -876,19 +876,19 @@ public class Vanes
                 Vector3d side = dir.RotateBy(Math.PI / 2, dtObj.Normal) * 0.5 * dtObj.Connections[1].Width;
                 Point3d ch1Loc = dtObj.Location + side;
                 Point3d ch1Loc2 = dtObj.Location - side;
-                Vector3d menormal = dtObj.Normal * 0.5 * dtObj.Connections[1].Depth;
-                Vector3d MeTance = dtObj.Direction * dtObj.Dims.Straight1;
-                Point3d SubNeck = ch1Loc2 + MeTance;
-                SubNeck += menormal;
+                Vector3d toMidDepth = dtObj.Normal * 0.5 * dtObj.Connections[1].Depth;
+                Vector3d offset = dtObj.Direction * dtObj.Dims.Straight1;
+                Point3d SubNeck = ch1Loc2 + offset;
+                SubNeck += toMidDepth;
 
                 dir = dtObj.Direction;
                 // The outlet runs at -Angle1 from the inlet direction. The outlet's far wall lies
                 // one outlet width to the left of that.
                 var headed = dir.RotateBy(-elbowAngle, dtObj.Normal);
-                MeTance = headed * dtObj.Dims.Straight2;
-                Point3d ch2Loc = SubNeck + MeTance;
-                MeTance = headed.RotateBy(Math.PI / 2, dtObj.Normal) * dtObj.Connections[2].Width;
-                Point3d ch2Loc2 = ch2Loc + MeTance;
+                offset = headed * dtObj.Dims.Straight2;
+                Point3d ch2Loc = SubNeck + offset;
+                offset = headed.RotateBy(Math.PI / 2, dtObj.Normal) * dtObj.Connections[2].Width;
+                Point3d ch2Loc2 = ch2Loc + offset;
 
                 Plane p1plane = new Plane(ch1Loc, side);
                 // Projects the outlet's far-wall corner along the outlet direction onto the
@@ -904,15 +904,15 @@ public class Vanes
                     ch2Loc3 = SubNeck + TowardsTail * (maxW - lenW);
                 }
 
-                LineSegment3d arc = new LineSegment3d(ch2Loc3, SubNeck);
-                var arcVanVec = arc.Direction * vaneHeelOffset;
+                LineSegment3d guideLine = new LineSegment3d(ch2Loc3, SubNeck);
+                var guideVec = guideLine.Direction * vaneHeelOffset;
 
                 //need to calculate heel dist for the 'long' portion of the elbow, and for the 'straight' portion on the other end
-                var arcSteps = Math.Floor(Math.Round(arc.Length / vaneSpacing));
+                var guideSteps = Math.Floor(Math.Round(guideLine.Length / vaneSpacing));
                 Point3dCollection pc = new Point3dCollection();
-                for (int i = 1; i < arcSteps - 1; i++)
+                for (int i = 1; i < guideSteps - 1; i++)
                 {
-                    pc.Add(arc.EvaluatePoint(i / arcSteps) + arcVanVec);
+                    pc.Add(guideLine.EvaluatePoint(i / guideSteps) + guideVec);
                 }
                 if (!BurnLabel)
                 {
@@ -923,10 +923,10 @@ public class Vanes
                 }
                 foreach (Point3d p in pc)
                 {
-                    using (CircularArc3d ca = new CircularArc3d(p, dtObj.Normal, arc.Direction, vaneRadius, Math.PI * 0.75, Math.PI * 1.25))
+                    using (CircularArc3d ca = new CircularArc3d(p, dtObj.Normal, guideLine.Direction, vaneRadius, Math.PI * 0.75, Math.PI * 1.25))
                     {   // The arc needs to be drawn facing 'forward' (direction of the connector) - since STraIGhT drwaing the 'startangle' shows up at the 'right/back', AKA 'towards the start' wheras the proper start angle should be pointing 'forward'
                         if (!BurnLabel)
-                            vd.Geometry.CircularArc(ca.StartPoint, ca.Center + arc.Direction.Negate() * vaneRadius, ca.EndPoint, G.ArcType.ArcSimple);
+                            vd.Geometry.CircularArc(ca.StartPoint, ca.Center + guideLine.Direction.Negate() * vaneRadius, ca.EndPoint, G.ArcType.ArcSimple);
                         else
                         {
                             double rotationAngle = 0;
@@ -948,7 +948,7 @@ public class Vanes
                 }
                 // These are disposed by hand because they are not in using blocks. An exception
                 // before this point skips the disposal.
-                arc.Dispose();
+                guideLine.Dispose();
                 pc.Dispose();
             }
             catch { }
@@ -960,12 +960,12 @@ public class Vanes
     #region user_input
     /// <summary>
     /// Returns the shared spacing with DefaultValue as the fallback. It also writes the fitting's
-    /// vane type into ReturnedElbowType, and the value passed in is the fallback for that.
+    /// vane type into returnedVaneType, and the value passed in is the fallback for that.
     /// </summary>
-    private static double GetVaneInformation(double DefaultValue, string ElbowTypeKey, ref string ReturnedElbowType)
+    private static double GetVaneInformation(double DefaultValue, string vaneTypeKey, ref string returnedVaneType)
     {
         double d = UserData.GetDouble("VANE-SPACING", DefaultValue);
-        ReturnedElbowType = UserData.GetString(ElbowTypeKey, ReturnedElbowType);
+        returnedVaneType = UserData.GetString(vaneTypeKey, returnedVaneType);
         return d;
     }
     #endregion user_input
