@@ -891,7 +891,7 @@ namespace SolteNo.SyroDexClasses
                     // different from having no entry.
                     foreach (string key in Props.Keys)
                     {
-                        resultBuffer = new ResultBuffer(new TypedValue(300, Props[key]));
+                        resultBuffer = new ResultBuffer(new TypedValue((int)DxfCode.XTextString, Props[key]));
                         xRecord = new Xrecord();
                         xRecord.Data = resultBuffer;
                         myDict2.SetAt(key, xRecord);
@@ -959,7 +959,7 @@ namespace SolteNo.SyroDexClasses
                     Xrecord xRecord = null;
                     foreach (string key in HiddenProps.Keys)
                     {
-                        resultBuffer = new ResultBuffer(new TypedValue(300, HiddenProps[key]));
+                        resultBuffer = new ResultBuffer(new TypedValue((int)DxfCode.XTextString, HiddenProps[key]));
                         xRecord = new Xrecord();
                         xRecord.Data = resultBuffer;
                         myDict2.SetAt(key, xRecord);
@@ -1368,35 +1368,35 @@ namespace SolteNo.SyroDexClasses
                         // is lost on a round trip. Group 290 holds booleans, 90 holds 32-bit
                         // integers, 40 holds reals and 300 holds strings.
                         ResultBuffer rbuff = new ResultBuffer(
-                            new TypedValue(290, thisLabelBase.TextOn),
-                            new TypedValue(290, thisLabelBase.LeaderOn),
-                            new TypedValue(10, new Point3d(
+                            new TypedValue((int)DxfCode.Bool, thisLabelBase.TextOn),
+                            new TypedValue((int)DxfCode.Bool, thisLabelBase.LeaderOn),
+                            new TypedValue((int)DxfCode.XCoordinate, new Point3d(
                                     thisLabelBase.TextPoint.X,
                                     thisLabelBase.TextPoint.Y,
                                     0)),
-                            new TypedValue(10, new Point3d(
+                            new TypedValue((int)DxfCode.XCoordinate, new Point3d(
                                     thisLabelBase.LeaderPoint.X,
                                     thisLabelBase.LeaderPoint.Y,
                                     0)),
-                            new TypedValue(10, new Point3d(
+                            new TypedValue((int)DxfCode.XCoordinate, new Point3d(
                                     thisLabelBase.TextPointDefault.X,
                                     thisLabelBase.TextPointDefault.Y,
                                     0)),
-                            new TypedValue(10, new Point3d(
+                            new TypedValue((int)DxfCode.XCoordinate, new Point3d(
                                     thisLabelBase.ConnWidthPoint.X,
                                     thisLabelBase.ConnWidthPoint.Y,
                                     0)),
-                            new TypedValue(10, new Point3d(
+                            new TypedValue((int)DxfCode.XCoordinate, new Point3d(
                                     thisLabelBase.ConnDepthPoint.X,
                                     thisLabelBase.ConnDepthPoint.Y,
                                     0)),
-                            new TypedValue(90, thisLabelBase.AutoRotation),
-                            new TypedValue(40, thisLabelBase.ManualRotation),
-                            new TypedValue(90, thisLabelBase.ConnFollowIndex),
-                            new TypedValue(290, thisLabelBase.ForceVertical),
-                            new TypedValue(290, thisLabelBase.SplitWDText),
-                            new TypedValue(300, thisLabelBase.TextValue),
-                            new TypedValue(300, thisLabelBase.AlternateTextValue)
+                            new TypedValue((int)DxfCode.Int32, thisLabelBase.AutoRotation),
+                            new TypedValue((int)DxfCode.Real, thisLabelBase.ManualRotation),
+                            new TypedValue((int)DxfCode.Int32, thisLabelBase.ConnFollowIndex),
+                            new TypedValue((int)DxfCode.Bool, thisLabelBase.ForceVertical),
+                            new TypedValue((int)DxfCode.Bool, thisLabelBase.SplitWDText),
+                            new TypedValue((int)DxfCode.XTextString, thisLabelBase.TextValue),
+                            new TypedValue((int)DxfCode.XTextString, thisLabelBase.AlternateTextValue)
                                 );
 
 
@@ -1410,7 +1410,7 @@ namespace SolteNo.SyroDexClasses
                             foreach (string key in thisLabelBase.Children.Keys)
                             {
                                 ResultBuffer rbuff2 = new ResultBuffer(
-                                                                    new TypedValue(290, thisLabelBase.Children[key])
+                                                                    new TypedValue((int)DxfCode.Bool, thisLabelBase.Children[key])
                                                                     );
                                 Xrecord labelRecord2 = new Xrecord();
                                 labelRecord2.Data = rbuff2;
@@ -1459,17 +1459,17 @@ namespace SolteNo.SyroDexClasses
                                 // label unchanged without any signal.
                                 if (tvs[0].TypeCode != 0)
                                 {
-                                    tvs[0] = new TypedValue(290, thisLabelBase.TextOn);
+                                    tvs[0] = new TypedValue((int)DxfCode.Bool, thisLabelBase.TextOn);
                                 }
 
                                 if (tvs[1].TypeCode != 0)
                                 {
-                                    tvs[1] = new TypedValue(290, thisLabelBase.LeaderOn);
+                                    tvs[1] = new TypedValue((int)DxfCode.Bool, thisLabelBase.LeaderOn);
                                 }
 
                                 if (tvs[2].TypeCode != 0)
                                 {
-                                    tvs[2] = new TypedValue(10, new Point3d(
+                                    tvs[2] = new TypedValue((int)DxfCode.XCoordinate, new Point3d(
                                                 thisLabelBase.TextPoint.X,
                                                 thisLabelBase.TextPoint.Y,
                                                 0));
@@ -1477,7 +1477,7 @@ namespace SolteNo.SyroDexClasses
 
                                 if (tvs[3].TypeCode != 0)
                                 {
-                                    tvs[3] = new TypedValue(10, new Point3d(
+                                    tvs[3] = new TypedValue((int)DxfCode.XCoordinate, new Point3d(
                                                 thisLabelBase.LeaderPoint.X,
                                                 thisLabelBase.LeaderPoint.Y,
                                                 0));
@@ -1485,7 +1485,7 @@ namespace SolteNo.SyroDexClasses
 
                                 if (tvs[4].TypeCode != 0)
                                 {
-                                    tvs[4] = new TypedValue(10, new Point3d(
+                                    tvs[4] = new TypedValue((int)DxfCode.XCoordinate, new Point3d(
                                                 thisLabelBase.TextPointDefault.X,
                                                 thisLabelBase.TextPointDefault.Y,
                                                 0));
@@ -1493,7 +1493,7 @@ namespace SolteNo.SyroDexClasses
 
                                 if (tvs[5].TypeCode != 0)
                                 {
-                                    tvs[5] = new TypedValue(10, new Point3d(
+                                    tvs[5] = new TypedValue((int)DxfCode.XCoordinate, new Point3d(
                                                 thisLabelBase.ConnWidthPoint.X,
                                                 thisLabelBase.ConnWidthPoint.Y,
                                                 0));
@@ -1501,7 +1501,7 @@ namespace SolteNo.SyroDexClasses
 
                                 if (tvs[6].TypeCode != 0)
                                 {
-                                    tvs[6] = new TypedValue(10, new Point3d(
+                                    tvs[6] = new TypedValue((int)DxfCode.XCoordinate, new Point3d(
                                                 thisLabelBase.ConnDepthPoint.X,
                                                 thisLabelBase.ConnDepthPoint.Y,
                                                 0));
@@ -1509,37 +1509,37 @@ namespace SolteNo.SyroDexClasses
 
                                 if (tvs[7].TypeCode != 0)
                                 {
-                                    tvs[7] = new TypedValue(90, thisLabelBase.AutoRotation);
+                                    tvs[7] = new TypedValue((int)DxfCode.Int32, thisLabelBase.AutoRotation);
                                 }
 
                                 if (tvs[8].TypeCode != 0)
                                 {
-                                    tvs[8] = new TypedValue(40, thisLabelBase.ManualRotation);
+                                    tvs[8] = new TypedValue((int)DxfCode.Real, thisLabelBase.ManualRotation);
                                 }
 
                                 if (tvs[9].TypeCode != 0)
                                 {
-                                    tvs[9] = new TypedValue(90, thisLabelBase.ConnFollowIndex);
+                                    tvs[9] = new TypedValue((int)DxfCode.Int32, thisLabelBase.ConnFollowIndex);
                                 }
 
                                 if (tvs[10].TypeCode != 0)
                                 {
-                                    tvs[10] = new TypedValue(290, thisLabelBase.ForceVertical);
+                                    tvs[10] = new TypedValue((int)DxfCode.Bool, thisLabelBase.ForceVertical);
                                 }
 
                                 if (tvs[11].TypeCode != 0)
                                 {
-                                    tvs[11] = new TypedValue(290, thisLabelBase.SplitWDText);
+                                    tvs[11] = new TypedValue((int)DxfCode.Bool, thisLabelBase.SplitWDText);
                                 }
 
                                 if (tvs[12].TypeCode != 0)
                                 {
-                                    tvs[12] = new TypedValue(300, thisLabelBase.TextValue);
+                                    tvs[12] = new TypedValue((int)DxfCode.XTextString, thisLabelBase.TextValue);
                                 }
 
                                 if (tvs[13].TypeCode != 0)
                                 {
-                                    tvs[13] = new TypedValue(300, thisLabelBase.AlternateTextValue);
+                                    tvs[13] = new TypedValue((int)DxfCode.XTextString, thisLabelBase.AlternateTextValue);
                                 }
 
                                 // The record only changes when a new buffer is assigned. The
@@ -1589,54 +1589,54 @@ namespace SolteNo.SyroDexClasses
                 resultBuffer = new ResultBuffer();
                 // Group 1001 has to come first. It names the registered application that owns the
                 // rest of the list.
-                resultBuffer.Add(new TypedValue(1001, "dtdsData"));
-                resultBuffer.Add(new TypedValue(1000, ObjectName));
+                resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataRegAppName, "dtdsData"));
+                resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataAsciiString, ObjectName));
                 // ObjectType and ObjectContext go out as 1070, a 16-bit integer. Mep_Pipe = 100
                 // and Mep_Fitting = 200 fit in that range.
-                resultBuffer.Add(new TypedValue(1070, ObjectType));
-                resultBuffer.Add(new TypedValue(1070, ObjectContext));
+                resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataInteger16, ObjectType));
+                resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataInteger16, ObjectContext));
                 // Group 1011 holds a world-space position, and 1013 holds a world-space direction.
                 // Vectors are packed into Point3d only because that is the value type the group
                 // codes take.
-                resultBuffer.Add(new TypedValue(1011, this.Location));
-                resultBuffer.Add(new TypedValue(1013, new Point3d(this.Direction.X, this.Direction.Y, this.Direction.Z)));
-                resultBuffer.Add(new TypedValue(1013, new Point3d(this.Normal.X, this.Normal.Y, this.Normal.Z)));
-                resultBuffer.Add(new TypedValue(1011, Bounds.BasePoint));
-                resultBuffer.Add(new TypedValue(1013, new Point3d(this.Bounds.Direction1.X, this.Bounds.Direction1.Y, this.Bounds.Direction1.Z)));
-                resultBuffer.Add(new TypedValue(1013, new Point3d(this.Bounds.Direction2.X, this.Bounds.Direction2.Y, this.Bounds.Direction2.Z)));
-                resultBuffer.Add(new TypedValue(1013, new Point3d(this.Bounds.Direction3.X, this.Bounds.Direction3.Y, this.Bounds.Direction3.Z)));
-                resultBuffer.Add(new TypedValue(1040, ObjectVersion));
+                resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataWorldXCoordinate, this.Location));
+                resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataWorldXDir, new Point3d(this.Direction.X, this.Direction.Y, this.Direction.Z)));
+                resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataWorldXDir, new Point3d(this.Normal.X, this.Normal.Y, this.Normal.Z)));
+                resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataWorldXCoordinate, Bounds.BasePoint));
+                resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataWorldXDir, new Point3d(this.Bounds.Direction1.X, this.Bounds.Direction1.Y, this.Bounds.Direction1.Z)));
+                resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataWorldXDir, new Point3d(this.Bounds.Direction2.X, this.Bounds.Direction2.Y, this.Bounds.Direction2.Z)));
+                resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataWorldXDir, new Point3d(this.Bounds.Direction3.X, this.Bounds.Direction3.Y, this.Bounds.Direction3.Z)));
+                resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataReal, ObjectVersion));
                 foreach (DtConnection DtConn in Connections.Values)
                 {
                     // Each connection writes 14 values in this fixed order. A reader steps through
                     // the list in blocks of that size after the 12-value header, so adding or
                     // reordering a value breaks every stored drawing.
-                    resultBuffer.Add(new TypedValue(1070, DtConn.ConnIndex));
-                    resultBuffer.Add(new TypedValue(1070, DtConn.ConnContext));
-                    resultBuffer.Add(new TypedValue(1070, DtConn.ConnType));
+                    resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataInteger16, DtConn.ConnIndex));
+                    resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataInteger16, DtConn.ConnContext));
+                    resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataInteger16, DtConn.ConnType));
                     // Round and pipe connections have no second size, so a 0 keeps the slot and
                     // the block length stays at 14.
                     if ((DtConn.ConnContext == DtConnection.DuctConnectionContext.Round) |
                         (DtConn.ConnContext == DtConnection.DuctConnectionContext.Pipe))
                     {
-                        resultBuffer.Add(new TypedValue(1040, DtConn.Diameter));
-                        resultBuffer.Add(new TypedValue(1040, 0));
+                        resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataReal, DtConn.Diameter));
+                        resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataReal, 0));
                     }
                     else
                     {
-                        resultBuffer.Add(new TypedValue(1040, DtConn.Width));
-                        resultBuffer.Add(new TypedValue(1040, DtConn.Depth));
+                        resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataReal, DtConn.Width));
+                        resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataReal, DtConn.Depth));
                     }
-                    resultBuffer.Add(new TypedValue(1011, DtConn.Location));
-                    resultBuffer.Add(new TypedValue(1013, new Point3d(DtConn.Direction.X, DtConn.Direction.Y, DtConn.Direction.Z)));
-                    resultBuffer.Add(new TypedValue(1013, new Point3d(DtConn.Normal.X, DtConn.Normal.Y, DtConn.Normal.Z)));
-                    resultBuffer.Add(new TypedValue(1070, DtConn.ConnSex));
-                    resultBuffer.Add(new TypedValue(1040, DtConn.ConnSize));
-                    resultBuffer.Add(new TypedValue(1040, DtConn.JogSize));
+                    resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataWorldXCoordinate, DtConn.Location));
+                    resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataWorldXDir, new Point3d(DtConn.Direction.X, DtConn.Direction.Y, DtConn.Direction.Z)));
+                    resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataWorldXDir, new Point3d(DtConn.Normal.X, DtConn.Normal.Y, DtConn.Normal.Z)));
+                    resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataInteger16, DtConn.ConnSex));
+                    resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataReal, DtConn.ConnSize));
+                    resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataReal, DtConn.JogSize));
                     // Group 1005 stores a database handle. Unlike an ObjectId, a handle stays the
                     // same after the drawing is saved and reopened.
-                    resultBuffer.Add(new TypedValue(1005, DtConn.ConnectedToId.Handle));
-                    resultBuffer.Add(new TypedValue(1070, DtConn.ConnDirection));
+                    resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataHandle, DtConn.ConnectedToId.Handle));
+                    resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataInteger16, DtConn.ConnDirection));
                 }
                 // The new id goes after all the connection blocks. It sits at
                 // FittingXDataIdentity.Id (position 12) only when Connections is empty. With two
@@ -1644,7 +1644,7 @@ namespace SolteNo.SyroDexClasses
                 if (updateId)
                 {
                     SyroDexId id = new SyroDexId();
-                    resultBuffer.Add(new TypedValue(1000, id.ToString()));
+                    resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataAsciiString, id.ToString()));
                 }
                 // Assigning XData replaces the entire "dtdsData" group on the entity. Values from
                 // an earlier write that are not repeated here are dropped.
@@ -1688,41 +1688,41 @@ namespace SolteNo.SyroDexClasses
 
                     ResultBuffer resultBuffer;
                     resultBuffer = new ResultBuffer();
-                    resultBuffer.Add(new TypedValue(1001, "dtdsData"));
-                    resultBuffer.Add(new TypedValue(1000, ObjectName));
-                    resultBuffer.Add(new TypedValue(1070, ObjectType));
-                    resultBuffer.Add(new TypedValue(1070, ObjectContext));
-                    resultBuffer.Add(new TypedValue(1011, this.Location));
-                    resultBuffer.Add(new TypedValue(1013, new Point3d(this.Direction.X, this.Direction.Y, this.Direction.Z)));
-                    resultBuffer.Add(new TypedValue(1013, new Point3d(this.Normal.X, this.Normal.Y, this.Normal.Z)));
-                    resultBuffer.Add(new TypedValue(1011, Bounds.BasePoint));
-                    resultBuffer.Add(new TypedValue(1013, new Point3d(this.Bounds.Direction1.X, this.Bounds.Direction1.Y, this.Bounds.Direction1.Z)));
-                    resultBuffer.Add(new TypedValue(1013, new Point3d(this.Bounds.Direction2.X, this.Bounds.Direction2.Y, this.Bounds.Direction2.Z)));
-                    resultBuffer.Add(new TypedValue(1013, new Point3d(this.Bounds.Direction3.X, this.Bounds.Direction3.Y, this.Bounds.Direction3.Z)));
-                    resultBuffer.Add(new TypedValue(1040, ObjectVersion));
+                    resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataRegAppName, "dtdsData"));
+                    resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataAsciiString, ObjectName));
+                    resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataInteger16, ObjectType));
+                    resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataInteger16, ObjectContext));
+                    resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataWorldXCoordinate, this.Location));
+                    resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataWorldXDir, new Point3d(this.Direction.X, this.Direction.Y, this.Direction.Z)));
+                    resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataWorldXDir, new Point3d(this.Normal.X, this.Normal.Y, this.Normal.Z)));
+                    resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataWorldXCoordinate, Bounds.BasePoint));
+                    resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataWorldXDir, new Point3d(this.Bounds.Direction1.X, this.Bounds.Direction1.Y, this.Bounds.Direction1.Z)));
+                    resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataWorldXDir, new Point3d(this.Bounds.Direction2.X, this.Bounds.Direction2.Y, this.Bounds.Direction2.Z)));
+                    resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataWorldXDir, new Point3d(this.Bounds.Direction3.X, this.Bounds.Direction3.Y, this.Bounds.Direction3.Z)));
+                    resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataReal, ObjectVersion));
                     foreach (DtConnection DtConn in Connections.Values)
                     {
-                        resultBuffer.Add(new TypedValue(1070, DtConn.ConnIndex));
-                        resultBuffer.Add(new TypedValue(1070, DtConn.ConnContext));
-                        resultBuffer.Add(new TypedValue(1070, DtConn.ConnType));
+                        resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataInteger16, DtConn.ConnIndex));
+                        resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataInteger16, DtConn.ConnContext));
+                        resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataInteger16, DtConn.ConnType));
                         if ((DtConn.ConnContext == DtConnection.DuctConnectionContext.Round) || (DtConn.ConnContext == DtConnection.DuctConnectionContext.Pipe))
                         {
-                            resultBuffer.Add(new TypedValue(1040, DtConn.Diameter));
-                            resultBuffer.Add(new TypedValue(1040, 0));
+                            resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataReal, DtConn.Diameter));
+                            resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataReal, 0));
                         }
                         else
                         {
-                            resultBuffer.Add(new TypedValue(1040, DtConn.Width));
-                            resultBuffer.Add(new TypedValue(1040, DtConn.Depth));
+                            resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataReal, DtConn.Width));
+                            resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataReal, DtConn.Depth));
                         }
-                        resultBuffer.Add(new TypedValue(1011, DtConn.Location));
-                        resultBuffer.Add(new TypedValue(1013, new Point3d(DtConn.Direction.X, DtConn.Direction.Y, DtConn.Direction.Z)));
-                        resultBuffer.Add(new TypedValue(1013, new Point3d(DtConn.Normal.X, DtConn.Normal.Y, DtConn.Normal.Z)));
-                        resultBuffer.Add(new TypedValue(1070, DtConn.ConnSex));
-                        resultBuffer.Add(new TypedValue(1040, DtConn.ConnSize));
-                        resultBuffer.Add(new TypedValue(1040, DtConn.JogSize));
-                        resultBuffer.Add(new TypedValue(1005, DtConn.ConnectedToId.Handle));
-                        resultBuffer.Add(new TypedValue(1070, DtConn.ConnDirection));
+                        resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataWorldXCoordinate, DtConn.Location));
+                        resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataWorldXDir, new Point3d(DtConn.Direction.X, DtConn.Direction.Y, DtConn.Direction.Z)));
+                        resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataWorldXDir, new Point3d(DtConn.Normal.X, DtConn.Normal.Y, DtConn.Normal.Z)));
+                        resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataInteger16, DtConn.ConnSex));
+                        resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataReal, DtConn.ConnSize));
+                        resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataReal, DtConn.JogSize));
+                        resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataHandle, DtConn.ConnectedToId.Handle));
+                        resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataInteger16, DtConn.ConnDirection));
                     }
                     myEntity.XData = resultBuffer;
                     resultBuffer.Dispose();
@@ -1764,41 +1764,41 @@ namespace SolteNo.SyroDexClasses
 
                 ResultBuffer resultBuffer;
                 resultBuffer = new ResultBuffer();
-                resultBuffer.Add(new TypedValue(1001, "dtdsData"));
-                resultBuffer.Add(new TypedValue(1000, ObjectName));
-                resultBuffer.Add(new TypedValue(1070, ObjectType));
-                resultBuffer.Add(new TypedValue(1070, ObjectContext));
-                resultBuffer.Add(new TypedValue(1011, this.Location));
-                resultBuffer.Add(new TypedValue(1013, new Point3d(this.Direction.X, this.Direction.Y, this.Direction.Z)));
-                resultBuffer.Add(new TypedValue(1013, new Point3d(this.Normal.X, this.Normal.Y, this.Normal.Z)));
-                resultBuffer.Add(new TypedValue(1011, Bounds.BasePoint));
-                resultBuffer.Add(new TypedValue(1013, new Point3d(this.Bounds.Direction1.X, this.Bounds.Direction1.Y, this.Bounds.Direction1.Z)));
-                resultBuffer.Add(new TypedValue(1013, new Point3d(this.Bounds.Direction2.X, this.Bounds.Direction2.Y, this.Bounds.Direction2.Z)));
-                resultBuffer.Add(new TypedValue(1013, new Point3d(this.Bounds.Direction3.X, this.Bounds.Direction3.Y, this.Bounds.Direction3.Z)));
-                resultBuffer.Add(new TypedValue(1040, ObjectVersion));
+                resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataRegAppName, "dtdsData"));
+                resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataAsciiString, ObjectName));
+                resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataInteger16, ObjectType));
+                resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataInteger16, ObjectContext));
+                resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataWorldXCoordinate, this.Location));
+                resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataWorldXDir, new Point3d(this.Direction.X, this.Direction.Y, this.Direction.Z)));
+                resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataWorldXDir, new Point3d(this.Normal.X, this.Normal.Y, this.Normal.Z)));
+                resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataWorldXCoordinate, Bounds.BasePoint));
+                resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataWorldXDir, new Point3d(this.Bounds.Direction1.X, this.Bounds.Direction1.Y, this.Bounds.Direction1.Z)));
+                resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataWorldXDir, new Point3d(this.Bounds.Direction2.X, this.Bounds.Direction2.Y, this.Bounds.Direction2.Z)));
+                resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataWorldXDir, new Point3d(this.Bounds.Direction3.X, this.Bounds.Direction3.Y, this.Bounds.Direction3.Z)));
+                resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataReal, ObjectVersion));
                 foreach (DtConnection DtConn in Connections.Values)
                 {
-                    resultBuffer.Add(new TypedValue(1070, DtConn.ConnIndex));
-                    resultBuffer.Add(new TypedValue(1070, DtConn.ConnContext));
-                    resultBuffer.Add(new TypedValue(1070, DtConn.ConnType));
+                    resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataInteger16, DtConn.ConnIndex));
+                    resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataInteger16, DtConn.ConnContext));
+                    resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataInteger16, DtConn.ConnType));
                     if ((DtConn.ConnContext == DtConnection.DuctConnectionContext.Round) || (DtConn.ConnContext == DtConnection.DuctConnectionContext.Pipe))
                     {
-                        resultBuffer.Add(new TypedValue(1040, DtConn.Diameter));
-                        resultBuffer.Add(new TypedValue(1040, 0));
+                        resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataReal, DtConn.Diameter));
+                        resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataReal, 0));
                     }
                     else
                     {
-                        resultBuffer.Add(new TypedValue(1040, DtConn.Width));
-                        resultBuffer.Add(new TypedValue(1040, DtConn.Depth));
+                        resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataReal, DtConn.Width));
+                        resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataReal, DtConn.Depth));
                     }
-                    resultBuffer.Add(new TypedValue(1011, DtConn.Location));
-                    resultBuffer.Add(new TypedValue(1013, new Point3d(DtConn.Direction.X, DtConn.Direction.Y, DtConn.Direction.Z)));
-                    resultBuffer.Add(new TypedValue(1013, new Point3d(DtConn.Normal.X, DtConn.Normal.Y, DtConn.Normal.Z)));
-                    resultBuffer.Add(new TypedValue(1070, DtConn.ConnSex));
-                    resultBuffer.Add(new TypedValue(1040, DtConn.ConnSize));
-                    resultBuffer.Add(new TypedValue(1040, DtConn.JogSize));
-                    resultBuffer.Add(new TypedValue(1005, DtConn.ConnectedToId.Handle));
-                    resultBuffer.Add(new TypedValue(1070, DtConn.ConnDirection));
+                    resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataWorldXCoordinate, DtConn.Location));
+                    resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataWorldXDir, new Point3d(DtConn.Direction.X, DtConn.Direction.Y, DtConn.Direction.Z)));
+                    resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataWorldXDir, new Point3d(DtConn.Normal.X, DtConn.Normal.Y, DtConn.Normal.Z)));
+                    resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataInteger16, DtConn.ConnSex));
+                    resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataReal, DtConn.ConnSize));
+                    resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataReal, DtConn.JogSize));
+                    resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataHandle, DtConn.ConnectedToId.Handle));
+                    resultBuffer.Add(new TypedValue((int)DxfCode.ExtendedDataInteger16, DtConn.ConnDirection));
                 }
                 thisFitting.XData = resultBuffer;
                 resultBuffer.Dispose();
@@ -1867,10 +1867,10 @@ namespace SolteNo.SyroDexClasses
                         // Slot 0 is the group and slots 1..n are the solids. For example, 3 solids
                         // give an array of 4 values.
                         TypedValue[] tvs=new TypedValue[AccessSolidIdCollection.Count+1];
-                        tvs[0] = new TypedValue(330, AccessGroupId);
+                        tvs[0] = new TypedValue((int)DxfCode.SoftPointerId, AccessGroupId);
                         for (int i = 0; i <= AccessSolidIdCollection.Count - 1; i++)
                         {
-                            tvs[i+1] = new TypedValue(330, AccessSolidIdCollection[i]);
+                            tvs[i+1] = new TypedValue((int)DxfCode.SoftPointerId, AccessSolidIdCollection[i]);
                         }
                         using (ResultBuffer xrecBuffer = new ResultBuffer(tvs))
                         {
@@ -1921,7 +1921,7 @@ namespace SolteNo.SyroDexClasses
                         myTransaction2.AddNewlyCreatedDBObject(myDict, true);
                     }
 
-                    ResultBuffer rb = new ResultBuffer(new TypedValue(300, ObjectsLayerName));
+                    ResultBuffer rb = new ResultBuffer(new TypedValue((int)DxfCode.XTextString, ObjectsLayerName));
                     Xrecord xRecord = new Xrecord();
                     xRecord.Data = rb;
                     // SetAt with an existing key replaces the entry stored under that key, so
@@ -1934,7 +1934,7 @@ namespace SolteNo.SyroDexClasses
                     rb.Dispose();
                     xRecord.Dispose();
 
-                    rb = new ResultBuffer(new TypedValue(300, TextLayerName));
+                    rb = new ResultBuffer(new TypedValue((int)DxfCode.XTextString, TextLayerName));
                     xRecord = new Xrecord();
                     xRecord.Data = rb;
                     myDict.SetAt("TEXTLAYERNAME", xRecord);
@@ -1942,7 +1942,7 @@ namespace SolteNo.SyroDexClasses
                     rb.Dispose();
                     xRecord.Dispose();
 
-                    rb = new ResultBuffer(new TypedValue(300, NumberLayerName));
+                    rb = new ResultBuffer(new TypedValue((int)DxfCode.XTextString, NumberLayerName));
                     xRecord = new Xrecord();
                     xRecord.Data = rb;
                     myDict.SetAt("NUMLAYERNAME", xRecord);
@@ -1950,7 +1950,7 @@ namespace SolteNo.SyroDexClasses
                     rb.Dispose();
                     xRecord.Dispose();
 
-                    rb = new ResultBuffer(new TypedValue(300, ElevationLayerName));
+                    rb = new ResultBuffer(new TypedValue((int)DxfCode.XTextString, ElevationLayerName));
                     xRecord = new Xrecord();
                     xRecord.Data = rb;
                     myDict.SetAt("ELEVLAYERNAME", xRecord);
@@ -2012,7 +2012,7 @@ namespace SolteNo.SyroDexClasses
                     // this point in the caller's transaction.
                     using (myDict)
                     {
-                        using (ResultBuffer rb = new ResultBuffer(new TypedValue(300, ObjectsLayerName)))
+                        using (ResultBuffer rb = new ResultBuffer(new TypedValue((int)DxfCode.XTextString, ObjectsLayerName)))
                         {
                             using (Xrecord xRecord = new Xrecord())
                             {
@@ -2022,7 +2022,7 @@ namespace SolteNo.SyroDexClasses
                             }
                         }
 
-                        using (ResultBuffer rb = new ResultBuffer(new TypedValue(300, TextLayerName)))
+                        using (ResultBuffer rb = new ResultBuffer(new TypedValue((int)DxfCode.XTextString, TextLayerName)))
                         {
                             using (Xrecord xRecord = new Xrecord())
                             {
@@ -2032,7 +2032,7 @@ namespace SolteNo.SyroDexClasses
                             }
                         }
 
-                        using (ResultBuffer rb = new ResultBuffer(new TypedValue(300, NumberLayerName)))
+                        using (ResultBuffer rb = new ResultBuffer(new TypedValue((int)DxfCode.XTextString, NumberLayerName)))
                         {
                             using (Xrecord xRecord = new Xrecord())
                             {
@@ -2042,7 +2042,7 @@ namespace SolteNo.SyroDexClasses
                             }
                         }
 
-                        using (ResultBuffer rb = new ResultBuffer(new TypedValue(300, ElevationLayerName)))
+                        using (ResultBuffer rb = new ResultBuffer(new TypedValue((int)DxfCode.XTextString, ElevationLayerName)))
                         {
                             using (Xrecord xRecord = new Xrecord())
                             {
@@ -2065,7 +2065,7 @@ namespace SolteNo.SyroDexClasses
         /// </summary>
         private void AddDimValueToDict(Transaction trans, DBDictionary DimDictionary, double DimValue, String DimName)
         {
-            using (ResultBuffer rb = new ResultBuffer(new TypedValue(40, DimValue)))
+            using (ResultBuffer rb = new ResultBuffer(new TypedValue((int)DxfCode.Real, DimValue)))
             {
                 using (Xrecord xRecord = new Xrecord())
                 {
@@ -2080,7 +2080,7 @@ namespace SolteNo.SyroDexClasses
         /// </summary>
         private void AddDimOptionValueToDict(Transaction trans, DBDictionary DimDictionary, Boolean OptionValue, String DimName)
         {
-            using (ResultBuffer rb = new ResultBuffer(new TypedValue(290, OptionValue)))
+            using (ResultBuffer rb = new ResultBuffer(new TypedValue((int)DxfCode.Bool, OptionValue)))
             {
                 using (Xrecord xRecord = new Xrecord())
                 {
