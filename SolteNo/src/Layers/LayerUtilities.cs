@@ -407,17 +407,17 @@ namespace SolteNo.Layers
                 {
                     if (LayerList.ContainsKey(obj.TextLayerName))
                     {
-                        returnId = LayerList[(string)obj.TextLayerName];
+                        returnId = LayerList[obj.TextLayerName];
                     }
                 }
                 else
                 {
-                    int num1 = defObject.Layer.LastIndexOf((string)obj.ObjectsLayerName);
+                    int prefixLength = defObject.Layer.LastIndexOf(obj.ObjectsLayerName);
                     // A position of 0 means the name already equals or starts with the object
                     // layer name with nothing in front, which this branch does not handle.
-                    if (num1 > 0)
+                    if (prefixLength > 0)
                     {
-                        string newLayerName = defObject.Layer.Remove(num1) + obj.TextLayerName;
+                        string newLayerName = defObject.Layer.Remove(prefixLength) + obj.TextLayerName;
                         if (LayerList.ContainsKey(newLayerName))
                         {
                             returnId = LayerList[newLayerName];
@@ -444,18 +444,18 @@ namespace SolteNo.Layers
                 {
                     if (LayerList.ContainsKey(obj.NumberLayerName))
                     {
-                        returnID = LayerList[(string)obj.NumberLayerName];
+                        returnID = LayerList[obj.NumberLayerName];
                     }
                 }
                 else
                 {
-                    int num1 = defObject.Layer.LastIndexOf((string)obj.ObjectsLayerName);
-                    if (num1 > 0)
+                    int prefixLength = defObject.Layer.LastIndexOf(obj.ObjectsLayerName);
+                    if (prefixLength > 0)
                     {
-                        string s = defObject.Layer.Remove(num1) + obj.NumberLayerName;
-                        if (LayerList.ContainsKey(s))
+                        string newLayerName = defObject.Layer.Remove(prefixLength) + obj.NumberLayerName;
+                        if (LayerList.ContainsKey(newLayerName))
                         {
-                            returnID = LayerList[s];
+                            returnID = LayerList[newLayerName];
                         }
                     }
                 }
@@ -480,18 +480,18 @@ namespace SolteNo.Layers
                 {
                     if (LayerList.ContainsKey(obj.ElevationLayerName))
                     {
-                        returnID = LayerList[(string)obj.ElevationLayerName];
+                        returnID = LayerList[obj.ElevationLayerName];
                     }
                 }
                 else
                 {
-                    int num1 = defObject.Layer.LastIndexOf((string)obj.ObjectsLayerName);
-                    if (num1 > 0)
+                    int prefixLength = defObject.Layer.LastIndexOf(obj.ObjectsLayerName);
+                    if (prefixLength > 0)
                     {
-                        string s = defObject.Layer.Remove(num1) + obj.ElevationLayerName;
-                        if (LayerList.ContainsKey(s))
+                        string newLayerName = defObject.Layer.Remove(prefixLength) + obj.ElevationLayerName;
+                        if (LayerList.ContainsKey(newLayerName))
                         {
-                            returnID = LayerList[s].ConvertToRedirectedId();
+                            returnID = LayerList[newLayerName].ConvertToRedirectedId();
                         }
                     }
                 }

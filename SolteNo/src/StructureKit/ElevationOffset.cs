@@ -61,33 +61,32 @@ namespace SolteNo.StructureKit
                     var NOD = (DBDictionary)trans.GetObject(AcUtilities.WorkingDB.NamedObjectsDictionaryId, OpenMode.ForRead);
                     if (NOD.Contains("dtdsLabelStandards"))
                     {
-                        var dupsDict = (DBDictionary)trans.GetObject(NOD["dtdsLabelStandards"], OpenMode.ForRead);
-                        if (dupsDict.Contains("ELEVATIONOFFSET"))
+                        var labelStandardsDict = (DBDictionary)trans.GetObject(NOD["dtdsLabelStandards"], OpenMode.ForRead);
+                        if (labelStandardsDict.Contains("ELEVATIONOFFSET"))
                         {
-                            var xrec = (Xrecord)trans.GetObject(dupsDict["ELEVATIONOFFSET"], OpenMode.ForWrite);
+                            var xrec = (Xrecord)trans.GetObject(labelStandardsDict["ELEVATIONOFFSET"], OpenMode.ForWrite);
 
                             // The offset is written with the invariant culture, and Get parses it
                             // with the invariant culture first, so machines with any culture agree.
-                            var resBuffer = new ResultBuffer(new TypedValue(STR, offset.ToString(CultureInfo.InvariantCulture)));
-                            xrec.Data = resBuffer;
+                            xrec.Data = new ResultBuffer(new TypedValue(STR, offset.ToString(CultureInfo.InvariantCulture)));
                         }
                         else
                         {
                             // The dictionary was opened for read, so it has to be upgraded before
                             // SetAt adds the new record.
-                            dupsDict.UpgradeOpen();
+                            labelStandardsDict.UpgradeOpen();
                             var xrec = new Xrecord();
                             xrec.Data = new ResultBuffer(new TypedValue(STR, offset.ToString(CultureInfo.InvariantCulture)));
-                            dupsDict.SetAt("ELEVATIONOFFSET", xrec);
+                            labelStandardsDict.SetAt("ELEVATIONOFFSET", xrec);
                             trans.AddNewlyCreatedDBObject(xrec, true);
                         }
                     }
                     else
                     {
                         NOD.UpgradeOpen();
-                        var dupsDict = new DBDictionary();
-                        NOD.SetAt("dtdsLabelStandards", dupsDict);
-                        trans.AddNewlyCreatedDBObject(dupsDict, true);
+                        var labelStandardsDict = new DBDictionary();
+                        NOD.SetAt("dtdsLabelStandards", labelStandardsDict);
+                        trans.AddNewlyCreatedDBObject(labelStandardsDict, true);
 
                         var xrec = new Xrecord();
                         var resBuffer = new ResultBuffer();
@@ -95,7 +94,7 @@ namespace SolteNo.StructureKit
                         xrec.Data = resBuffer;
                         try
                         {
-                            dupsDict.SetAt("ELEVATIONOFFSET", xrec);
+                            labelStandardsDict.SetAt("ELEVATIONOFFSET", xrec);
                         }
                         catch { }
                         // The record is added to the transaction even if SetAt failed inside the

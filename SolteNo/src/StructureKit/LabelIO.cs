@@ -54,8 +54,7 @@ namespace SolteNo.StructureKit
 
             foreach (string loopLabelName in obj.Labels_Top.Keys)
             {
-                SyncLabel temp_Label = obj.Labels_Top[loopLabelName];
-                WriteLabel(tr, TopDict, temp_Label, false);
+                WriteLabel(tr, TopDict, obj.Labels_Top[loopLabelName], false);
             }
 
             // The OVERRIDES entry is written as an Xrecord, not a dictionary, and ReadLabels
@@ -71,8 +70,7 @@ namespace SolteNo.StructureKit
 
             foreach (string loopLabelName in obj.Labels_Bottom.Keys)
             {
-                SyncLabel temp_Label = obj.Labels_Bottom[loopLabelName];
-                WriteLabel(tr, BottomDict, temp_Label, false);
+                WriteLabel(tr, BottomDict, obj.Labels_Bottom[loopLabelName], false);
             }
 
             CreateOverridesRecord(tr, BottomDict);
@@ -86,8 +84,7 @@ namespace SolteNo.StructureKit
 
             foreach (string loopLabelName in obj.Labels_Left.Keys)
             {
-                SyncLabel temp_Label = obj.Labels_Left[loopLabelName];
-                WriteLabel(tr, LeftDict, temp_Label, false);
+                WriteLabel(tr, LeftDict, obj.Labels_Left[loopLabelName], false);
             }
 
             CreateOverridesRecord(tr, LeftDict);
@@ -101,8 +98,7 @@ namespace SolteNo.StructureKit
 
             foreach (string loopLabelName in obj.Labels_Right.Keys)
             {
-                SyncLabel temp_Label = obj.Labels_Right[loopLabelName];
-                WriteLabel(tr, RightDict, temp_Label, false);
+                WriteLabel(tr, RightDict, obj.Labels_Right[loopLabelName], false);
             }
 
             CreateOverridesRecord(tr, RightDict);
@@ -116,8 +112,7 @@ namespace SolteNo.StructureKit
 
             foreach (string loopLabelName in obj.Labels_Front.Keys)
             {
-                SyncLabel temp_Label = obj.Labels_Front[loopLabelName];
-                WriteLabel(tr, FrontDict, temp_Label, false);
+                WriteLabel(tr, FrontDict, obj.Labels_Front[loopLabelName], false);
             }
 
             CreateOverridesRecord(tr, FrontDict);
@@ -131,8 +126,7 @@ namespace SolteNo.StructureKit
 
             foreach (string loopLabelName in obj.Labels_Back.Keys)
             {
-                SyncLabel temp_Label = obj.Labels_Back[loopLabelName];
-                WriteLabel(tr, BackDict, temp_Label, false);
+                WriteLabel(tr, BackDict, obj.Labels_Back[loopLabelName], false);
             }
 
             CreateOverridesRecord(tr, BackDict);
@@ -239,13 +233,13 @@ namespace SolteNo.StructureKit
                     // becomes a pseudo-label that carries only TextOn.
                     if (ParentDictionary_enum.Key == "OVERRIDES")
                     {
-                        Xrecord File_X = (Xrecord)ParentDictionary.GetAt(ParentDictionary_enum.Key).Open(OpenMode.ForRead);
-                        ResultBuffer fileReport = File_X.Data;
-                        TypedValue[] file_result = fileReport.AsArray();
+                        Xrecord overridesRec = (Xrecord)ParentDictionary.GetAt(ParentDictionary_enum.Key).Open(OpenMode.ForRead);
+                        ResultBuffer overridesRb = overridesRec.Data;
+                        TypedValue[] overridesValues = overridesRb.AsArray();
                         thisLabel.LabelName = "OVERRIDES";
-                        thisLabel.TextOn = Convert.ToBoolean(file_result[0].Value);
-                        File_X.Dispose();
-                        fileReport.Dispose();
+                        thisLabel.TextOn = Convert.ToBoolean(overridesValues[0].Value);
+                        overridesRec.Dispose();
+                        overridesRb.Dispose();
                     }
                     else
                     {

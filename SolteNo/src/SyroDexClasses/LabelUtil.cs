@@ -303,7 +303,7 @@ namespace SolteNo.SyroDexClasses
 
                             //Must Clone VALUES (TypedValue) from array to modify one value, then assembling back into array to be applied again to another XRecord
                             values[0] = new TypedValue((int)(DxfCode.Bool), true);
-                            values[2] = new TypedValue(10, new Point3d(tempPoint.X, tempPoint.Y, 0));  //XRecord.OrientationPt
+                            values[2] = new TypedValue((int)DxfCode.XCoordinate, new Point3d(tempPoint.X, tempPoint.Y, 0));  //XRecord.OrientationPt
                             labelInfoRec.Data = new ResultBuffer(values);
                             output = tempPoint;
                             Fitting.RecordGraphicsModified(true);
@@ -522,7 +522,7 @@ namespace SolteNo.SyroDexClasses
                 {
                 
                     tempPoint = newLbl.PickedPt;
-                    values[3] = new TypedValue(10, new Point3d(tempPoint.X, tempPoint.Y, 0));
+                    values[3] = new TypedValue((int)DxfCode.XCoordinate, new Point3d(tempPoint.X, tempPoint.Y, 0));
                     values[1] = new TypedValue((int)(DxfCode.Bool), true);
                     labelInfoRec.Data = new ResultBuffer(values);
                 }
@@ -938,25 +938,25 @@ namespace SolteNo.SyroDexClasses
         /// </summary>
         public static bool SetJobfileXRecPointer(Autodesk.AutoCAD.DatabaseServices.Transaction trans, DBDictionary ParentDictionary, string XrecordName, ObjectId XrecValue)
         {
-            bool IsNewDictionary = false;
-            Xrecord Xref;
+            bool isNewRecord = false;
+            Xrecord xrec;
             try
             {
-                Xref = (Xrecord)trans.GetObject((ObjectId)ParentDictionary[XrecordName], OpenMode.ForWrite);
+                xrec = (Xrecord)trans.GetObject(ParentDictionary[XrecordName], OpenMode.ForWrite);
             }
             catch
             {
-                IsNewDictionary = true;
-                Xref = new Xrecord();
-                ParentDictionary.SetAt(XrecordName, Xref);
-                trans.AddNewlyCreatedDBObject((DBObject)Xref, true);
+                isNewRecord = true;
+                xrec = new Xrecord();
+                ParentDictionary.SetAt(XrecordName, xrec);
+                trans.AddNewlyCreatedDBObject((DBObject)xrec, true);
             }
-            Xref.Data = new ResultBuffer(new TypedValue((int)(DxfCode.HardPointerId), XrecValue));
-            if (Xref != (object)null)
+            xrec.Data = new ResultBuffer(new TypedValue((int)(DxfCode.HardPointerId), XrecValue));
+            if (xrec != (object)null)
             {
-                Xref.Dispose();
+                xrec.Dispose();
             }
-            return IsNewDictionary;
+            return isNewRecord;
         }
     }
 }

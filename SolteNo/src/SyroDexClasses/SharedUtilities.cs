@@ -19,8 +19,8 @@ namespace SolteNo.SyroDexClasses
             if (part is SolteNo.StructureKit.Parts.Hanger)
             {
                 SolteNo.StructureKit.Parts.Hanger h = (SolteNo.StructureKit.Parts.Hanger)part;
-                foreach (SolteNo.StructureKit.Parts.Part3d array in h.Arms)
-                    SetPartProps(array);
+                foreach (SolteNo.StructureKit.Parts.Part3d arm in h.Arms)
+                    SetPartProps(arm);
                 foreach (SolteNo.StructureKit.Parts.Part3d lower in h.Lowers)
                     SetPartProps(lower);
                 foreach (SolteNo.StructureKit.Parts.Part3d upper in h.Uppers)

@@ -728,7 +728,7 @@ namespace SolteNo.Utilities
                                                                                             dtObject.Dims.Length4 = (double)dataArr[0].Value;
                                                                                             break;
                                                                                         case "Option1":
-                                                                                            string option1 = ((object)dataArr[0].Value).ToString();
+                                                                                            string option1 = dataArr[0].Value.ToString();
                                                                                             // The option is false for "0", or for "False" or "F"
                                                                                             // in any case. Any other text, including an empty
                                                                                             // string, counts as true.
@@ -742,7 +742,7 @@ namespace SolteNo.Utilities
                                                                                             }
                                                                                             break;
                                                                                         case "Option2":
-                                                                                            string option2 = ((object)dataArr[0].Value).ToString();
+                                                                                            string option2 = dataArr[0].Value.ToString();
                                                                                             if (string.Compare(option2, "0") == 0 || string.Compare(option2, "False", true) == 0 || string.Compare(option2, "F", true) == 0)
                                                                                             {
                                                                                                 dtObject.Dims.Option2 = false;
@@ -753,7 +753,7 @@ namespace SolteNo.Utilities
                                                                                             }
                                                                                             break;
                                                                                         case "Option3":
-                                                                                            string option3 = ((object)dataArr[0].Value).ToString();
+                                                                                            string option3 = dataArr[0].Value.ToString();
                                                                                             if (string.Compare(option3, "0") == 0 || string.Compare(option3, "False", true) == 0 || string.Compare(option3, "F", true) == 0)
                                                                                             {
                                                                                                 dtObject.Dims.Option3 = false;
@@ -764,7 +764,7 @@ namespace SolteNo.Utilities
                                                                                             }
                                                                                             break;
                                                                                         case "Option4":
-                                                                                            string option4 = ((object)dataArr[0].Value).ToString();
+                                                                                            string option4 = dataArr[0].Value.ToString();
                                                                                             if (string.Compare(option4, "0") == 0 || string.Compare(option4, "False", true) == 0 || string.Compare(option4, "F", true) == 0)
                                                                                             {
                                                                                                 dtObject.Dims.Option4 = false;
@@ -817,7 +817,7 @@ namespace SolteNo.Utilities
                                                                         {
                                                                             // Unlike the dimension options, "F" is not treated
                                                                             // as false here; only "0" or "False" in any case.
-                                                                            if (string.Compare(((object)dataArr[0].Value).ToString(), "0") == 0 || string.Compare(((object)dataArr[0].Value).ToString(), "False", true) == 0)
+                                                                            if (string.Compare(dataArr[0].Value.ToString(), "0") == 0 || string.Compare(dataArr[0].Value.ToString(), "False", true) == 0)
                                                                             {
                                                                                 dtObject.Label_Visible = false;
                                                                             }
@@ -845,7 +845,7 @@ namespace SolteNo.Utilities
 
                                                                         if (dataArr.Length >= 3)
                                                                         {
-                                                                            dtObject.ElevationMessage = ((object)dataArr[2].Value).ToString();
+                                                                            dtObject.ElevationMessage = dataArr[2].Value.ToString();
                                                                         }
                                                                         else
                                                                         {

@@ -93,8 +93,8 @@ namespace SolteNo.Utilities
                     if (string.IsNullOrEmpty(supportPath) == false)
                     {
                         char[] separators = new char[1] { ';' };
-                        string[] fileList = supportPath.Split(separators);
-                        foreach (string eachFolder in fileList)
+                        string[] supportFolders = supportPath.Split(separators);
+                        foreach (string eachFolder in supportFolders)
                         {
                             // Support folders are joined with the folder separator, so an empty
                             // entry from a trailing ';' checks "\file".

@@ -45,7 +45,7 @@ namespace SolteNo.Utilities
                         UserData.SetBoolean("USE-DUCTTEXTLAYER-FOR-AIRDISTTEXT", LabelUtilities.GetBooleanFromXrecord(OCTrans, OldNOD, "USE-DUCTTEXTLAYER-FOR-AIRDISTTEXT", false));
                         UserData.SetBoolean("ELEVATION-USEELEVLAYER", LabelUtilities.GetBooleanFromXrecord(OCTrans, OldNOD, "ELEVATION-USEELEVLAYER", false));
                         UserData.SetBoolean("ELEVATION-USEDIMLAYER", LabelUtilities.GetBooleanFromXrecord(OCTrans, OldNOD, "ELEVATION-USEDIMLAYER", false));
-                        ConversionType EnablerDuctType = ConversionType.Imp_Imp;
+                        ConversionType conversionType = ConversionType.Imp_Imp;
                         // Both the "IMPERIAL…" and the short "SOFT"/"HARD" spellings map to the
                         // same conversion. Any unknown text falls back to Imp_Imp, the same as the
                         // default.
@@ -53,33 +53,33 @@ namespace SolteNo.Utilities
                         {
                             case "IMPERIAL":
                                 UserData.SetConversionType("CurrConversionType", ConversionType.Imp_Imp);
-                                EnablerDuctType = ConversionType.Imp_Imp;
+                                conversionType = ConversionType.Imp_Imp;
                                 break;
                             case "IMPERIALSOFT":
                             case "SOFT":
                                 UserData.SetConversionType("CurrConversionType", ConversionType.Imp_MetS);
-                                EnablerDuctType = ConversionType.Imp_MetS;
+                                conversionType = ConversionType.Imp_MetS;
                                 break;
                             case "IMPERIALHARD":
                             case "HARD":
                                 UserData.SetConversionType("CurrConversionType", ConversionType.Imp_MetH);
-                                EnablerDuctType = ConversionType.Imp_MetH;
+                                conversionType = ConversionType.Imp_MetH;
                                 break;
                             case "METRIC":
                                 UserData.SetConversionType("CurrConversionType", ConversionType.Met_Met);
-                                EnablerDuctType = ConversionType.Met_Met;
+                                conversionType = ConversionType.Met_Met;
                                 break;
                             case "METRICSOFT":
                                 UserData.SetConversionType("CurrConversionType", ConversionType.Met_ImpS);
-                                EnablerDuctType = ConversionType.Met_ImpS;
+                                conversionType = ConversionType.Met_ImpS;
                                 break;
                             case "METRICHARD":
                                 UserData.SetConversionType("CurrConversionType", ConversionType.Met_ImpH);
-                                EnablerDuctType = ConversionType.Met_ImpH;
+                                conversionType = ConversionType.Met_ImpH;
                                 break;
                             default:
                                 UserData.SetConversionType("CurrConversionType", ConversionType.Imp_Imp);
-                                EnablerDuctType = ConversionType.Imp_Imp;
+                                conversionType = ConversionType.Imp_Imp;
                                 break;
                         }
 
@@ -88,7 +88,7 @@ namespace SolteNo.Utilities
                         // block must run after the conversion switch.
                         double TempDoubleVal = .5;
                         double TempDoubleVal2 = .5;
-                        if (EnablerDuctType == ConversionType.Imp_Imp || EnablerDuctType == ConversionType.Met_ImpS || EnablerDuctType == ConversionType.Met_ImpH)
+                        if (conversionType == ConversionType.Imp_Imp || conversionType == ConversionType.Met_ImpS || conversionType == ConversionType.Met_ImpH)
                         {
                             TempDoubleVal = LabelUtilities.GetDoubleFromXrecord(OCTrans, OldNOD, "ELEV-LENGTH-DISPLAY-ROUNDOFF", .5);
                             TempDoubleVal2 = LabelUtilities.GetDoubleFromXrecord(OCTrans, OldNOD, "HOLEOPENING-LENGTH-DISPLAY-ROUNDOFF", .5);
@@ -307,26 +307,26 @@ namespace SolteNo.Utilities
                         UserData.SetInt("VoidColorIndex", RColor);
 
                         //Read roudtype duct colors
-                        bool KeepGoing = true;
-                        // GorC numbers the groups of per-type void colour keys. Group 0 has no
+                        bool noGroupFound = true;
+                        // groupIndex numbers the groups of per-type void colour keys. Group 0 has no
                         // suffix, and later groups use "-1", "-2" and so on. For example,
                         // "RAVOID-COLOR", then "RAVOID-COLOR-1".
-                        int GorC = 0;
+                        int groupIndex = 0;
 
                         // Scanning continues group by group. It stops at the first group in which
                         // none of the six type keys yields a usable "type:colour" value.
                         while (true)
                         {
-                            KeepGoing = true;
-                            string RoundType = "SAMP";
+                            noGroupFound = true;
+                            string airSystem = "SAMP";
                             string iStr = "";
-                            if (GorC == 0)
+                            if (groupIndex == 0)
                             {
                                 iStr = "";
                             }
                             else
                             {
-                                iStr = "-" + GorC.ToString();
+                                iStr = "-" + groupIndex.ToString();
                             }
                             // These six prefixes are tried within each group. A group counts as
                             // found if any one of them gives a usable value.
@@ -335,67 +335,67 @@ namespace SolteNo.Utilities
                                 switch (i)
                                 {
                                     case 0:
-                                        RoundType = "SAMP";
+                                        airSystem = "SAMP";
                                         break;
                                     case 1:
-                                        RoundType = "SALP";
+                                        airSystem = "SALP";
                                         break;
                                     case 2:
-                                        RoundType = "RA";
+                                        airSystem = "RA";
                                         break;
                                     case 3:
-                                        RoundType = "OA";
+                                        airSystem = "OA";
                                         break;
                                     case 4:
-                                        RoundType = "TA";
+                                        airSystem = "TA";
                                         break;
                                     case 5:
-                                        RoundType = "EA";
+                                        airSystem = "EA";
                                         break;
                                 }
-                                if (OldNOD.Contains(RoundType + "VOID-COLOR" + iStr))
+                                if (OldNOD.Contains(airSystem + "VOID-COLOR" + iStr))
                                 {
-                                    string X1 = LabelUtilities.GetStringFromXrecord(OCTrans, OldNOD, RoundType + "VOID-COLOR" + iStr, "red");
+                                    string typeColorText = LabelUtilities.GetStringFromXrecord(OCTrans, OldNOD, airSystem + "VOID-COLOR" + iStr, "red");
                                     // The expected value is "TYPE:COLOUR". The part before the
                                     // colon names the stored key (TYPE-VoidColorIndex), not the
                                     // prefix that was looked up. A value without a colon is
                                     // ignored and does not keep the scan going.
-                                    if (X1.Contains(":"))
+                                    if (typeColorText.Contains(":"))
                                     {
-                                        string[] XA = X1.Split(new Char[] { ':' });
-                                        if (XA.Length > 1)
+                                        string[] typeColorParts = typeColorText.Split(new Char[] { ':' });
+                                        if (typeColorParts.Length > 1)
                                         {
-                                            string RT = XA[0];
+                                            string typeKey = typeColorParts[0];
                                             try
                                             {
                                                 // The colour part is parsed the same way as the
                                                 // drawing-wide void colour: as an index first, then
                                                 // as a colour name.
-                                                if (int.TryParse(XA[1], out RColor))
+                                                if (int.TryParse(typeColorParts[1], out RColor))
                                                 {
                                                     RColor = Color.FromColorIndex(ColorMethod.ByColor, (short)RColor).ColorIndex;
                                                 }
                                                 else
                                                 {
-                                                    RColor = Color.FromColor(System.Drawing.Color.FromName(XA[1])).ColorIndex;
+                                                    RColor = Color.FromColor(System.Drawing.Color.FromName(typeColorParts[1])).ColorIndex;
                                                 }
                                             }
                                             catch
                                             {
                                             }
-                                            UserData.SetInt(RT + "-VoidColorIndex", RColor);
+                                            UserData.SetInt(typeKey + "-VoidColorIndex", RColor);
                                             // Setting this flag prevents the break below, so the
                                             // next numbered group is examined.
-                                            KeepGoing = false;
+                                            noGroupFound = false;
                                         }
                                     }
                                 }
                             }
-                            if (KeepGoing)
+                            if (noGroupFound)
                             {
                                 break;
                             }
-                            GorC += 1;
+                            groupIndex += 1;
                         }
 
                         UserData.SetString("OptionalSpiralConnSuffix", LabelUtilities.GetStringFromXrecord(OCTrans, OldNOD, "OVERRIDE-SPIRAL-LABEL-SUFFIX", ""));
@@ -413,13 +413,13 @@ namespace SolteNo.Utilities
                             {
                                 if (int.TryParse(TempStr, out RColor))
                                 {
-                                    Color X1 = Color.FromColorIndex(ColorMethod.ByColor, (short)RColor);
-                                    UserData.SetInt("SystemOnlyTextColorOverride", X1.ColorIndex);
+                                    Color overrideColor = Color.FromColorIndex(ColorMethod.ByColor, (short)RColor);
+                                    UserData.SetInt("SystemOnlyTextColorOverride", overrideColor.ColorIndex);
                                 }
                                 else
                                 {
-                                    Color X1 = Color.FromColor(System.Drawing.Color.FromName(TempStr));
-                                    UserData.SetInt("SystemOnlyTextColorOverride", X1.ColorIndex);
+                                    Color overrideColor = Color.FromColor(System.Drawing.Color.FromName(TempStr));
+                                    UserData.SetInt("SystemOnlyTextColorOverride", overrideColor.ColorIndex);
                                 }
 
                             }
@@ -1033,35 +1033,35 @@ namespace SolteNo.Utilities
         /// </summary>
         public static string GetString(string VariableName, string DefaultValue)
         {
-            string TempBool = DefaultValue;
+            string result = DefaultValue;
             try
             {
                 Hashtable OverRideList = AcUtilities.ActiveDoc.UserData;
                 if (OverRideList == null)
                 {
-                    return TempBool;
+                    return result;
                 }
                 if (OverRideList.ContainsKey("GraEnab-" + VariableName))
                 {
                     if (OverRideList["GraEnab-" + VariableName] is string)
                     {
-                        TempBool = (string)OverRideList["GraEnab-" + VariableName];
+                        result = (string)OverRideList["GraEnab-" + VariableName];
                     }
                     else
                     {
-                        TempBool = DefaultValue;
+                        result = DefaultValue;
                     }
                 }
                 else
                 {
-                    TempBool = DefaultValue;
+                    result = DefaultValue;
                 }
             }
             catch
             {
-                TempBool = DefaultValue;
+                result = DefaultValue;
             }
-            return TempBool;
+            return result;
         }
 
         /// <summary>
@@ -1070,35 +1070,35 @@ namespace SolteNo.Utilities
         /// </summary>
         public static double GetDouble(string VariableName, double DefaultValue)
         {
-            double TempBool = DefaultValue;
+            double result = DefaultValue;
             try
             {
                 Hashtable OverRideList = AcUtilities.ActiveDoc.UserData;
                 if (OverRideList == null)
                 {
-                    return TempBool;
+                    return result;
                 }
                 if (OverRideList.ContainsKey("GraEnab-" + VariableName))
                 {
                     if (OverRideList["GraEnab-" + VariableName] is double)
                     {
-                        TempBool = (double)OverRideList["GraEnab-" + VariableName];
+                        result = (double)OverRideList["GraEnab-" + VariableName];
                     }
                     else
                     {
-                        TempBool = DefaultValue;
+                        result = DefaultValue;
                     }
                 }
                 else
                 {
-                    TempBool = DefaultValue;
+                    result = DefaultValue;
                 }
             }
             catch
             {
-                TempBool = DefaultValue;
+                result = DefaultValue;
             }
-            return TempBool;
+            return result;
         }
         /// <summary>
         /// Int version of the getter. Values written by SetInt, such as the colour indexes, are
@@ -1106,35 +1106,35 @@ namespace SolteNo.Utilities
         /// </summary>
         public static int GetInt(string VariableName, int DefaultValue)
         {
-            int TempBool = DefaultValue;
+            int result = DefaultValue;
             try
             {
                 Hashtable OverRideList = AcUtilities.ActiveDoc.UserData;
                 if (OverRideList == null)
                 {
-                    return TempBool;
+                    return result;
                 }
                 if (OverRideList.ContainsKey("GraEnab-" + VariableName))
                 {
                     if (OverRideList["GraEnab-" + VariableName] is int)
                     {
-                        TempBool = (int)OverRideList["GraEnab-" + VariableName];
+                        result = (int)OverRideList["GraEnab-" + VariableName];
                     }
                     else
                     {
-                        TempBool = DefaultValue;
+                        result = DefaultValue;
                     }
                 }
                 else
                 {
-                    TempBool = DefaultValue;
+                    result = DefaultValue;
                 }
             }
             catch
             {
-                TempBool = DefaultValue;
+                result = DefaultValue;
             }
-            return TempBool;
+            return result;
         }
 
         /// <summary>
@@ -1143,35 +1143,35 @@ namespace SolteNo.Utilities
         /// </summary>
         public static ObjectId GetObjectId(string VariableName, ObjectId DefaultValue)
         {
-            ObjectId TempBool = DefaultValue;
+            ObjectId result = DefaultValue;
             try
             {
                 Hashtable OverRideList = AcUtilities.ActiveDoc.UserData;
                 if (OverRideList == null)
                 {
-                    return TempBool;
+                    return result;
                 }
                 if (OverRideList.ContainsKey("GraEnab-" + VariableName))
                 {
                     if (OverRideList["GraEnab-" + VariableName] is ObjectId)
                     {
-                        TempBool = (ObjectId)OverRideList["GraEnab-" + VariableName];
+                        result = (ObjectId)OverRideList["GraEnab-" + VariableName];
                     }
                     else
                     {
-                        TempBool = DefaultValue;
+                        result = DefaultValue;
                     }
                 }
                 else
                 {
-                    TempBool = DefaultValue;
+                    result = DefaultValue;
                 }
             }
             catch
             {
-                TempBool = DefaultValue;
+                result = DefaultValue;
             }
-            return TempBool;
+            return result;
         }
 
         /// <summary>
@@ -1179,35 +1179,35 @@ namespace SolteNo.Utilities
         /// </summary>
         public static FractionType GetFractionType(string VariableName, FractionType DefaultValue)
         {
-            FractionType TempBool = DefaultValue;
+            FractionType result = DefaultValue;
             try
             {
                 Hashtable OverRideList = AcUtilities.ActiveDoc.UserData;
                 if (OverRideList == null)
                 {
-                    return TempBool;
+                    return result;
                 }
                 if (OverRideList.ContainsKey("GraEnab-" + VariableName))
                 {
                     if (OverRideList["GraEnab-" + VariableName] is FractionType)
                     {
-                        TempBool = (FractionType)OverRideList["GraEnab-" + VariableName];
+                        result = (FractionType)OverRideList["GraEnab-" + VariableName];
                     }
                     else
                     {
-                        TempBool = DefaultValue;
+                        result = DefaultValue;
                     }
                 }
                 else
                 {
-                    TempBool = DefaultValue;
+                    result = DefaultValue;
                 }
             }
             catch
             {
-                TempBool = DefaultValue;
+                result = DefaultValue;
             }
-            return TempBool;
+            return result;
         }
 
         /// <summary>
@@ -1215,35 +1215,35 @@ namespace SolteNo.Utilities
         /// </summary>
         public static FontHelper.FontType GetFontType(string VariableName, FontHelper.FontType DefaultValue)
         {
-            FontHelper.FontType TempBool = DefaultValue;
+            FontHelper.FontType result = DefaultValue;
             try
             {
                 Hashtable OverRideList = AcUtilities.ActiveDoc.UserData;
                 if (OverRideList == null)
                 {
-                    return TempBool;
+                    return result;
                 }
                 if (OverRideList.ContainsKey("GraEnab-" + VariableName))
                 {
                     if (OverRideList["GraEnab-" + VariableName] is FontHelper.FontType)
                     {
-                        TempBool = (FontHelper.FontType)OverRideList["GraEnab-" + VariableName];
+                        result = (FontHelper.FontType)OverRideList["GraEnab-" + VariableName];
                     }
                     else
                     {
-                        TempBool = DefaultValue;
+                        result = DefaultValue;
                     }
                 }
                 else
                 {
-                    TempBool = DefaultValue;
+                    result = DefaultValue;
                 }
             }
             catch
             {
-                TempBool = DefaultValue;
+                result = DefaultValue;
             }
-            return TempBool;
+            return result;
         }
 
         /// <summary>
@@ -1252,35 +1252,35 @@ namespace SolteNo.Utilities
         /// </summary>
         public static ConversionType GetConversionType(string VariableName, ConversionType DefaultValue)
         {
-            ConversionType TempBool = DefaultValue;
+            ConversionType result = DefaultValue;
             try
             {
                 Hashtable OverRideList = AcUtilities.ActiveDoc.UserData;
                 if (OverRideList == null)
                 {
-                    return TempBool;
+                    return result;
                 }
                 if (OverRideList.ContainsKey("GraEnab-" + VariableName))
                 {
                     if (OverRideList["GraEnab-" + VariableName] is ConversionType)
                     {
-                        TempBool = (ConversionType)OverRideList["GraEnab-" + VariableName];
+                        result = (ConversionType)OverRideList["GraEnab-" + VariableName];
                     }
                     else
                     {
-                        TempBool = DefaultValue;
+                        result = DefaultValue;
                     }
                 }
                 else
                 {
-                    TempBool = DefaultValue;
+                    result = DefaultValue;
                 }
             }
             catch
             {
-                TempBool = DefaultValue;
+                result = DefaultValue;
             }
-            return TempBool;
+            return result;
         }
 
         /// <summary>
@@ -1288,35 +1288,35 @@ namespace SolteNo.Utilities
         /// </summary>
         public static NumberShape GetNumberShape(string VariableName, NumberShape DefaultValue)
         {
-            NumberShape TempBool = DefaultValue;
+            NumberShape result = DefaultValue;
             try
             {
                 Hashtable OverRideList = AcUtilities.ActiveDoc.UserData;
                 if (OverRideList == null)
                 {
-                    return TempBool;
+                    return result;
                 }
                 if (OverRideList.ContainsKey("GraEnab-" + VariableName))
                 {
                     if (OverRideList["GraEnab-" + VariableName] is NumberShape)
                     {
-                        TempBool = (NumberShape)OverRideList["GraEnab-" + VariableName];
+                        result = (NumberShape)OverRideList["GraEnab-" + VariableName];
                     }
                     else
                     {
-                        TempBool = DefaultValue;
+                        result = DefaultValue;
                     }
                 }
                 else
                 {
-                    TempBool = DefaultValue;
+                    result = DefaultValue;
                 }
             }
             catch
             {
-                TempBool = DefaultValue;
+                result = DefaultValue;
             }
-            return TempBool;
+            return result;
         }
     }
 }

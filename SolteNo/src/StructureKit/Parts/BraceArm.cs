@@ -133,7 +133,7 @@ namespace SolteNo.StructureKit.Parts
                 {
                     // Degrees to radians, for example 45 becomes about 0.7854, which matches the
                     // BracePart default angle.
-                    this.angle = angle * 0.017453292519943295;
+                    this.angle = angle * (Math.PI / 180);
                     ceilingYardPoint = anchorPoint;
                     armYardPoint = armPoint;
                 }

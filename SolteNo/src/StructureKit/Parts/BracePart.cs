@@ -87,7 +87,7 @@ namespace SolteNo.StructureKit.Parts
             if (endOfBracket)
             {
                 //calculates the end of the bracket point, inner end of bracket is far end
-                Vector3d perpendicular = Normal.RotateBy(-(3.1415926535897931 / 2), Direction);
+                Vector3d perpendicular = Normal.RotateBy(-(Math.PI / 2), Direction);
                 // Angle is in radians here, so 0 keeps the outer bracket along Direction.
                 Vector3d angledDirection = Direction.RotateBy(Angle, perpendicular);
                 angledDirection = angledDirection.DivideBy(angledDirection.Length);

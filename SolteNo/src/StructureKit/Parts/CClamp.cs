@@ -22,7 +22,7 @@ namespace SolteNo.StructureKit.Parts
             double dDepth = Part3d.ConvertDim(Depth);
             double dThickness = Part3d.ConvertDim(Thickness);
             Solid3d obj = new Solid3d();
-            Vector3d vector3d = Normal.RotateBy(-1.5707963267948966, Direction);
+            Vector3d vector3d = Normal.RotateBy(-Math.PI / 2, Direction);
             // The start point is at the top of the profile, a quarter width behind Location and
             // half a thickness back along the side vector.
             Point3d point3d = Location + ((Direction.Negate() * (dWidth / 4.0)) + (Normal * (dDepth / 2.0)) + (vector3d.Negate() * (dThickness / 2.0)));

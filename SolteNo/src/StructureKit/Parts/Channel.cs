@@ -22,7 +22,7 @@ namespace SolteNo.StructureKit.Parts
             // Extension1 and the extrusion length are not passed through ConvertDim, unlike the
             // profile dimensions.
             Point3d point3d = Location + (Direction.Negate() * Extension1);
-            Vector3d vector3d = Normal.RotateBy(-1.5707963267948966, Direction);
+            Vector3d vector3d = Normal.RotateBy(-Math.PI / 2, Direction);
             Point3d point = point3d + (vector3d * (dWidth / 2.0));
             Point3d point2 = point3d + (vector3d.Negate() * (dWidth / 2.0));
             // The profile is an open-top U: outer walls span the full depth, and inner walls are

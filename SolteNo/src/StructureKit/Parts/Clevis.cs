@@ -41,8 +41,8 @@ namespace SolteNo.StructureKit.Parts
                 Point3d location = Location;
                 double depth = Part3d.ConvertDim(Depth);
                 double thickness = Part3d.ConvertDim(Thickness);
-                double inches = Part3d.ConvertDim(PipeSize);
-                return location + (Normal.Negate() * (inches / 2.0 + thickness)) + (Normal * depth);
+                double pipeSize = Part3d.ConvertDim(PipeSize);
+                return location + (Normal.Negate() * (pipeSize / 2.0 + thickness)) + (Normal * depth);
             }
         }
         /// <summary>
@@ -61,16 +61,16 @@ namespace SolteNo.StructureKit.Parts
             double dThickness = Part3d.ConvertDim(Thickness);
             double dSize = Part3d.ConvertDim(PipeSize);
             Solid3d obj = new Solid3d();
-            double circleRadius = dWidth / 3.0;
+            double boltDiameter = dWidth / 3.0;
             // The profile is placed half a width behind Location, so the extruded body is centred
             // on Location along Direction.
             Point3d point3d = Location + (Direction.Negate() * (dWidth / 2.0));
-            Vector3d vector3d = Direction.RotateBy(-1.5707963267948966, Normal);
-            Point3d point = Point3d.Origin;
+            Vector3d vector3d = Direction.RotateBy(-Math.PI / 2, Normal);
+            Point3d leftJoint = Point3d.Origin;
             Point3d rightJoint = Point3d.Origin;
             // The outer body uses the pipe size plus two walls; the inner cut uses the pipe size
             // with two walls removed from the height, which hollows the shell.
-            Region clevisRegion = GetClevisRegion(point3d, Direction, Normal, dSize + dThickness * 2.0, dDepth, out point, out rightJoint);
+            Region clevisRegion = GetClevisRegion(point3d, Direction, Normal, dSize + dThickness * 2.0, dDepth, out leftJoint, out rightJoint);
             obj.CreateExtrudedSolid(clevisRegion, Direction * dWidth, new SweepOptions());
             clevisRegion.Dispose();
             Solid3d obj2 = new Solid3d();
@@ -83,19 +83,19 @@ namespace SolteNo.StructureKit.Parts
             // The bolt is placed below the joints by twice a third of the width, then moved to
             // mid-width. This uses the world Z axis rather than Normal, so it is only aligned when
             // Normal is vertical.
-            point += Vector3d.ZAxis.Negate() * (circleRadius * 2.0);
-            rightJoint += Vector3d.ZAxis.Negate() * (circleRadius * 2.0);
-            point += Direction * (dWidth / 2.0);
+            leftJoint += Vector3d.ZAxis.Negate() * (boltDiameter * 2.0);
+            rightJoint += Vector3d.ZAxis.Negate() * (boltDiameter * 2.0);
+            leftJoint += Direction * (dWidth / 2.0);
             rightJoint += Direction * (dWidth / 2.0);
-            Vector3d vector3d2 = point.GetVectorTo(rightJoint);
+            Vector3d vector3d2 = leftJoint.GetVectorTo(rightJoint);
             vector3d2 = vector3d2.DivideBy(vector3d2.Length);
             // Each bolt end is pushed out by half the width along the joint line, so the bolt
             // protrudes beyond both joints.
-            point += vector3d2.Negate() * (dWidth / 2.0);
+            leftJoint += vector3d2.Negate() * (dWidth / 2.0);
             rightJoint += vector3d2 * (dWidth / 2.0);
-            Line line = new Line(point, rightJoint);
+            Line line = new Line(leftJoint, rightJoint);
             // The bolt diameter is one third of the width.
-            Circle circle = new Circle(point, vector3d2, circleRadius / 2.0);
+            Circle circle = new Circle(leftJoint, vector3d2, boltDiameter / 2.0);
             obj3.CreateExtrudedSolid(circle, vector3d2 * line.Length, new SweepOptions());
             // The inner body is subtracted before the bolt is united, so the bolt is not cut away.
             obj.BooleanOperation(BooleanOperationType.BoolSubtract, obj2);
@@ -120,7 +120,7 @@ namespace SolteNo.StructureKit.Parts
 
             Vector3d normal = Normal;
             Vector3d direction = Direction;
-            double radius = Width;
+            double diameter = Width;
             double height = overallHeight;
             normal = normal.DivideBy(normal.Length);
 
@@ -128,10 +128,10 @@ namespace SolteNo.StructureKit.Parts
             direction = direction.DivideBy(direction.Length);
             Vector3d horizontal = direction.RotateBy(-Math.PI / 2, normal);
 
-            Circle baseCircle = new Circle(Location, direction, radius / 2);
+            Circle baseCircle = new Circle(Location, direction, diameter / 2);
 
-            Point3d p1 = baseCenter + vertical * (radius / 2);
-            Point3d p2 = baseCenter + vertical.Negate() * (radius / 2);
+            Point3d p1 = baseCenter + vertical * (diameter / 2);
+            Point3d p2 = baseCenter + vertical.Negate() * (diameter / 2);
             DBObjectCollection curves = new DBObjectCollection();
             Point3dCollection splitPoints = new Point3dCollection();
 
@@ -144,8 +144,8 @@ namespace SolteNo.StructureKit.Parts
             // which the circle is split.
             Arc bottomArc = (Arc)curves[0];
 
-            Point3d q1 = baseCenter + (normal * (height - (radius / 2))) + horizontal * (radius / 4);
-            Point3d q2 = q1 + horizontal.Negate() * (radius / 2);
+            Point3d q1 = baseCenter + (normal * (height - (diameter / 2))) + horizontal * (diameter / 4);
+            Point3d q2 = q1 + horizontal.Negate() * (diameter / 2);
 
             // The side lines leave at 135 degrees from the normal and are projected onto vertical
             // planes through the arc ends, which sets the joints where the bolt passes.

@@ -29,8 +29,8 @@ namespace SolteNo.StructureKit.Parts
                 Point3d location = Location;
                 double depth = Part3d.ConvertDim(Depth);
                 double thickness = Part3d.ConvertDim(Thickness);
-                double inches = Part3d.ConvertDim(PipeSize);
-                return location + (Normal.Negate() * (inches / 2.0 + thickness)) + (Normal * depth);
+                double pipeSize = Part3d.ConvertDim(PipeSize);
+                return location + (Normal.Negate() * (pipeSize / 2.0 + thickness)) + (Normal * depth);
             }
         }
         public ClevisBand()
@@ -46,7 +46,7 @@ namespace SolteNo.StructureKit.Parts
             double dPipeSize = Part3d.ConvertDim(PipeSize);
             Solid3d obj = new Solid3d();
             Point3d point3d = Location + (Direction.Negate() * (dWidth / 2.0));
-            Vector3d vector3d = Direction.RotateBy(-1.5707963267948966, Normal);
+            Vector3d vector3d = Direction.RotateBy(-Math.PI / 2, Normal);
             Region clevisBandRegion = GetClevisBandRegion(point3d, Direction, Normal, dPipeSize + dThickness * 2.0, dDepth);
             obj.CreateExtrudedSolid(clevisBandRegion, Direction * dWidth, new SweepOptions());
             clevisBandRegion.Dispose();
@@ -69,7 +69,7 @@ namespace SolteNo.StructureKit.Parts
 
             Vector3d normal = Normal;
             Vector3d direction = Direction;
-            double radius = Width;
+            double diameter = Width;
             double height = overallHeight;
 
             double distance = SolteNo.Utilities.Units.IsDrawingMetric ? 25 : 1;
@@ -78,10 +78,10 @@ namespace SolteNo.StructureKit.Parts
             direction = direction.DivideBy(direction.Length);
             Vector3d vertical = direction.RotateBy(-(System.Math.PI / 2), normal);
 
-            Point3d clevisBandLocation = baseCenter + (normal * (height - radius / 2)) + (vertical * distance);
+            Point3d clevisBandLocation = baseCenter + (normal * (height - diameter / 2)) + (vertical * distance);
             Point3d clevisBandPointTwo = clevisBandLocation + vertical.Negate() * (distance * 2);
 
-            Circle baseCircle = new Circle(Location, direction, radius / 2);
+            Circle baseCircle = new Circle(Location, direction, diameter / 2);
 
             double sideOne = baseCircle.Center.DistanceTo(clevisBandPointTwo);
             double oppOne = baseCircle.Radius;

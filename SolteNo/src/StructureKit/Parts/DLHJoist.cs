@@ -29,8 +29,8 @@ namespace SolteNo.StructureKit.Parts
         public override Solid3d CreateSolid()
         {
             double width = ConvertDim(this.Width);
-            // Depth is read as the joist's chord-to-chord height and is used as length below.
-            double length = ConvertDim(this.Depth);
+            // Depth is read as the joist's chord-to-chord height.
+            double depth = ConvertDim(this.Depth);
             double thickness = ConvertDim(this.Thickness);
             double b1depth = ConvertDim(this.BearingDepth1);
             double b1length = ConvertDim(this.BearingLength1);
@@ -40,7 +40,7 @@ namespace SolteNo.StructureKit.Parts
             Solid3d angleSolid;
 
             // Span left between the two vertical end angles, using the converted depth.
-            double dist = this.Length - (length * 2);
+            double dist = this.Length - (depth * 2);
             // Leg size for each chord angle: half the width less the thickness, 2.5 by default.
             double angleWidth = this.Width/2 - this.Thickness;
             double scaledAngleWidth = ConvertDim(angleWidth);
@@ -142,8 +142,8 @@ namespace SolteNo.StructureKit.Parts
             loc = this.Location + widthVector * (thickness + scaledAngleWidth / 2);
             // Bottom chord is one Depth below the top and starts one Depth in from each end,
             // running dist long.
-            loc += this.Normal.Negate() * length;
-            loc += this.Direction * length;
+            loc += this.Normal.Negate() * depth;
+            loc += this.Direction * depth;
             other = loc + Direction * dist;
             v.Location = other;
             v.Normal = this.Normal.Negate();
@@ -161,8 +161,8 @@ namespace SolteNo.StructureKit.Parts
             v.Depth = angleWidth;
             v.Thickness = this.Thickness;
             loc = this.Location + widthVector.Negate() * (thickness + scaledAngleWidth / 2);
-            loc += this.Normal.Negate() * length;
-            loc += this.Direction * length;
+            loc += this.Normal.Negate() * depth;
+            loc += this.Direction * depth;
             other = loc + Direction * dist;
             v.Location = loc;
             v.Normal = this.Normal.Negate();
@@ -176,7 +176,7 @@ namespace SolteNo.StructureKit.Parts
 
 
             //Horizontal Angles
-            double length2 = length - thickness * 2;
+            double length2 = depth - thickness * 2;
             // Whole panels that fit between the bearings, each two panel widths long; a fraction
             // is truncated, and zero skips all web angles.
             int n = (int)((this.Length - b1length * 2) / (length2 * 2));

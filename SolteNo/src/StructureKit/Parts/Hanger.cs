@@ -168,7 +168,7 @@ namespace SolteNo.StructureKit.Parts
                         // and again at arm 1.
                         if (this.Arms[0] is Rod || this.Arms[0] is RodWithStrut || this.Arms[0] is RodWithAngle)
                         {
-                            arm0LengthAdj = ((Part3d)this.Arms[0]).Width * 2.0;
+                            arm0LengthAdj = this.Arms[0].Width * 2.0;
                         }
                         lower.Direction = dirToArm;
                         // Example: arms 30 apart with rod width 0.5 give an adjustment of 1, so

@@ -75,7 +75,7 @@ namespace SolteNo.StructureKit.Parts
             Double fixedBracketLength = ConvertDim(FixedBracketLength);
             Double length = ConvertDim(Length);
 
-            Solid3d outerBracketSolid = new Solid3d();
+            Solid3d fixedBracketSolid = new Solid3d();
             // Breadth is the normal turned a quarter turn about the direction; it is the width
             // axis of the profile.
             Vector3d breadth = Normal.RotateBy(-Math.PI / 2.0, Direction);
@@ -106,12 +106,12 @@ namespace SolteNo.StructureKit.Parts
             pnt3dCol.Add(point8);
             pnt3dCol.Add(point9);
 
-            Polyline3d outerwall = new Polyline3d(Poly3dType.SimplePoly, pnt3dCol, true);
+            Polyline3d innerWall = new Polyline3d(Poly3dType.SimplePoly, pnt3dCol, true);
             Vector3d vecLoc = this.Direction * fixedBracketLength;
-            outerBracketSolid.CreateExtrudedSolid(outerwall, vecLoc, new SweepOptions());
+            fixedBracketSolid.CreateExtrudedSolid(innerWall, vecLoc, new SweepOptions());
 
 
-            Solid3d fixedBracketSolid = new Solid3d();
+            Solid3d hingedBracketSolid = new Solid3d();
 
             // The second profile starts `length` before the end of the first one, and the hinge
             // rotation is about this point.
@@ -139,20 +139,20 @@ namespace SolteNo.StructureKit.Parts
             pnt3dCol1.Add(point18);
             pnt3dCol1.Add(point19);
             
-            Polyline3d innerWall = new Polyline3d(Poly3dType.SimplePoly, pnt3dCol1, true);
+            Polyline3d outerWall = new Polyline3d(Poly3dType.SimplePoly, pnt3dCol1, true);
 
             // The rotated profile is extruded by the outer bracket length, not the fixed one.
             Vector3d vecLoc1 = this.Direction * outerBracketLength;
-            fixedBracketSolid.CreateExtrudedSolid(innerWall, vecLoc1, new SweepOptions());
-            fixedBracketSolid.TransformBy(Matrix3d.Rotation(HingeAngle, breadth, topBottomLoc));
+            hingedBracketSolid.CreateExtrudedSolid(outerWall, vecLoc1, new SweepOptions());
+            hingedBracketSolid.TransformBy(Matrix3d.Rotation(HingeAngle, breadth, topBottomLoc));
 
-            outerBracketSolid.BooleanOperation(BooleanOperationType.BoolUnite, fixedBracketSolid);
+            fixedBracketSolid.BooleanOperation(BooleanOperationType.BoolUnite, hingedBracketSolid);
 
             pnt3dCol.Dispose();
             pnt3dCol1.Dispose();
-            outerwall.Dispose();
             innerWall.Dispose();
-            return outerBracketSolid;
+            outerWall.Dispose();
+            return fixedBracketSolid;
         }
 
         /// <summary>
@@ -169,7 +169,7 @@ namespace SolteNo.StructureKit.Parts
             Double fixedBracketLength = ConvertDim(FixedBracketLength);
             Double length = ConvertDim(Length);
 
-            Solid3d outerBracketSolid = new Solid3d();
+            Solid3d fixedBracketSolid = new Solid3d();
             Vector3d breadth = Normal.RotateBy(-Math.PI / 2.0, Direction);
 
             Point3d topBottomLoc = Location + (Direction.Negate() * fixedBracketLength / 2);
@@ -195,12 +195,12 @@ namespace SolteNo.StructureKit.Parts
             pnt3dCol.Add(point8);
             pnt3dCol.Add(point9);
 
-            Polyline3d outerwall = new Polyline3d(Poly3dType.SimplePoly, pnt3dCol, true);
+            Polyline3d innerWall = new Polyline3d(Poly3dType.SimplePoly, pnt3dCol, true);
             Vector3d vecLoc = this.Direction * fixedBracketLength;
-            outerBracketSolid.CreateExtrudedSolid(outerwall, vecLoc, new SweepOptions());
+            fixedBracketSolid.CreateExtrudedSolid(innerWall, vecLoc, new SweepOptions());
 
 
-            Solid3d fixedBracketSolid = new Solid3d();
+            Solid3d hingedBracketSolid = new Solid3d();
 
             topBottomLoc = topBottomLoc + (this.Direction * (fixedBracketLength - length));
 
@@ -225,19 +225,19 @@ namespace SolteNo.StructureKit.Parts
             pnt3dCol1.Add(point18);
             pnt3dCol1.Add(point19);
 
-            Polyline3d innerWall = new Polyline3d(Poly3dType.SimplePoly, pnt3dCol1, true);
+            Polyline3d outerWall = new Polyline3d(Poly3dType.SimplePoly, pnt3dCol1, true);
 
             Vector3d vecLoc1 = this.Direction * outerBracketLength;
-            fixedBracketSolid.CreateExtrudedSolid(innerWall, vecLoc1, new SweepOptions());
-            fixedBracketSolid.TransformBy(Matrix3d.Rotation(HingeAngle, breadth, topBottomLoc));
+            hingedBracketSolid.CreateExtrudedSolid(outerWall, vecLoc1, new SweepOptions());
+            hingedBracketSolid.TransformBy(Matrix3d.Rotation(HingeAngle, breadth, topBottomLoc));
 
-            outerBracketSolid.BooleanOperation(BooleanOperationType.BoolUnite, fixedBracketSolid);
+            fixedBracketSolid.BooleanOperation(BooleanOperationType.BoolUnite, hingedBracketSolid);
 
             pnt3dCol.Dispose();
             pnt3dCol1.Dispose();
-            outerwall.Dispose();
             innerWall.Dispose();
-            return outerBracketSolid;
+            outerWall.Dispose();
+            return fixedBracketSolid;
         }
     }
 }

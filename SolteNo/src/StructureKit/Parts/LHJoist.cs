@@ -156,7 +156,7 @@ namespace SolteNo.StructureKit.Parts
             pl.Dispose();
 
             //Bottom plate
-            double topFlangeLength = Length - depth * 2;
+            double bottomChordLength = Length - depth * 2;
             ptLeftWebTopTop = Location + widdir * thickness;
             ptLeftWebTopTop += Direction * depth;
             ptLeftWebTopTop += Normal.Negate() * depth;
@@ -175,7 +175,7 @@ namespace SolteNo.StructureKit.Parts
             pts.Add(ptLeftWebInside);
 
             pl = new Polyline3d(Poly3dType.SimplePoly, pts, true);
-            tempJoist.CreateExtrudedSolid(pl, Direction * topFlangeLength, new SweepOptions());
+            tempJoist.CreateExtrudedSolid(pl, Direction * bottomChordLength, new SweepOptions());
             newJoist.BooleanOperation(BooleanOperationType.BoolUnite, tempJoist);
             pl.Dispose();
 
@@ -197,16 +197,16 @@ namespace SolteNo.StructureKit.Parts
             pts.Add(ptLeftWebInside);
 
             pl = new Polyline3d(Poly3dType.SimplePoly, pts, true);
-            tempJoist.CreateExtrudedSolid(pl, Direction * topFlangeLength, new SweepOptions());
+            tempJoist.CreateExtrudedSolid(pl, Direction * bottomChordLength, new SweepOptions());
             newJoist.BooleanOperation(BooleanOperationType.BoolUnite, tempJoist);
             pl.Dispose();
 
 
             //Add some cross members
             double webDepth = depth - (thickness * 2);
-            // One vertical per 2 * webDepth of bottom chord, truncated; with topFlangeLength 192
+            // One vertical per 2 * webDepth of bottom chord, truncated; with bottomChordLength 192
             // and webDepth 22 this is (int)(192 / 44) = 4. A non-positive result skips the loop.
-            int crossMemberCount = (int)(topFlangeLength / (webDepth * 2));
+            int crossMemberCount = (int)(bottomChordLength / (webDepth * 2));
             // Centers the run of verticals on the full Length; 4 verticals at 44 spacing span 132,
             // so the first sits at (240 - 132) / 2 = 54.
             double offset = (Length - ((crossMemberCount - 1) * (webDepth * 2))) / 2;

@@ -76,9 +76,9 @@ namespace SolteNo.StructureKit.Parts
         /// </summary>
         public override Solid3d CreateSolid()
         {
-            double strW = Part3d.ConvertDim(AngleWidth);
-            double strD = Part3d.ConvertDim(AngleDepth);
-            double strT = Part3d.ConvertDim(AngleThickness);
+            double angW = Part3d.ConvertDim(AngleWidth);
+            double angD = Part3d.ConvertDim(AngleDepth);
+            double angT = Part3d.ConvertDim(AngleThickness);
             double rodT = Part3d.ConvertDim(RodThickness);
 
             Solid3d rod = new Solid3d();
@@ -102,19 +102,19 @@ namespace SolteNo.StructureKit.Parts
                 rNormal = rNormal.Negate();
             }
             // The base point sits on the rod surface plus a quarter of the angle thickness, then
-            // moves SecondaryLength1 along the rod. With rodT 0.125 and strT 0.03125 the offset is
+            // moves SecondaryLength1 along the rod. With rodT 0.125 and angT 0.03125 the offset is
             // 0.0703125.
-            Point3d BP = this.Location + rNormal * (rodT / 2 + strT * 0.25);
+            Point3d BP = this.Location + rNormal * (rodT / 2 + angT * 0.25);
             BP = BP + Direction * SecondaryLength1;
 
-            // The six corners walk the L outline: one leg of length strD and thickness strT, and
-            // one leg of width strW. The last edge closes back to M.
-            Point3d M = BP + rNormal.Negate() * (strD - strT);
-            Point3d S = M + nNormal.Negate() * strT;
-            Point3d U = S + rNormal * strD;
-            Point3d V = U + nNormal * strW;
-            Point3d X = V + rNormal.Negate() * strT;
-            Point3d Z = X + nNormal.Negate() * (strW - strT);
+            // The six corners walk the L outline: one leg of length angD and thickness angT, and
+            // one leg of width angW. The last edge closes back to M.
+            Point3d M = BP + rNormal.Negate() * (angD - angT);
+            Point3d S = M + nNormal.Negate() * angT;
+            Point3d U = S + rNormal * angD;
+            Point3d V = U + nNormal * angW;
+            Point3d X = V + rNormal.Negate() * angT;
+            Point3d Z = X + nNormal.Negate() * (angW - angT);
             Point3dCollection orig = new Point3dCollection();
             orig.Add(M);
             orig.Add(S);
@@ -124,11 +124,11 @@ namespace SolteNo.StructureKit.Parts
             orig.Add(Z);
 
             // Closed simple polyline, so the extrusion sees the L section as a profile.
-            Polyline3d astrut = new Polyline3d(Poly3dType.SimplePoly, orig, true);
+            Polyline3d angleSection = new Polyline3d(Poly3dType.SimplePoly, orig, true);
 
             // Turns the L section by about -45 degrees (-0.7854 rad) about the reversed rod axis
             // through BP.
-            astrut.TransformBy(Matrix3d.Rotation(-0.7854, Direction.Negate(), BP));
+            angleSection.TransformBy(Matrix3d.Rotation(-0.7854, Direction.Negate(), BP));
 
 
             // The angle covers the rod minus SecondaryLength1 at the start and SecondaryLength2 at
@@ -137,12 +137,12 @@ namespace SolteNo.StructureKit.Parts
             Vector3d bd = Direction * (Length - (SecondaryLength1 + SecondaryLength2));
 
             Solid3d sol3d = new Solid3d();
-            sol3d.CreateExtrudedSolid(astrut, bd, new SweepOptions());
+            sol3d.CreateExtrudedSolid(angleSection, bd, new SweepOptions());
 
             // The union merges the angle into rod, and rod is the solid returned.
             rod.BooleanOperation(BooleanOperationType.BoolUnite, sol3d);
             orig.Dispose();
-            astrut.Dispose();
+            angleSection.Dispose();
             return rod;
         }
 
@@ -151,9 +151,9 @@ namespace SolteNo.StructureKit.Parts
         /// </summary>
         public override Solid3d CreateSolidPreview()
         {
-            double strW = Part3d.ConvertDim(AngleWidth);
-            double strD = Part3d.ConvertDim(AngleDepth);
-            double strT = Part3d.ConvertDim(AngleThickness);
+            double angW = Part3d.ConvertDim(AngleWidth);
+            double angD = Part3d.ConvertDim(AngleDepth);
+            double angT = Part3d.ConvertDim(AngleThickness);
             double rodT = Part3d.ConvertDim(RodThickness);
 
             Solid3d rod = new Solid3d();
@@ -170,15 +170,15 @@ namespace SolteNo.StructureKit.Parts
                 nNormal = Normal.Negate();
                 rNormal = rNormal.Negate();
             }
-            Point3d BP = this.Location + rNormal * (rodT / 2 + strT * 0.25);
+            Point3d BP = this.Location + rNormal * (rodT / 2 + angT * 0.25);
             BP = BP + Direction * SecondaryLength1;
 
-            Point3d M = BP + rNormal.Negate() * (strD - strT);
-            Point3d S = M + nNormal.Negate() * strT;
-            Point3d U = S + rNormal * strD;
-            Point3d V = U + nNormal * strW;
-            Point3d X = V + rNormal.Negate() * strT;
-            Point3d Z = X + nNormal.Negate() * (strW - strT);
+            Point3d M = BP + rNormal.Negate() * (angD - angT);
+            Point3d S = M + nNormal.Negate() * angT;
+            Point3d U = S + rNormal * angD;
+            Point3d V = U + nNormal * angW;
+            Point3d X = V + rNormal.Negate() * angT;
+            Point3d Z = X + nNormal.Negate() * (angW - angT);
             Point3dCollection orig = new Point3dCollection();
             orig.Add(M);
             orig.Add(S);
@@ -187,19 +187,19 @@ namespace SolteNo.StructureKit.Parts
             orig.Add(X);
             orig.Add(Z);
 
-            Polyline3d astrut = new Polyline3d(Poly3dType.SimplePoly, orig, true);
+            Polyline3d angleSection = new Polyline3d(Poly3dType.SimplePoly, orig, true);
 
-            astrut.TransformBy(Matrix3d.Rotation(-0.7854, Direction.Negate(), BP));
+            angleSection.TransformBy(Matrix3d.Rotation(-0.7854, Direction.Negate(), BP));
 
 
             Vector3d bd = Direction * (Length - (SecondaryLength1 + SecondaryLength2));
 
             Solid3d sol3d = new Solid3d();
-            sol3d.CreateExtrudedSolid(astrut, bd, new SweepOptions());
+            sol3d.CreateExtrudedSolid(angleSection, bd, new SweepOptions());
 
             rod.BooleanOperation(BooleanOperationType.BoolUnite, sol3d);
             orig.Dispose();
-            astrut.Dispose();
+            angleSection.Dispose();
             return rod;
         }
     }

@@ -140,26 +140,26 @@ namespace SolteNo.StructureKit.Parts
             // Only the first split piece is kept. Which half that is depends on the circle's
             // direction and the order of the split points, so reordering either changes the lip
             // shape.
-            DBObjectCollection subha1 = hole.GetSplitCurves(p1);
-            Arc arc1 = (Arc)subha1[0];
+            DBObjectCollection c1Split = hole.GetSplitCurves(p1);
+            Arc arc1 = (Arc)c1Split[0];
 
             Point3dCollection p2 = new Point3dCollection();
             p2.Add(loc5);
             p2.Add(loc1);
-            DBObjectCollection subha2 = hole2.GetSplitCurves(p2);
-            Arc arc2 = (Arc)subha2[0];
+            DBObjectCollection c2Split = hole2.GetSplitCurves(p2);
+            Arc arc2 = (Arc)c2Split[0];
 
             Point3dCollection p3 = new Point3dCollection();
             p3.Add(loc10);
             p3.Add(loc14);
-            DBObjectCollection subha3 = hole3.GetSplitCurves(p3);
-            Arc arc3 = (Arc)subha3[0];
+            DBObjectCollection c3Split = hole3.GetSplitCurves(p3);
+            Arc arc3 = (Arc)c3Split[0];
 
             Point3dCollection p4 = new Point3dCollection();
             p4.Add(loc13);
             p4.Add(loc12);
-            DBObjectCollection subha4 = hole4.GetSplitCurves(p4);
-            Arc arc4 = (Arc)subha4[0];
+            DBObjectCollection c4Split = hole4.GetSplitCurves(p4);
+            Arc arc4 = (Arc)c4Split[0];
 
             // The curves must form one closed chain, each ending where the next starts. Otherwise
             // CreateFromCurves returns no region and indexing [0] throws.
@@ -197,10 +197,10 @@ namespace SolteNo.StructureKit.Parts
             p2.Dispose();
             p3.Dispose();
             p4.Dispose();
-            subha1.Dispose();
-            subha2.Dispose();
-            subha3.Dispose();
-            subha4.Dispose();
+            c1Split.Dispose();
+            c2Split.Dispose();
+            c3Split.Dispose();
+            c4Split.Dispose();
             arc1.Dispose();
             arc2.Dispose();
             arc3.Dispose();
@@ -266,26 +266,26 @@ namespace SolteNo.StructureKit.Parts
             Point3dCollection p1 = new Point3dCollection();
             p1.Add(loc2);
             p1.Add(loc4);
-            DBObjectCollection subha1 = hole.GetSplitCurves(p1);
-            Arc arc1 = (Arc)subha1[0];
+            DBObjectCollection c1Split = hole.GetSplitCurves(p1);
+            Arc arc1 = (Arc)c1Split[0];
 
             Point3dCollection p2 = new Point3dCollection();
             p2.Add(loc5);
             p2.Add(loc1);
-            DBObjectCollection subha2 = hole2.GetSplitCurves(p2);
-            Arc arc2 = (Arc)subha2[0];
+            DBObjectCollection c2Split = hole2.GetSplitCurves(p2);
+            Arc arc2 = (Arc)c2Split[0];
 
             Point3dCollection p3 = new Point3dCollection();
             p3.Add(loc10);
             p3.Add(loc14);
-            DBObjectCollection subha3 = hole3.GetSplitCurves(p3);
-            Arc arc3 = (Arc)subha3[0];
+            DBObjectCollection c3Split = hole3.GetSplitCurves(p3);
+            Arc arc3 = (Arc)c3Split[0];
 
             Point3dCollection p4 = new Point3dCollection();
             p4.Add(loc13);
             p4.Add(loc12);
-            DBObjectCollection subha4 = hole4.GetSplitCurves(p4);
-            Arc arc4 = (Arc)subha4[0];
+            DBObjectCollection c4Split = hole4.GetSplitCurves(p4);
+            Arc arc4 = (Arc)c4Split[0];
 
             DBObjectCollection Crvs = new DBObjectCollection();
             Crvs.Add(new Line(start, arc2.StartPoint));
@@ -317,10 +317,10 @@ namespace SolteNo.StructureKit.Parts
             p2.Dispose();
             p3.Dispose();
             p4.Dispose();
-            subha1.Dispose();
-            subha2.Dispose();
-            subha3.Dispose();
-            subha4.Dispose();
+            c1Split.Dispose();
+            c2Split.Dispose();
+            c3Split.Dispose();
+            c4Split.Dispose();
             arc1.Dispose();
             arc2.Dispose();
             arc3.Dispose();
