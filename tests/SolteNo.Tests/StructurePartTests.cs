@@ -151,6 +151,11 @@ namespace SolteNo.Tests
                     Assert.True(j.AddToDatabase(), j.GetType().Name);
                 }
 
+                // A round column's shaft is as deep as it is wide, centred where the square one is.
+                var column = new ConcreteColumn { IsRound = true, Depth = 20, Length = 120, CapitalThickness = 0, DropThickness = 0 };
+                Extents3d shaft = column.CreateSolid().GeometricExtents;
+                Assert.Equal(new[] { -16.0, -4.0 }, new[] { shaft.MinPoint.Z, shaft.MaxPoint.Z });
+
                 // A clevis written before the depth format (no Version) comes back converted:
                 // its object width is the pipe size, its depth the pipe with two walls and the gap.
                 var clevis = new Clevis { ObjectWidth = 4, Thickness = 0.25 };

@@ -82,7 +82,8 @@ namespace SolteNo.StructureKit.Parts
             points.Add(p3);
             points.Add(p4);
 
-            Polyline3d baseLine = new Polyline3d(Poly3dType.SimplePoly, points, true);
+            // A round shaft is a circle as wide as the section, centred where the square one is.
+            Entity baseLine = IsRound ? (Entity)new Circle(Location + Normal.Negate() * (depth / 2), Direction, width / 2) : new Polyline3d(Poly3dType.SimplePoly, points, true);
 
             // Shaft stops short so capital and drop sit inside Length; with Length 120, drop 6 and
             // capital 6 the shaft is 108. Length is used unconverted here while the thicknesses
