@@ -60,11 +60,11 @@ namespace SolteNo.Labels
                     : 0;
 
                 var offStream2 = double.IsNaN(thisDtObjectBase.Dims.OffsetLeft2) ? 0 : thisDtObjectBase.Dims.OffsetLeft2;
-                offStream1 = double.IsNaN(thisDtObjectBase.Dims.OffsetLeft2) ? 0 : thisDtObjectBase.Dims.OffsetLeft2;
+                offStream1 = double.IsNaN(thisDtObjectBase.Dims.OffsetLeft1) ? 0 : thisDtObjectBase.Dims.OffsetLeft1;
 
                 // The offset is negated so it carries the same sign convention as the Y-branch and
-                // cross case, e.g. Width2 10, offsets 2 and 2, width3 6, Width1 24 gives -((10 + 2
-                // + 6) - 24 + 2) = 4.
+                // cross case, e.g. Width2 10, OffsetLeft2 3, width3 6, Width1 24, OffsetLeft1 2
+                // gives -((10 + 3 + 6) - 24 + 2) = 3.
                 Offset = ((Width2 + offStream2 + width3) - Width1 + offStream1) * -1;
             }
             else

@@ -412,10 +412,9 @@ namespace SolteNo.Labels {
             if( thisDtObjectBase.ObjectType == ObjectType.Rect_Pants ) {
                 double CommonLeg = !double.IsNaN( thisDtObjectBase.Connections[3].Width ) ? thisDtObjectBase.Connections[3].Width : 0;
                 double OffL = !double.IsNaN( thisDtObjectBase.Dims.OffsetLeft2 ) ? thisDtObjectBase.Dims.OffsetLeft2 : 0;
-                Offset3 = !double.IsNaN( thisDtObjectBase.Dims.OffsetLeft2 ) ? thisDtObjectBase.Dims.OffsetLeft2 : 0;
+                Offset3 = !double.IsNaN( thisDtObjectBase.Dims.OffsetLeft1 ) ? thisDtObjectBase.Dims.OffsetLeft1 : 0;
 
-                // Same formula as in GetLabelText_OFFSETRIGHT, but here Offset3 is read from
-                // OffsetLeft2.
+                // Same formula as in GetLabelText_OFFSETRIGHT: a pants has one layout.
                 Offset1 = (pantsOutletWidth2 + OffL + CommonLeg - pantsOutletWidth1 + Offset3) * -1;
             }
 
