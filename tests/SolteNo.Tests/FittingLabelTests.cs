@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
@@ -6,6 +7,7 @@ using Autodesk.AutoCAD.Geometry;
 using SolteNo.CoreClasses;
 using SolteNo.Enumerations;
 using SolteNo.Labels;
+using SolteNo.StructureKit;
 using SolteNo.SyroDexClasses;
 using SolteNo.Utilities;
 using Xunit;
@@ -104,6 +106,16 @@ namespace SolteNo.Tests
                 fitting.Dims.OffsetBottom2 = -1;
                 Assert.Equal("TU 4\"", LabelText(fitting, "OFFSETTOP", "TOP"));
                 Assert.Equal("CL", LabelText(fitting, "OFFSETTOP2", "TOP"));
+                // A pants' legs lie 1 in from the left and 2 apart: 24 - 1 - 14 - 2 - 4 leaves 3 on
+                // the right, whichever side label shows it.
+                fitting.ObjectType = ObjectType.Rect_Pants;
+                DtConnection leg = fitting.Connections[1].Clone();
+                leg.Width = 4;
+                fitting.Connections.Add(3, leg);
+                fitting.Dims.OffsetLeft1 = 1;
+                fitting.Dims.OffsetLeft2 = 2;
+                Assert.Equal("1\" OFFSET", LabelText(fitting, "OFFSETLEFT2", "TOP"));
+                Assert.Equal("3\" OFFSET", LabelText(fitting, "OFFSETRIGHT2", "TOP"));
                 // Inches round to quarters.
                 fitting.Connections[1].Width = 24.3;
                 Assert.Equal("24.25x12", LabelText(fitting, "CONN1", "TOP"));
@@ -150,6 +162,22 @@ namespace SolteNo.Tests
                 fitting.ElevationOffset = 12;
                 Assert.Equal(12, LabelUtilities.GetElevOffset(ent, fitting, ref message));
                 Assert.Equal("FROM+1'-0\"", message);
+                // The drawing's offset as the plug-in saves it, and the pipe text height's
+                // default, read on a machine with a decimal comma.
+                ElevationOffset.Set(1.5);
+                double height = 0;
+                CultureInfo culture = CultureInfo.CurrentCulture;
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                try
+                {
+                    Assert.Equal(13.5, LabelUtilities.GetElevOffset(ent, fitting, ref message));
+                    using (OpenCloseTransaction oct = Db.TransactionManager.StartOpenCloseTransaction())
+                    {
+                        LabelUtilities.SetPipeAnnoTextHeightValues(oct, (DBDictionary)oct.GetObject(Db.NamedObjectsDictionaryId, OpenMode.ForRead), ref height);
+                    }
+                }
+                finally { CultureInfo.CurrentCulture = culture; }
+                Assert.Equal(3.5, height);
             }
             using (var s = new HostSession("labels_metric.dxf"))
             {

@@ -1,6 +1,7 @@
 namespace SolteNo.Labels
 {
     using System;
+    using System.Globalization;
     using Autodesk.AutoCAD.DatabaseServices;
     using Autodesk.AutoCAD.Geometry;
     using Utilities;
@@ -230,7 +231,8 @@ namespace SolteNo.Labels
                         SetStringFromXrecord(oct, dtdsLabelStandardsDictionary, ref dvStr, "ELEVATIONOFFSET");
                         // If the text does not parse, dvObjectOffset stays 0. That makes the "==
                         // 0" test below treat the drawing as having no offset of its own.
-                        double.TryParse(dvStr, out dvObjectOffset);
+                        if (!double.TryParse(dvStr, NumberStyles.Float, CultureInfo.InvariantCulture, out dvObjectOffset))
+                            double.TryParse(dvStr, out dvObjectOffset);
                     }
                     oct.Commit();
                 }
@@ -248,7 +250,8 @@ namespace SolteNo.Labels
                         SetStringFromXrecord(oct, dtdsLabelStandardsDictionary, ref dvValue, "ELEVATIONOFFSET");
                         // If the text does not parse or the standards dictionary is absent,
                         // dvOffset is 0.
-                        double.TryParse(dvValue, out dvOffset);
+                        if (!double.TryParse(dvValue, NumberStyles.Float, CultureInfo.InvariantCulture, out dvOffset))
+                            double.TryParse(dvValue, out dvOffset);
                     }
                     oct.Commit();
                 }
@@ -368,7 +371,8 @@ namespace SolteNo.Labels
                     {
                         dtdsLabelStandardsDictionary = (DBDictionary)oct.GetObject(nod.GetAt("dtdsLabelStandards"), OpenMode.ForRead);
                         SetStringFromXrecord(oct, dtdsLabelStandardsDictionary, ref dvStr, "ELEVATIONOFFSET");
-                        double.TryParse(dvStr, out dvObjectOffset);
+                        if (!double.TryParse(dvStr, NumberStyles.Float, CultureInfo.InvariantCulture, out dvObjectOffset))
+                            double.TryParse(dvStr, out dvObjectOffset);
                     }
                     oct.Commit();
                 }
@@ -384,7 +388,8 @@ namespace SolteNo.Labels
                     {
                         dtdsLabelStandardsDictionary = (DBDictionary)oct.GetObject(nod.GetAt("dtdsLabelStandards"), OpenMode.ForRead);
                         SetStringFromXrecord(oct, dtdsLabelStandardsDictionary, ref dvValue, "ELEVATIONOFFSET");
-                        double.TryParse(dvValue, out dvOffset);
+                        if (!double.TryParse(dvValue, NumberStyles.Float, CultureInfo.InvariantCulture, out dvOffset))
+                            double.TryParse(dvValue, out dvOffset);
                     }
                     oct.Commit();
                 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
@@ -411,9 +412,10 @@ namespace SolteNo.Labels
             // "3.5" is the default used when the jobfile has no PIPE-LABEL-TEXT-HEIGHT entry.
             string refString = "3.5";
             LabelUtilities.SetStringFromXrecord(trans, JobfileDictionary, ref refString, "PIPE-LABEL-TEXT-HEIGHT");
-            // The stored height is kept as text and parsed here. If parsing fails, TryParse sets
-            // TextHeightAt48 to 0 rather than to the default.
-            double.TryParse(refString, out TextHeightAt48);
+            // The stored height is kept as text and read with a decimal point first, then in the
+            // machine's own form. If both fail, TextHeightAt48 is 0 rather than the default.
+            if (!double.TryParse(refString, NumberStyles.Float, CultureInfo.InvariantCulture, out TextHeightAt48))
+                double.TryParse(refString, out TextHeightAt48);
         }
 
         /// <summary>
