@@ -208,6 +208,10 @@ namespace SolteNo.Tests
                 Assert.Equal(6, back.Dims.Radius1);
                 Assert.False(back.Dims.Option1);
                 Assert.True(double.IsNaN(back.Dims.Radius2));
+                Assert.True(back.Dims.Equals(dt.Dims));
+                // A dimension set on one side only is a difference.
+                back.Dims.Radius2 = 4;
+                Assert.False(back.Dims.Equals(dt.Dims));
                 Assert.Equal("SAMPDUCT", back.ObjectsLayerName);
                 Assert.False(back.HasAccessData);
             }

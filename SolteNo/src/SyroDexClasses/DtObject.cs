@@ -230,6 +230,8 @@ namespace SolteNo.SyroDexClasses
             private Boolean compare2doubles(double value1, double value2)
             {
                 if ((double.IsNaN(value1)) & (double.IsNaN(value2))) return true;
+                // One unset (NaN) and one set value differ; NaN fails every comparison below.
+                if ((double.IsNaN(value1)) | (double.IsNaN(value2))) return false;
                 if (Math.Abs(value1 - value2) > 0.001) return false;
                 return true;
             }
@@ -1250,6 +1252,7 @@ namespace SolteNo.SyroDexClasses
                     }
                 }
                 catch { myTransaction2.Abort(); return null; }
+                myTransaction2.Commit();
             }
             return visibleLabels;
         }
@@ -1583,8 +1586,10 @@ namespace SolteNo.SyroDexClasses
 
                 if (acRegAppTbl.Has("dtdsData") == false)
                 {
+                    acRegAppTbl.Close();
                     return false;
                 }
+                acRegAppTbl.Close();
                 ResultBuffer resultBuffer;
                 resultBuffer = new ResultBuffer();
                 // Group 1001 has to come first. It names the registered application that owns the
